@@ -1,0 +1,27 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Game {
+    public class MaskedImage : Image, IMaskedImages {
+
+      public MaskedImage() {
+
+      }
+
+      /// <summary>
+      /// Keeps the base material behaviour while exposing it through the interface.
+      /// </summary>
+      public override Material GetModifiedMaterial(Material baseMaterial) {
+        Material material = base.GetModifiedMaterial(baseMaterial);
+        return material;
+      }
+
+      /// <summary>
+      /// Gives masking code the material currently modified for this image.
+      /// </summary>
+      public Material GetModifiedMaterialByMask() {
+        return GetModifiedMaterial(this.material);
+      }
+    }
+
+}
