@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using TORDAZA;
+using SimpleJSON;
 
 /// <summary>
 /// Builds every mounting line of the selected model under one root, then drives a single global
@@ -65,7 +66,7 @@ public class LoaderModelTimeline : MonoBehaviour
         string json = Editors.LoadText(Application.streamingAssetsPath + "/Projects/aliases.json", false);
         JSONClass js = JSONNode.Parse(json) as JSONClass;
 
-        foreach (var pair in js)
+        foreach (KeyValuePair<string, JSONNode> pair in js)
         {
             string name = pair.Value.ToString(false);
             name = name.Unquote();

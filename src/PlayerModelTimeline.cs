@@ -328,7 +328,7 @@ public class PlayerModelTimeline : MonoBehaviour
             if (stepFadingOut.Update())
             {
                 raycasterHUD.enabled = true;
-                SystemPopup.OpenLightPopUp("$020$BLOCCO COMPLETATO", "$021$Tieni da parte questo blocco, ti servirà in seguito.");
+                SystemPopup.OpenLightPopUp("$020$BLOCCO COMPLETATO", "$021$Tieni da parte questo blocco, ti servirà in seguito.", null);
             }
             timeline.UpdateStepFadingOut(stepFadingOut.progress);
             return true;

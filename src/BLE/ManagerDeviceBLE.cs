@@ -456,7 +456,7 @@ namespace BLE {
             MessageData d = new MessageData();
             // At most 100 messages are delivered per frame, so a burst spreads over several frames
             // and does not stall one.
-            for (int i = 0; i < MAX_MESSAGES_PER_FRAME && queue.TryDequeue(ref d); ++i)
+            for (int i = 0; i < MAX_MESSAGES_PER_FRAME && queue.TryDequeue(out d); ++i)
             {
                 d.receiver.SendMessage( d.method, d.message);
             }

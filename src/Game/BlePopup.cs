@@ -125,7 +125,7 @@ namespace Game
         public void DisconnectDevice()
         {
             // Needs a selected device; after a disconnect event it is null.
-            BLE.ManagerDeviceBLE.singleton().disconnect(_ble_device_selected.address, write: false, resetGame: false);
+            BLE.ManagerDeviceBLE.singleton().disconnect(_ble_device_selected.address);
         }
 
         public void Close()

@@ -73,6 +73,11 @@ namespace Game
             next[0] = nextBlock;
         }
 
+        public override void LinkCreated(LinkSlot IN, LinkSlot OUT)
+        {
+            next[0] = IN == null ? null : IN.parentBlock;
+        }
+
         public override Block[] GetNext()
         {
             return next;

@@ -43,6 +43,7 @@ namespace Game
         public abstract bool CanPlace(int x, int y);
         public abstract void Place(int x, int y);
         public abstract uint GetBlockType();
+        public static class BlockType { public const uint PROCEDURE = 128; }
         public abstract void SetNext(int index, Block nextBlock);
         public abstract void LinkCreated(LinkSlot IN, LinkSlot OUT);
 

@@ -380,8 +380,8 @@ namespace Game
 			}
 			else if (rp == RESPONSE_POPUP.CANCEL)
 			{
-				// Any answer other than YES or CANCEL, including the NO sent by ReturMainMenuCO,
-				// does nothing here.
+				// NO is CANCEL, so the NO sent by ReturMainMenuCO leaves the editor as a "no" does;
+				// other answers do nothing here.
 				PlayerRobot.last_active_status_game = previous;
 
 				if (previous == STATUS_GAME.MAKE_ACTIVITY) {
@@ -471,7 +471,7 @@ namespace Game
 			{
 				procedureNames[i] = "P" + (i + 1);
 				// Procedure numbers passed to ProcedureDrag are 1-based.
-				GUI_TabManager.s_current.ProcedureDrag(i+1);
+				GUI_TabManager.s_current.ProcedureDrag(i+1, false);
 			}
 				
 		}

@@ -45,8 +45,8 @@ namespace Game {
       LinesBuilder.instance.Reset();
       LinkManager.recreating = true;
       foreach (LinkSlot key in LinkManager.activeLinks.Keys) {
-        key.ClickCallback((object) null);
-        LinkManager.activeLinks[key].ClickCallback((object) null);
+        key.ClickCallback(null);
+        LinkManager.activeLinks[key].ClickCallback(null);
       }
       LinkManager.recreating = false;
     }

@@ -9,7 +9,7 @@ namespace Game
     /// ClosePopup and SelectionInPopup cast button ints to this, so 0 is NONE, 1 OK, 2 CANCEL and 3
     /// YES.
     /// </summary>
-    public enum RESPONSE_POPUP { NONE, OK = 1, CANCEL, YES }
+    public enum RESPONSE_POPUP { NONE, OK = 1, CANCEL, YES, CLOSE, SELECT_B, NO = CANCEL }
     public enum POPUP_TYPE { SIMPLE, SIMPLE_YES, FAQ }
 
     /// <summary>

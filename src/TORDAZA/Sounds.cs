@@ -116,7 +116,7 @@ public class Sounds : Singleton<Sounds>{
 		/// <summary>
 		/// A fixed seed gives the same random sequence on every run.
 		/// </summary>
-		Random rnd = new Random(276534);
+		System.Random rnd = new System.Random(276534);
 
 		Dictionary<String, int> sounds_index;
 
@@ -127,7 +127,7 @@ public class Sounds : Singleton<Sounds>{
 					ResetSource(s);
 				}
 				if (st != null) {
-					st.FillStack(ss);
+					Containers.FillStack(st, ss);
 				}
 
 
@@ -175,8 +175,8 @@ public class Sounds : Singleton<Sounds>{
 
 				// The pools are built before the sources are reset and before the lookup tables
 				// used by Play exist.
-				free_2d = sources_2d.BuildStack();
-				free_3d = sources_3d.BuildStack();
+				free_2d = Containers.BuildStack(sources_2d);
+				free_3d = Containers.BuildStack(sources_3d);
 
 				ResetAudioSources(sources_2d);
 				ResetAudioSources(sources_3d);

@@ -168,9 +168,9 @@ public static string Sys(string cmd,
  prc.Start();
  prc.WaitForExit();
  string errors = prc.StandardError.ReadToEnd();
- if (!string.IsNullOrEmpty(errors)) errors = errors.Trim().GetStringFromUnicode();
+ if (!string.IsNullOrEmpty(errors)) errors = Texts.GetStringFromUnicode(errors.Trim());
  string output = prc.StandardOutput.ReadToEnd();
- if (!string.IsNullOrEmpty(output) && string.IsNullOrEmpty(errors)) output = output.Trim().GetStringFromUnicode();
+ if (!string.IsNullOrEmpty(output) && string.IsNullOrEmpty(errors)) output = Texts.GetStringFromUnicode(output.Trim());
  prc.Close();
  return "stderr:[ "+errors+"\n]\nstdout:[ "+output+"\n]\n";
 }

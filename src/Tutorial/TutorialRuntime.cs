@@ -315,7 +315,7 @@ namespace Tutorial
             instance.NextStep();
         }
 
-        public static void DisableHighlight(GameObject go)
+        public static void DisableHighlight(GameObject go = null)
         {
             if (instance.lastHighlight == null) return;
             Destroy(instance.lastHighlight);

@@ -1,0 +1,4 @@
+namespace Game
+{
+	public enum ARMS_MOVE { UP, DOWN, STOP }
+}

@@ -1,0 +1,9 @@
+namespace Game
+{
+    public enum LinkType
+    {
+        IN,
+        OUT,
+        BOTH
+    }
+}

@@ -1,0 +1,4 @@
+namespace Game
+{
+	public enum STATE_MOVE { STOP, UP, UP_RIGHT, UP_LEFT, LEFT, RIGHT, DOWN, DOWN_LEFT, DOWN_RIGHT }
+}

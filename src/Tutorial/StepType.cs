@@ -1,0 +1,10 @@
+namespace Tutorial
+{
+    public enum StepType
+    {
+        NONE,
+        POPUP,
+        ACTION,
+        NEW_PHASE
+    }
+}

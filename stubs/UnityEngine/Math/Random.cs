@@ -1,0 +1,40 @@
+// Stand-in for Unity: UnityEngine.Random, on a seedable System.Random.
+using System;
+
+namespace UnityEngine
+{
+    public static class Random
+    {
+        static System.Random s_Rng = new System.Random();
+
+        public static void InitState(int seed) { s_Rng = new System.Random(seed); }
+
+        // 0..1, both ends included
+        public static float value { get { return s_Rng.Next(0, 0x1000001) / 16777216f; } }
+
+        public static float Range(float min, float max) { return min + (max - min) * value; }
+
+        // max excluded; max below min gives (max, min]
+        public static int Range(int min, int max)
+        {
+            if (min < max) return s_Rng.Next(min, max);
+            return min == max ? min : max + 1 + s_Rng.Next(0, min - max);
+        }
+
+        public static Vector3 onUnitSphere
+        {
+            get
+            {
+                float z = Range(-1f, 1f), t = Range(0f, 2f * Mathf.PI), r = Mathf.Sqrt(1f - z * z);
+                return new Vector3(r * Mathf.Cos(t), r * Mathf.Sin(t), z);
+            }
+        }
+
+        public static Vector3 insideUnitSphere { get { return onUnitSphere * (float)Math.Pow(value, 1.0 / 3.0); } }
+
+        public static Vector2 insideUnitCircle
+        {
+            get { float t = Range(0f, 2f * Mathf.PI), r = Mathf.Sqrt(value); return new Vector2(r * Mathf.Cos(t), r * Mathf.Sin(t)); }
+        }
+    }
+}

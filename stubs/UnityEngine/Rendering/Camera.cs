@@ -1,0 +1,13 @@
+// Stand-in for Unity: Camera and Light as plain components (nothing is rendered).
+namespace UnityEngine
+{
+    public sealed class Camera : Behaviour { }
+
+    public sealed class Light : Behaviour { }
+}
+
+namespace UnityEngine.Rendering
+{
+    // src imports this namespace (DeviceCameraController) without using a member of it
+    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
+}

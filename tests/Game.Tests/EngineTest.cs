@@ -1,0 +1,43 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+    // Each test starts on a fresh engine: Assets/ of the repo, an empty persistent folder, no objects.
+    public abstract class EngineTest : IDisposable
+    {
+        public const float DT = 1f / 60f;
+        protected readonly string persistent;
+
+        protected EngineTest()
+        {
+            persistent = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+            Host.assetsPath = Path.Combine(RepoRoot(), "Assets");
+            Host.persistentDataPath = persistent;
+            Host.Reset();
+        }
+
+        public void Dispose()
+        {
+            Host.Reset();
+            try { Directory.Delete(persistent, true); } catch (IOException) { }
+        }
+
+        public static string RepoRoot()
+        {
+            string d = AppDomain.CurrentDomain.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(d, "Assets"))) d = Path.GetDirectoryName(d);
+            return d;
+        }
+
+        // Runs frames of DT for the given time.
+        protected static void Run(float seconds)
+        {
+            for (float t = 0; t < seconds - 1e-4f; t += DT) Host.Frame(DT);
+        }
+    }
+}
