@@ -347,10 +347,10 @@ public class GBActionBlock:GraphicBlock
 	   _graphic_block_type==GraphicBlockType.MOTOR_3)
 		{
 			float intensity = (float)vars[0];
-			// A zero intensity shows right rotation with no speed choice.
+			// A zero intensity shows the stop choice with no speed choice.
 			if(intensity==0)
 			{
-				SelectedTooltip("rotation_right");
+				SelectedTooltip("rotation_stop");
 				return;
 			}
 			

@@ -137,7 +137,7 @@ namespace Game
 
 		public void GoBack()
 		{
-			if(PlayerRobot.last_active_status_game == STATUS_GAME.NONE)
+			if(PlayerRobot.last_active_status_game == STATUS_GAME.MAIN_MENU)
 			{
 				GUI_main_menu.BackInMainMenu();
 			}

@@ -96,6 +96,9 @@ namespace Game
 
 			string rt = rd._rt.ToTranslation().ToUpper();
 			GUI_Main_Base.sSetTitle(Localization.getTranslation("$003$CONTROLLA", '$')+ " - " + rt);
+			SoundCollector.singleton().Initialize();
+			foreach (SoundSource ss in SoundCollector.singleton().GetAllSoundSources()) _dp_sound.options.Add(new XDDOPtionData(ss));
+			setActualSound();
 		}
 
         private void Update()
@@ -201,8 +204,6 @@ namespace Game
         {
 			Debug.Log("_actual_sound :: " + _actual_sound);
 
-			// Plays by _actual_sound_name, which is never assigned here; setActualSound only
-			// updates the id.
 			RobotControllerBLE.PlaySound( _actual_sound_name );
 		}
 
@@ -223,6 +224,7 @@ namespace Game
 			// The cast fails unless every dropdown option was created as an XDDOPtionData.
 			XDDOPtionData option = (XDDOPtionData)_dp_sound.options[_dp_sound.value];
 			_actual_sound = option._id;
+			_actual_sound_name = SoundCollector.singleton().getFileNamebyID(_actual_sound);
 
 			Debug.Log(" --- > " + _actual_sound);
 		}

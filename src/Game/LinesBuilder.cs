@@ -129,7 +129,7 @@ namespace Game {
         ((Graphic) component1).material = this.horizontalLineMat;
         component1.direction = (double) path[0].x >= (double) path[1].x ? 1 : 0;
       }
-      this.MarkCell(p);
+      this.MarkCell(path[0]);
       for (int index1 = 0; index1 < path.Count - 1; ++index1) {
         bool flag1 = false;
         // A change on the other axis means the path turns at index1. A turn is never the first

@@ -228,7 +228,8 @@ namespace Game {
     }
 
     public void SetLimitWalkable(Vector2 v2, bool walkable) {
-      SetWalkable(v2, walkable);
+      PathTile pt = GetTile(v2);
+      if (pt != null) pt._walkableLimit = walkable;
     }
 
     public void SetAllWalkable() {

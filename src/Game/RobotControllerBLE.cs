@@ -326,7 +326,7 @@ namespace Game
 			instance.timerStep.Stop ();
 			instance.updateCommand = false;
 		}
-		public static void PlaySound( int n_sound, bool loop ) {}
+		public static void PlaySound( int n_sound, bool loop ) { PlaySound(SoundCollector.singleton().getFileNamebyID(n_sound)); }
 		public static void PlaySound( string soundName ) {
 	
 			if (DEVICE!=null && DEVICE.GetStatusStreaming() == BLEStarterRobotBot_DeviceBLE.SOUND_STREAMING_WAIT) {

@@ -78,7 +78,7 @@ namespace Game
                 }
                 else
                 {
-                    sp.Show(dp, CallbackFromPopup);
+                    (dp._light ? sp_light : sp).Show(dp, CallbackFromPopup);
                 }
             }
         }
@@ -158,7 +158,7 @@ namespace Game
 		{
 			// Forces the shown simple popup closed, skipping the animation; does nothing when none
 			// is showing.
-			if (s_current._current_popup >= 0) { s_current.sp.ClosedPopUp(); }
+			if (s_current._current_popup >= 0) { (s_current._data_popups[0]._light ? s_current.sp_light : s_current.sp).ClosedPopUp(); }
 		}
 
         public static void OpenLoad()

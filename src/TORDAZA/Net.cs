@@ -421,7 +421,7 @@ namespace TORDAZA{
 				node.first_connection=now();
 
 				// do HAND SHAKE
-				string magic="TORDAZA0xxxx"+node_name; // this 'xxxx' is for mask
+				string magic="XMM0xxxx"+node_name; // this 'xxxx' is for mask
 				Byte[] data = System.Text.Encoding.ASCII.GetBytes(magic);
 				data[4]=(byte)((mask>>24)&0xFF);
 				data[5]=(byte)((mask>>16)&0xFF);

@@ -37,6 +37,7 @@ namespace Device
         public Motor[] motors = new Motor[2];
         public byte[] motorsOut; // the last MOTORS_OUT packet
         public byte led;
+        public List<byte> leds = new List<byte>(); // every LED byte received, in order
         public List<byte[]> adpcm = new List<byte[]>();
 
         public int irOn, irOff, battery = 1600;
@@ -73,7 +74,7 @@ namespace Device
                     return true;
                 case LED_OUT:
                     if (data.Length != 1) return false;
-                    led = data[0];
+                    leds.Add(led = data[0]);
                     return true;
                 case ADPCM_IN:
                     adpcm.Add(data);

@@ -60,11 +60,14 @@ namespace UnityEngine
             {
                 frameCount++;
                 Time.Advance(dt);
+                com.teldevio.ble.BleFramework.Step();
                 if (_pendingScene != null) LoadScene();
-                while (true)
+                int queued;
+                lock (_messages) queued = _messages.Count;
+                for (; queued > 0; queued--)
                 {
                     string[] m;
-                    lock (_messages) { if (_messages.Count == 0) break; m = _messages.Dequeue(); }
+                    lock (_messages) m = _messages.Dequeue();
                     GameObject g = SceneObjects(true).Find(o => o.name == m[0]);
                     if (g is null) Debug.LogWarning("SendMessage: object " + m[0] + " not found!");
                     else Send(g, m[1], m[2]);

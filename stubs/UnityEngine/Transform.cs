@@ -83,13 +83,13 @@ namespace UnityEngine
         public Quaternion rotation
         {
             get { return _parent is null ? _lr : _parent.rotation * _lr; }
-            set { localRotation = _parent is null ? value : Inverse(_parent.rotation) * value; }
+            set { localRotation = _parent is null ? value : Quaternion.Inverse(_parent.rotation) * value; }
         }
         public Vector3 localScale { get { return _ls; } set { _ls = value; Changed(); } }
         public Vector3 lossyScale { get { return _parent is null ? _ls : Vector3.Scale(_parent.lossyScale, _ls); } }
-        public Vector3 eulerAngles { get { return ToEuler(rotation); } set { rotation = Quaternion.Euler(value); } }
-        public Vector3 localEulerAngles { get { return ToEuler(_lr); } set { localRotation = Quaternion.Euler(value); } }
-        public Vector3 right { get { return rotation * Vector3.right; } set { rotation = FromTo(Vector3.right, value); } }
+        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
+        public Vector3 localEulerAngles { get { return _lr.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
+        public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
         public Vector3 up { get { return rotation * Vector3.up; } }
         public Vector3 forward { get { return rotation * Vector3.forward; } }
 
@@ -101,7 +101,7 @@ namespace UnityEngine
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             if (_parent is object) p = _parent.InverseTransformPoint(p);
-            Vector3 v = Inverse(_lr) * (p - localPosition);
+            Vector3 v = Quaternion.Inverse(_lr) * (p - localPosition);
             return new Vector3(Div(v.x, _ls.x), Div(v.y, _ls.y), Div(v.z, _ls.z));
         }
         public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
@@ -118,37 +118,6 @@ namespace UnityEngine
         }
 
         static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
-        static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
-
-        static Quaternion FromTo(Vector3 a, Vector3 b)
-        {
-            Vector3 c = Vector3.Cross(a, b);
-            float angle = Vector3.Angle(a, b);
-            if (c.x * c.x + c.y * c.y + c.z * c.z < 1e-12f) c = angle > 90f ? Vector3.up : Vector3.forward;
-            return Quaternion.AngleAxis(angle, c);
-        }
-
-        // Unity's Euler order: Z, then X, then Y; angles in [0, 360).
-        static Vector3 ToEuler(Quaternion q)
-        {
-            float x = q.x, y = q.y, z = q.z, w = q.w;
-            float m12 = 2f * (y * z - x * w);
-            float ex, ey, ez;
-            if (Math.Abs(m12) < 0.999999f)
-            {
-                ex = (float)Math.Asin(-m12);
-                ey = (float)Math.Atan2(2f * (x * z + y * w), 1f - 2f * (x * x + y * y));
-                ez = (float)Math.Atan2(2f * (x * y + z * w), 1f - 2f * (x * x + z * z));
-            }
-            else
-            {
-                ex = m12 < 0f ? (float)Math.PI / 2f : -(float)Math.PI / 2f;
-                ey = (float)Math.Atan2(-2f * (x * z - y * w), 1f - 2f * (y * y + z * z));
-                ez = 0f;
-            }
-            return new Vector3(Deg(ex), Deg(ey), Deg(ez));
-        }
-        static float Deg(float r) { float d = r * 57.29578f % 360f; return d < 0f ? d + 360f : d; }
     }
 
     public sealed class RectTransform : Transform

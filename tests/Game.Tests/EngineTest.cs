@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
@@ -19,6 +20,10 @@ namespace Game.Tests
             Host.assetsPath = Path.Combine(RepoRoot(), "Assets");
             Host.persistentDataPath = persistent;
             Host.Reset();
+            Device.Robot.Reset();
+            UnityEngine.Android.Permission.granted.Clear();
+            android.media.MediaScannerConnection.scanned.Clear();
+            Microphone.SetDevice(null, null);
         }
 
         public void Dispose()
@@ -27,11 +32,9 @@ namespace Game.Tests
             try { Directory.Delete(persistent, true); } catch (IOException) { }
         }
 
-        public static string RepoRoot()
+        public static string RepoRoot([CallerFilePath] string file = "")
         {
-            string d = AppDomain.CurrentDomain.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(d, "Assets"))) d = Path.GetDirectoryName(d);
-            return d;
+            return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", ".."));
         }
 
         // Runs frames of DT for the given time.

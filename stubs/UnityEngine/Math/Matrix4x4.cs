@@ -47,13 +47,9 @@ namespace UnityEngine
             }
         }
 
-        public static Matrix4x4 zero { get { return new Matrix4x4(); } }
         public static Matrix4x4 identity { get { return new Matrix4x4 { m00 = 1f, m11 = 1f, m22 = 1f, m33 = 1f }; } }
 
         public Vector4 GetColumn(int i) { return new Vector4(this[0, i], this[1, i], this[2, i], this[3, i]); }
-        public Vector4 GetRow(int i) { return new Vector4(this[i, 0], this[i, 1], this[i, 2], this[i, 3]); }
-        public void SetColumn(int i, Vector4 c) { this[0, i] = c.x; this[1, i] = c.y; this[2, i] = c.z; this[3, i] = c.w; }
-        public void SetRow(int i, Vector4 r) { this[i, 0] = r.x; this[i, 1] = r.y; this[i, 2] = r.z; this[i, 3] = r.w; }
 
         public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
         {
@@ -61,54 +57,32 @@ namespace UnityEngine
             return new Matrix4x4(new Vector4(x.x, x.y, x.z, 0f), new Vector4(y.x, y.y, y.z, 0f), new Vector4(z.x, z.y, z.z, 0f), new Vector4(pos.x, pos.y, pos.z, 1f));
         }
 
-        public Vector3 lossyScale { get { return new Vector3(((Vector3)GetColumn(0)).magnitude, ((Vector3)GetColumn(1)).magnitude, ((Vector3)GetColumn(2)).magnitude); } }
-
-        public Quaternion rotation
+        // Gauss-Jordan; the zero matrix when not invertible, as Unity gives
+        public Matrix4x4 inverse
         {
             get
             {
-                Vector3 f = ((Vector3)GetColumn(2)).normalized, u = ((Vector3)GetColumn(1)).normalized;
-                if (f == Vector3.zero || u == Vector3.zero) return Quaternion.identity;
-                Vector3 r = Vector3.Cross(u, f).normalized;
-                return Quaternion.FromBasis(r, Vector3.Cross(f, r), f);
-            }
-        }
-
-        public Matrix4x4 transpose
-        {
-            get { Matrix4x4 t = new Matrix4x4(); for (int r = 0; r < 4; r++) for (int c = 0; c < 4; c++) t[r, c] = this[c, r]; return t; }
-        }
-
-        public float determinant { get { Invert(out float d); return d; } }
-
-        // zero matrix when not invertible, as Unity gives
-        public Matrix4x4 inverse { get { return Invert(out float d); } }
-
-        Matrix4x4 Invert(out float det)
-        {
-            double[,] a = new double[4, 8];
-            for (int r = 0; r < 4; r++) { for (int c = 0; c < 4; c++) a[r, c] = this[r, c]; a[r, r + 4] = 1.0; }
-            double d = 1.0;
-            for (int c = 0; c < 4; c++)
-            {
-                int p = c;
-                for (int r = c + 1; r < 4; r++) if (Math.Abs(a[r, c]) > Math.Abs(a[p, c])) p = r;
-                if (Math.Abs(a[p, c]) < 1e-30) { det = 0f; return zero; }
-                if (p != c) { d = -d; for (int k = 0; k < 8; k++) { double t = a[p, k]; a[p, k] = a[c, k]; a[c, k] = t; } }
-                double v = a[c, c];
-                d *= v;
-                for (int k = 0; k < 8; k++) a[c, k] /= v;
-                for (int r = 0; r < 4; r++)
+                double[,] a = new double[4, 8];
+                for (int r = 0; r < 4; r++) { for (int c = 0; c < 4; c++) a[r, c] = this[r, c]; a[r, r + 4] = 1.0; }
+                for (int c = 0; c < 4; c++)
                 {
-                    if (r == c || a[r, c] == 0.0) continue;
-                    double f = a[r, c];
-                    for (int k = 0; k < 8; k++) a[r, k] -= f * a[c, k];
+                    int p = c;
+                    for (int r = c + 1; r < 4; r++) if (Math.Abs(a[r, c]) > Math.Abs(a[p, c])) p = r;
+                    if (Math.Abs(a[p, c]) < 1e-30) return new Matrix4x4();
+                    if (p != c) for (int k = 0; k < 8; k++) { double t = a[p, k]; a[p, k] = a[c, k]; a[c, k] = t; }
+                    double v = a[c, c];
+                    for (int k = 0; k < 8; k++) a[c, k] /= v;
+                    for (int r = 0; r < 4; r++)
+                    {
+                        if (r == c || a[r, c] == 0.0) continue;
+                        double f = a[r, c];
+                        for (int k = 0; k < 8; k++) a[r, k] -= f * a[c, k];
+                    }
                 }
+                Matrix4x4 m = new Matrix4x4();
+                for (int r = 0; r < 4; r++) for (int c = 0; c < 4; c++) m[r, c] = (float)a[r, c + 4];
+                return m;
             }
-            det = (float)d;
-            Matrix4x4 m = new Matrix4x4();
-            for (int r = 0; r < 4; r++) for (int c = 0; c < 4; c++) m[r, c] = (float)a[r, c + 4];
-            return m;
         }
 
         public Vector3 MultiplyPoint(Vector3 p)
@@ -136,14 +110,6 @@ namespace UnityEngine
                     m[r, c] = a[r, 0] * b[0, c] + a[r, 1] * b[1, c] + a[r, 2] * b[2, c] + a[r, 3] * b[3, c];
             return m;
         }
-
-        public static Vector4 operator *(Matrix4x4 a, Vector4 v)
-        {
-            return new Vector4(Vector4.Dot(a.GetRow(0), v), Vector4.Dot(a.GetRow(1), v), Vector4.Dot(a.GetRow(2), v), Vector4.Dot(a.GetRow(3), v));
-        }
-
-        public static bool operator ==(Matrix4x4 a, Matrix4x4 b) { return a.Equals(b); }
-        public static bool operator !=(Matrix4x4 a, Matrix4x4 b) { return !a.Equals(b); }
 
         public bool Equals(Matrix4x4 o) { for (int i = 0; i < 16; i++) if (!this[i].Equals(o[i])) return false; return true; }
         public override bool Equals(object o) { return o is Matrix4x4 m && Equals(m); }

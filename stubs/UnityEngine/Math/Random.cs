@@ -29,12 +29,5 @@ namespace UnityEngine
                 return new Vector3(r * Mathf.Cos(t), r * Mathf.Sin(t), z);
             }
         }
-
-        public static Vector3 insideUnitSphere { get { return onUnitSphere * (float)Math.Pow(value, 1.0 / 3.0); } }
-
-        public static Vector2 insideUnitCircle
-        {
-            get { float t = Range(0f, 2f * Mathf.PI), r = Mathf.Sqrt(value); return new Vector2(r * Mathf.Cos(t), r * Mathf.Sin(t)); }
-        }
     }
 }

@@ -94,10 +94,13 @@ namespace UnityEngine
         public string name { get; internal set; }
     }
 
-    // no camera on this host: devices is empty and Play starts nothing
+    // no camera on this host unless a test installs one with SetDevice: devices is empty and Play starts nothing
     public sealed class WebCamTexture : Texture
     {
-        public static WebCamDevice[] devices { get { return new WebCamDevice[0]; } }
+        static string device;
+        public static WebCamDevice[] devices { get { return device == null ? new WebCamDevice[0] : new[] { new WebCamDevice { name = device } }; } }
+        // test API: installs the one camera, named name; null removes it
+        public static void SetDevice(string name) { device = name; }
         public int requestedWidth { get; set; }
         public int requestedHeight { get; set; }
         public bool isPlaying { get; private set; }

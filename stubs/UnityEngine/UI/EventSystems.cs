@@ -111,7 +111,7 @@ namespace UnityEngine.EventSystems
             public TriggerEvent callback = new TriggerEvent();
         }
 
-        public List<Entry> triggers = new List<Entry>();
+        public List<Entry> triggers { get; set; } = new List<Entry>();
 
         void Execute(EventTriggerType id, BaseEventData eventData)
         {

@@ -1,0 +1,62 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+    // The main menu (J3): panels, routes of the chosen robot, the back key's quit question.
+    public class MainMenuTests : EngineTest
+    {
+        [Fact]
+        public void MakeRoutesTheRobotToTheEditorAndBackAsksToQuit()
+        {
+            Scenes.MainMenu();
+            Input.SetKey(KeyCode.Escape, true);
+            Run(DT);
+            Input.SetKey(KeyCode.Escape, false);
+            Run(DT);
+            SimplePopup sp = SystemPopup.s_current.sp;
+            Assert.Equal("EXIT", sp._txt_title.text);
+            Assert.Equal("Are you sure you want to close the app?", sp._txt_body.text);
+            sp.ClosePopup((int)RESPONSE_POPUP.YES);
+            sp.ClosedPopUp();
+            Assert.True(Host.quitRequested);
+
+            GUI_main_menu.s_current.MoveTo("MAKE");
+            Assert.Equal("MAKE", GUI_Main_Base.s_current._txt_title.text);
+            Assert.True(GUI_main_menu.s_current._animator_main.GetCurrentAnimatorStateInfo(0).IsName("remote_controller"));
+            GUI_main_menu.s_current.GoTo((int)RobotType.ELEVATOR);
+            Run(DT);
+            Assert.Equal("CreateFlowBlock", SceneManager.GetActiveScene().name);
+            Assert.Equal(STATUS_GAME.MAKE_FREE, PlayerRobot.last_active_status_game);
+            Assert.Equal(RobotType.ELEVATOR, PlayerRobot.selected_robot);
+            Assert.Equal("ElevatorBase", GUI_Crea.ROBOT);
+        }
+
+        [Fact]
+        public void LearnAsksForTheActivityAndBuildOpensTheViewer()
+        {
+            Scenes.MainMenu();
+            GUI_main_menu.s_current.MoveTo("LEARN");
+            GUI_main_menu.s_current.GoTo((int)RobotType.DRAWER);
+            SelectPopup selp = SystemPopup.s_current.selp;
+            Assert.Equal("SELECT THE ACTIVITY", selp._txt_title.text);
+            Assert.Equal("DRAW A SQUARE", selp._sel_b.GetComponentInChildren<SelectGeneric>()._txt.text);
+            selp.SelectionInPopup((int)RESPONSE_POPUP.SELECT_B);
+            Run(DT);
+            Assert.Equal("ActivityTutorial", SceneManager.GetActiveScene().name);
+            Assert.Equal(STATUS_GAME.MAKE_ACTIVITY, PlayerRobot.last_active_status_game);
+            Assert.Equal("Attivita2", Tutorial.BlockProgramTutorial.ACTIVITY);
+            Assert.Equal("DrawerAdvanced", GUI_Crea.ROBOT);
+
+            SceneManager.LoadScene("scenes/MainMenu");
+            Run(DT);
+            GUI_main_menu.s_current.MoveTo("BUILD");
+            GUI_main_menu.s_current.GoTo((int)RobotType.FREE);
+            Run(0.6f);
+            Assert.Equal("Viewer", SceneManager.GetActiveScene().name);
+            Assert.Equal("Free", LoaderModelTimeline.MODEL_SELECTED);
+            Assert.Equal(STATUS_GAME.BUILD, PlayerRobot.last_active_status_game);
+        }
+    }
+}

@@ -1,0 +1,39 @@
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // J7: a held move button, its release, the debug motors, a LED mode, and the exit to the main menu.
+    public class RemoteControlTests : EngineTest
+    {
+        [Fact]
+        public void HeldButtonDrivesReleaseStopsLedsBlinkAndExitReturns()
+        {
+            Scenes.StartRemoteController(RobotType.DRAWER);
+            Device.Robot robot = Scenes.ConnectRobot();
+            GUI_remote_controller rc = GUI_remote_controller.s_current;
+            Button_Move up = rc._move_motor.transform.Find("up").GetComponent<Button_Move>();
+            Assert.True(up.but.interactable);
+            up.OnPointerDown(null);
+            byte[] forward = { 2, 255, 250, 1, 255, 250 };
+            Assert.Equal(forward, robot.motorsOut);
+            robot.motorsOut = null;
+            Run(1.05f);
+            Assert.Equal(forward, robot.motorsOut);
+            Assert.Equal(Color.red, rc.transform.Find("debug_motors/motor_0/value").GetComponent<UnityEngine.UI.Image>().color);
+            up.OnPointerUp(null);
+            Assert.Equal(new byte[] { 0, 0, 250, 0, 0, 250 }, robot.motorsOut);
+
+            rc.LedToggle(2);
+            Assert.Equal(1, robot.led);
+            Run(0.55f);
+            Assert.Equal(2, robot.led);
+            Run(0.5f);
+            Assert.Equal(1, robot.led);
+            GUI_remote_controller.ExitToMainMenu();
+            Assert.Equal(0, robot.led);
+            Run(0.7f);
+            Assert.NotNull(Object.FindObjectOfType<GUI_main_menu>());
+        }
+    }
+}

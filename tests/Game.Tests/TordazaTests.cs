@@ -1,0 +1,110 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using TORDAZA;
+using UnityEngine;
+using Xunit;
+using Net = TORDAZA.Net;
+
+namespace Game.Tests
+{
+    // J20: the TORDAZA library: Net's server and node on loopback, Editors, Lexer/Tokenizer, Chronos, Containers, extensions.
+    public class TordazaTests : EngineTest
+    {
+        [Fact]
+        public void ServerAcceptsANodeAndTheyExchangePackets()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            int[] toNode = { 7, 9 }, toServer = { 3, 4 }, atNode = new int[2], atServer = new int[2];
+            var server = new Net();
+            var client = new Net();
+            server.Let(Net.SEND, 1, toNode);
+            server.Let(Net.LOOK, 2, atServer);
+            client.Let(Net.LOOK, 1, atNode);
+            client.Let(Net.SEND, 2, toServer);
+            Net.node = null;
+            try
+            {
+                Assert.True(server.AsServer(port, false));
+                Assert.True(client.AsNode("robot", 0x01020304, IPAddress.Loopback.ToString(), port, false));
+                var nodes = (Dictionary<int, Net.Node>)typeof(Net).GetField("nodes", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(server);
+                for (int i = 0; i < 200 && nodes.Count == 0; i++) { server.ListenAsServer(); Thread.Sleep(5); }
+                Assert.Equal("robot", Assert.Single(nodes.Values).name);
+                Assert.Equal(0x01020304, nodes["robot".GetHashCode()].mask);
+                for (int i = 0; i < 200 && (atNode[1] != 9 || atServer[1] != 4); i++)
+                {
+                    client.Communication(Net.node.stream, Net.now(), true);
+                    server.ListenAsServer();
+                    Thread.Sleep(5);
+                }
+                Assert.True(Net.node.accepted);
+                Assert.Equal(toNode, atNode);
+                Assert.Equal(toServer, atServer);
+            }
+            finally { server.Close(); client.Close(); }
+        }
+
+        [Fact]
+        public void EditorsTokenizerChronosContainersAndExtensions()
+        {
+            string dir = Path.Combine(persistent, "sub"), txt = Path.Combine(dir, "mesh.wrl"), bin = Path.Combine(dir, "v.bin");
+            Assert.True(Editors.SaveText(txt, "shape = [ 1 2 3, 4.5 -1 0, ]\n\n[ 0, 1, 2, -1, 3, 4, 5, -1, ]\n{ a { b } c } d"));
+            Assert.True(Editors.FileExists(txt));
+            Assert.Equal("", Editors.LoadText(Path.Combine(dir, "none.txt"), true));
+            Assert.True(Editors.FileExists(Path.Combine(dir, "none.txt")));
+            Assert.True(Editors.Save(bin, new SerializableVector3[] { new Vector3(1f, 2f, 3f) }));
+            Assert.Equal(new Vector3(1f, 2f, 3f), (Vector3)((SerializableVector3[])Editors.Load(bin))[0]);
+            Assert.Null(Editors.Load(Path.Combine(dir, "none.bin")));
+
+            var tk = new Tokenizer();
+            Assert.True(tk.LoadFile(txt));
+            tk.Begin();
+            string s;
+            Assert.False(tk.CheckedNext(out s, Token.Type.WORD));
+            Assert.Equal("shape", s);
+            Assert.True(tk.SkipTo("="));
+            var points = new List<Vector3>();
+            Assert.True(tk.Parse(ref points, "[", "]", 2f));
+            Assert.Equal(new[] { new Vector3(2f, 2f, 3f), new Vector3(9f, -1f, 0f) }, points);
+            var ints = new List<int>();
+            Assert.True(tk.ParseN(3, -1, ref ints, "[", "]", true));
+            Assert.Equal(new[] { 0, 2, 1, 3, 5, 4 }, ints);
+            Assert.Equal("a { b } c ", tk.Between("{", "}", true));
+            Assert.Equal(Token.Type.WORD, tk.Next().type);
+            Assert.Equal(Token.Type.NULL, tk.Next().type);
+
+            var c = new Chronos();
+            int fired = 0;
+            for (int i = 0; i < 8; i++) { Host.Frame(DT); if (c.Each(0.04f)) fired++; }
+            Assert.Equal(3, fired);
+            c = new Chronos();
+            Assert.True(c.Charge(0.5f));
+            Host.Frame(0.25f);
+            Assert.True(c.CoolDown());
+            Assert.Equal(0.5f, c.progress, 4);
+            Assert.False(c.Charge(0.5f));
+            var rt = new RandomTimer { min = 1f, max = 2f };
+            Assert.True(rt.Test());
+            Assert.False(rt.Test());
+
+            var st = Containers.BuildStack(new[] { 1, 2, 3 });
+            Assert.Equal(3, st.Pop());
+            Assert.Equal(new[] { 5, 4 }, Containers.FillStack(st, new[] { 4, 5 }));
+            Assert.Equal(new[] { 1, 2 }, Containers.BuildList(new[] { 1, 2 }));
+
+            Assert.Equal("ab", "\"ab\"".Unquote());
+            Assert.Equal("ab/c", "a-b_\\c".CleanFrom("-_").CleanPath());
+            Vector3 r = new Vector3(1f, 0f, 0f).Rotate(new Vector3(0f, 90f, 0f));
+            Assert.Equal(-1f, r.z, 5);
+            Assert.Equal(new Vector3(10f, 0f, 350f), new Vector3(350f, 0f, 0f).AddAngle(20f, 0f, -10f));
+            Assert.Equal(new Vector2(4f, 0f), new Rect(0f, 0f, 4f, 2f).GetClosestPointToPoint(new Vector2(5f, -1f)));
+            Assert.Equal("FF3300", new Color(1f, 0.2f, 0f).ToHex(false));
+        }
+    }
+}

@@ -1,0 +1,148 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+    // The mounting-instructions viewer (J16) and the rules it rests on.
+    public class ViewerTests : EngineTest
+    {
+        static bool Near(Vector3 a, Vector3 b) { return Vector3.Distance(a, b) < 1e-4f; }
+
+        [Fact]
+        public void BuildChoiceLoadsTheModelAndPlaysItsSteps()
+        {
+            Scenes.MainMenu();
+            Host.RegisterScene("TIMELINE/Viewer", Scenes.Viewer);
+            GUI_main_menu.s_current.MoveTo("BUILD");
+            GUI_main_menu.s_current.GoTo((int)RobotType.DRAWER);
+            SystemPopup.current.selp.SelectionInPopup((int)RESPONSE_POPUP.OK);
+            Run(0.6f);
+            Assert.Equal("DrawerBase", LoaderModelTimeline.MODEL_SELECTED);
+            Assert.Equal("Viewer", SceneManager.GetActiveScene().name);
+            var loading = Object.FindObjectOfType<GUI_Loading>();
+            Run(1f);
+            Assert.Equal(1f, LoaderModelTimeline.loadingProgress);
+            Assert.True(loading == null);
+            PlayerModelTimeline player = PlayerModelTimeline.s_current;
+            HUDPlayer hud = player.hud;
+            Assert.True(hud.gameObject.activeSelf);
+            Assert.Equal("00 /4", hud.step.text + " " + hud.totalStep.text);
+            Assert.Equal(Localization.getTranslation("$756$").ToUpper(), GUI_Main_Base.s_current._txt_title.text);
+            Transform root = player.transform.Find("root"), line1 = root.Find("root_1"), line2 = root.Find("root_2");
+            Assert.True(line2.gameObject.activeSelf && !line1.gameObject.activeSelf);
+            Assert.True(line1.Find("7001").GetComponent<MeshFilter>().sharedMesh.vertices.Length > 16);
+            Transform cam = player.cameraActive.transform;
+            Assert.True(Near(cam.position, new Vector3(0, 2, -4)));
+
+            // Next: the camera moves to the step's pose, then the motor slides in along its out direction
+            hud.next.onClick.Invoke();
+            Assert.False(line2.gameObject.activeSelf || line1.Find("motor").gameObject.activeSelf);
+            Run(1.4f);
+            Transform motor = line1.Find("motor");
+            Assert.True(motor.localPosition.x > 0.5f && motor.localPosition.x < 0.7f);
+            Assert.True(Near(cam.position, new Vector3(1, 1, -2)));
+            Run(0.6f);
+            Assert.True(Near(motor.localPosition, new Vector3(0.5f, 0, 0)) && line1.Find("base").gameObject.activeSelf);
+            Assert.False(line1.Find("7001").gameObject.activeSelf);
+            Assert.Equal("01", hud.step.text);
+            Assert.Equal("Motore", Object.FindObjectOfType<TooltipPiece>().description.text);
+            SimplePopup light = SystemPopup.current.sp_light;
+            Assert.True(SystemPopup.isOpen && light.gameObject.activeSelf);
+            Assert.Equal(Localization.getTranslation("$780$"), light._txt_body.text);
+
+            // Next shows the cable, Prev goes back to step 1, the slider jumps to step 2
+            hud.next.onClick.Invoke();
+            Run(2f);
+            Assert.True(line1.Find("7001").gameObject.activeSelf && Near(cam.position, new Vector3(-1, 1, -2)));
+            hud.prev.onClick.Invoke();
+            Run(2f);
+            Assert.False(line1.Find("7001").gameObject.activeSelf);
+            Assert.True(Near(cam.position, new Vector3(1, 1, -2)) && hud.step.text == "01");
+            hud.slider.value = 2;
+            Run(2f);
+            Assert.True(line1.Find("7001").gameObject.activeSelf && hud.step.text == "02");
+
+            // the end of a line fades it out with the "block completed" popup; Next then shows the next line
+            hud.next.onClick.Invoke();
+            Run(1f);
+            Assert.False(line1.Find("base").gameObject.activeSelf || motor.gameObject.activeSelf);
+            Assert.Equal(Localization.getTranslation("$020$").ToUpper(), light._txt_title.text);
+            hud.next.onClick.Invoke();
+            Run(2f);
+            Assert.True(line2.gameObject.activeSelf && !line1.gameObject.activeSelf && hud.step.text == "03");
+            Assert.True(line2.GetChild(1).gameObject.activeSelf && !line2.GetChild(2).gameObject.activeSelf);
+            Assert.True(Near(line2.GetChild(1).localPosition, new Vector3(0, 0, 0.5f)) && Near(cam.position, new Vector3(-2, 1, 0)));
+
+            // Home: the back key leaves for the main menu
+            Input.SetKey(KeyCode.Escape, true);
+            Run(0.1f);
+            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+            Assert.True(player == null && GUI_main_menu.s_current != null);
+        }
+
+        [Fact]
+        public void StepPositionsSlideTraslatingPartsAndFadeFadingOnes()
+        {
+            var ml = new MountingLine { parts = new[] {
+                new MountingLine.Part { id = 1, step = 0, direction = 2f, position = new Vector3(1, 0, 0), orientation = new Vector3(0, 90, 0), visibility = 1f },
+                new MountingLine.Part { id = 2, step = 0, visibility = 0.8f, entrance = MountingLine.EntranceType.FADING },
+                new MountingLine.Part { id = 3, step = 1, visibility = 1f } } };
+            PART.currentMountingLine = ml;
+            var root = new GameObject("root");
+            var go = new GameObject[3];
+            for (int i = 0; i < 3; i++)
+            {
+                go[i] = new GameObject("p" + i);
+                go[i].transform.SetParent(root.transform, false);
+                go[i].AddComponent<PART>().InitializeParams(ml.parts[i]);
+            }
+            PART fading = go[1].GetComponent<PART>();
+            fading.material = new Material(Shader.Find("Standard"));
+            fading.color = Color.white;
+            ml.UpdateIndices(root);
+
+            // out direction: free axis z turned by the orientation (x), times direction, len 0.2, half way
+            ml.UpdateStepPositions(0, 0.5f);
+            Assert.True(Near(go[0].transform.localPosition, new Vector3(1.2f, 0, 0)));
+            Assert.Equal(0.4f, fading.material.color.a, 4);
+            Assert.Equal("Teldevio/DefaultAlpha", fading.material.shader.name);
+            ml.UpdateStepPositions(0, 0f);
+            Assert.True(Near(go[0].transform.localPosition, new Vector3(1, 0, 0)));
+            Assert.Equal(0.8f, fading.material.color.a, 4);
+            ml.UpdateStepPositions(0, 1f);
+            Assert.False(go[1].activeSelf);
+            Assert.True(go[0].activeSelf && go[2].activeSelf);
+            ml.UpdateStepPositions(0, 1f, 0.2f, false);
+            Assert.False(go[0].activeSelf);
+            Assert.True(go[2].activeSelf);
+
+            // fading a line out hides its shown parts and puts their alpha back
+            ml.UpdateStepPositions(0, 0f);
+            ml.UpdateStepFadingOut(0.5f);
+            Assert.Equal(0.4f, fading.material.color.a, 4);
+            ml.UpdateStepFadingOut(1f);
+            Assert.False(go[0].activeSelf || go[1].activeSelf || go[2].activeSelf);
+            Assert.Equal(0.8f, fading.material.color.a, 4);
+        }
+
+        [Fact]
+        public void BezierSplineInterpolatesFourPointsASegment()
+        {
+            var s = new BezierSpline();
+            foreach (var p in new[] { new Vector3(0, 0, 0), new Vector3(1, 2, 0), new Vector3(3, 2, 0), new Vector3(4, 0, 0),
+                new Vector3(4, 0, 0), new Vector3(5, -2, 0), new Vector3(7, -2, 0), new Vector3(8, 0, 0) }) s.Add(p);
+            Assert.Equal(2, s.NumSegments());
+            Assert.True(Near(s.InterpolatePositions(0f), Vector3.zero));
+            Assert.True(Near(s.InterpolatePositions(0.25f), new Vector3(2, 1.5f, 0)));
+            Assert.True(Near(s.InterpolatePositions(0.75f), new Vector3(6, -1.5f, 0)));
+            Assert.True(Near(s.InterpolatePositions(2f), new Vector3(8, 0, 0)));
+
+            // on a straight segment of length 3 the tangent is 3 long: 1.5 forward is half way
+            var line = new BezierSpline();
+            for (int i = 0; i < 4; i++) line.Add(new Vector3(i, 0, 0));
+            Assert.Equal(0.5f, line.GetPointForwardFrom(0f, 1.5f, 100), 3);
+            Assert.True(line.GetPointForwardFrom(0.9f, 1f, 100) > 1f);
+        }
+    }
+}
