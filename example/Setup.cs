@@ -130,6 +130,10 @@ public static class Setup
         b.iconBle_on = new[] { Child(h, "ble_on") };
         b.iconBle_off = new[] { Child(h, "ble_off") };
         b._button_exit = Child(h, "button_exit");
+        b.waitForConnection = Add<GUI_WaitConnection>(h, "wait_connection");
+        GameObject w = b.waitForConnection.gameObject;
+        Serialized(b.waitForConnection, "image", Child(w, "image"), "successText", Child(w, "success"), "failText", Child(w, "fail"));
+        w.SetActive(false);
         Add<Image>(h, "flag").gameObject.AddComponent<Flag>();
         Add<Image>(h, "logo").gameObject.AddComponent<Logo>().directory = "logo";
 

@@ -448,7 +448,7 @@ namespace Tutorial
      		{
                 // The activity name must end in a number after "Attivita" is removed. That number
                 // minus one picks the tutorial, so "Attivita3" loads index 2.
-                if (!SchemeSerializer.DeserializePrjFromDisk(Application.streamingAssetsPath + "/Programs/" + ACTIVITY + "/" + ACTIVITY + ".lab"))
+                if (!SchemeSerializer.DeserializePrjFromDisk(Application.streamingAssetsPath + "/Programs/" + ACTIVITY + "/" + ACTIVITY + ".lab", false))
                 {
                     Debug.Log("SAVEGAME TUTORIAL INESISTENTE");
                     return false;

@@ -24,6 +24,7 @@ namespace Game.Tests
             UnityEngine.Android.Permission.granted.Clear();
             android.media.MediaScannerConnection.scanned.Clear();
             Microphone.SetDevice(null, null);
+            Scenes.FreshBle();
         }
 
         public void Dispose()

@@ -3,7 +3,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // J7: a held move button, its release, the debug motors, a LED mode, and the exit to the main menu.
+    // J7: the panels the robot asks for, a held move button, its release, the debug motors, a LED mode, the exit to
+    // the main menu.
     public class RemoteControlTests : EngineTest
     {
         [Fact]
@@ -12,6 +13,8 @@ namespace Game.Tests
             Scenes.StartRemoteController(RobotType.DRAWER);
             Device.Robot robot = Scenes.ConnectRobot();
             GUI_remote_controller rc = GUI_remote_controller.s_current;
+            Assert.True(rc._move_motor.activeSelf && !rc._arms_motor.activeSelf && !rc._generic_motor.activeSelf);
+            Assert.False(PlayerRobot.s_current.GetComponent<RobotControllerBLE>().enabled);
             Button_Move up = rc._move_motor.transform.Find("up").GetComponent<Button_Move>();
             Assert.True(up.but.interactable);
             up.OnPointerDown(null);

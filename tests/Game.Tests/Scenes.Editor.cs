@@ -11,11 +11,9 @@
 //     EventSystem does and resolves the drop (a frame); Choose(answer) picks a tooltip button and plays its close event.
 using System;
 using System.Linq;
-using Game;
 using Tutorial;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 namespace Game.Tests
@@ -297,7 +295,7 @@ namespace Game.Tests
             return g;
         }
 
-        static GameObject Condition()
+        static void Condition()
         {
             GameObject g = Block<BloccoGiallo>("gb_condition", typeof(ConditionLogic));
             GBConditionBlock gb = Graphic<GBConditionBlock>(g, GB_ParameterType.CONTROLLER);
@@ -308,7 +306,6 @@ namespace Game.Tests
             gb._gobjs_active = new[] { Cmd(g, "active_on"), Cmd(g, "active_off") };
             gb._select_loop = Setup.Add<InputField>(g, "seconds");
             gb._txt_sec = Setup.Add<Text>(g, "sec");
-            return g;
         }
 
         static void SetCondition()

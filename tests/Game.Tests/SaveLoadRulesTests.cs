@@ -1,0 +1,60 @@
+using System.IO;
+using Xunit;
+
+namespace Game.Tests
+{
+    // The rules J13 rests on: the name a program is saved under, and the working program kept between visits to the editor.
+    public class SaveLoadRulesTests : EngineTest
+    {
+        [Fact]
+        public void AnEmptyNameIsRefusedAndAnExistingNameAsksBeforeOverwriting()
+        {
+            Scenes.FreshBle();
+            Scenes.Editor(RobotType.ELEVATOR);
+            GUI_Main_Base.s_current.Save_Build();
+            LoadPopup lp = SystemPopup.s_current.lp;
+            lp.CallSaveGame();
+            Assert.Equal(Localization.getTranslation("$504$"), SaveLoadTests.Answer(RESPONSE_POPUP.OK));
+            Assert.Empty(Directory.GetDirectories(persistent + "/programs_section"));
+
+            lp._if_name_file.text = "walk";
+            lp.CallSaveGame();
+            SaveLoadTests.Answer(RESPONSE_POPUP.OK);
+            string file = persistent + "/programs_section/walk/walk.lab";
+            byte[] saved = File.ReadAllBytes(file);
+            Scenes.Drop(Scenes.Palette("green", "ActionoMove"), Scenes.Cell(1, 3));
+            Scenes.Choose("move_up");
+            lp._if_name_file.text = "walk";
+            lp.CallSaveGame();
+            Assert.Equal(Localization.getTranslation("$096$").Replace("###", "walk"), SaveLoadTests.Answer(RESPONSE_POPUP.NO));
+            Assert.Equal(saved, File.ReadAllBytes(file));
+            lp._if_name_file.text = "walk";
+            lp.CallSaveGame();
+            SaveLoadTests.Answer(RESPONSE_POPUP.YES);
+            Assert.NotEqual(saved, File.ReadAllBytes(file));
+        }
+
+        // Leaving for the main menu saves current_<ROBOT>/current.lab; entering again rebuilds it, a motor stop as stop.
+        [Fact]
+        public void TheWorkingProgramIsRestoredOnEnteringTheEditor()
+        {
+            Scenes.FreshBle();
+            Scenes.Editor(RobotType.ELEVATOR);
+            Scenes.Drop(Scenes.Palette("green", "ActionoMove"), Scenes.Cell(1, 3));
+            Scenes.Choose("move_down");
+            Block motor = Scenes.Drop(Scenes.Palette("green", "ActionoMotorLine"), Scenes.Cell(4, 5));
+            Scenes.Choose("rotation_stop");
+            string[] program = SaveLoadTests.Program();
+            Assert.Contains("gb_motor(4.0, 5.0)0", program);
+
+            GUI_Crea.ExitMainMenu();
+            Run(1f);
+            Assert.True(File.Exists(persistent + "/current_ElevatorBase/current.lab"));
+            Assert.False(motor);
+            GUI_main_menu.s_current.GoToMake();
+            Run(0.2f);
+            Assert.Equal(program, SaveLoadTests.Program());
+            Assert.True(BlockGrid.instance.GetBlock(4, 5).transform.Find("cmd_rotation_stop").gameObject.activeSelf);
+        }
+    }
+}

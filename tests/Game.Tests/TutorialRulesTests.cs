@@ -1,0 +1,78 @@
+using Tutorial;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    // J14's rules: Step.Resolve by step type and action, and the INPUT step's check of the typed value.
+    public class TutorialRulesTests : EngineTest
+    {
+        static SimplePopup Popup { get { return SystemPopup.s_current.sp; } }
+        static string Tip { get { return Object.FindObjectOfType<TutorialTooltip>().GetComponentInChildren<Text>().text; } }
+
+        static void Ok()
+        {
+            Popup.ClosePopup((int)RESPONSE_POPUP.OK);
+            Popup.ClosedPopUp();
+            Run(0.5f);
+        }
+
+        [Fact]
+        public void ResolveActsByStepTypeAndAction()
+        {
+            Scenes.Activity(Scenes.Step(StepType.POPUP, ActionType.NONE, "", "", "$020$"),
+                Scenes.Step(StepType.ACTION, ActionType.CLICK, "Tutorial", "target", "$021$"),
+                Scenes.Step(StepType.ACTION, ActionType.HIGHLIGHT, "Tutorial", "target", ""),
+                Scenes.Step(StepType.ACTION, ActionType.NONE, "Tutorial", "target", ""),
+                Scenes.Step(StepType.NONE, ActionType.NONE, "Tutorial", "target", ""),
+                Scenes.Step(StepType.POPUP, ActionType.NONE, "", "", "$792$"));
+            Scenes.Learn();
+            Assert.Equal("TUTORIAL", Popup._txt_title.text);
+            Assert.Equal("BLOCK COMPLETED", Popup._txt_body.text);
+            Ok();
+            Assert.Equal("Keep this block aside, you will need it later.", Tip);
+            Assert.Empty(Object.FindObjectsOfType<TutorialGlow>());
+            TutorialListener l = Object.FindObjectOfType<TutorialListener>();
+            Assert.Equal("target", l.name);
+            l.OnPointerClick(null);
+            Run(0.5f);
+            Assert.Null(Object.FindObjectOfType<TutorialListener>());
+            Assert.Single(Object.FindObjectsOfType<TutorialGlow>());
+            Assert.Equal("Link the START block to the MOVE block.", Popup._txt_body.text);
+            Ok();
+            Assert.True(BlockProgramTutorial.isActivityEnded);
+        }
+
+        [Fact]
+        public void InputGoesOnOnlyAtTheExpectedValue()
+        {
+            Step input = Scenes.Step(StepType.ACTION, ActionType.INPUT, "Tutorial", "field", "");
+            input.inputValue = 3;
+            Scenes.Activity(Scenes.Step(StepType.POPUP, ActionType.NONE, "", "", "$020$"), input,
+                Scenes.Step(StepType.POPUP, ActionType.NONE, "", "", "$792$"));
+            Scenes.Learn();
+            Ok();
+            InputField f = GameObject.FindGameObjectWithTag("Tutorial").GetComponentInChildren<InputField>();
+            Assert.True(f.enabled);
+            f.text = "2";
+            f.onEndEdit.Invoke(f.text);
+            Run(0.1f);
+            Assert.Equal("ERROR", Popup._txt_title.text);
+            Assert.Equal("Wrong input! Expected value:", Popup._txt_body.text);
+            Ok();
+            f.text = "x";
+            f.onEndEdit.Invoke(f.text);
+            Run(0.1f);
+            Assert.False(Popup.gameObject.activeSelf);
+            Assert.True(f.enabled);
+            f.text = "3";
+            f.onEndEdit.Invoke(f.text);
+            Run(0.5f);
+            Assert.False(f.enabled);
+            Assert.Equal("Link the START block to the MOVE block.", Popup._txt_body.text);
+            Ok();
+            Assert.True(BlockProgramTutorial.isActivityEnded);
+        }
+    }
+}
