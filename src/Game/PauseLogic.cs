@@ -42,7 +42,7 @@ namespace Game {
 		}
 
 		/// <summary>
-		/// A pause has no settings, so the next id sits at index 2 right after the id fields.
+		/// A pause has no settings, so index 2 is empty and the next id sits at index 3.
 		/// </summary>
 		public override void ReadParameters(params object[] p) {
 			base.ReadParameters (p);
@@ -53,7 +53,7 @@ namespace Game {
 		IEnumerator FinalizeSetup() {
 			yield return new WaitForEndOfFrame ();
 			ProcedureLogicManager plm = parameters [parameters.Length-1] as ProcedureLogicManager;
-			next = plm.GetLogicBlockById (int.Parse (parameters [2].ToString ()));
+			next = plm.GetLogicBlockById (int.Parse (parameters [3].ToString ()));
 			if (next != null) {
 				Debug.Log (GetType ().Name + " NEXT ID: " + next.Id);
 			}
