@@ -113,20 +113,15 @@ public static class Setup
             "android.permission.ACCESS_COARSE_LOCATION", "android.permission.RECORD_AUDIO", "android.permission.CAMERA", "android.permission.WRITE_EXTERNAL_STORAGE" };
     }
 
-    // scenes/MainMenu: the header (GUI_Main_Base) and the menu with its four robot panels, flag and logo.
-    public static void MainMenu()
+    // The header bar of the game scenes: title, BLE icons, exit button and the connection wait panel.
+    public static GUI_Main_Base Header()
     {
         GameObject h = new GameObject("GUI_Main_Base");
         GUI_Main_Base b = h.AddComponent<GUI_Main_Base>();
         GameObject bar = Child(h, "title_bar");
-        bar.AddComponent<Image>().rectTransform.sizeDelta = new Vector2(800f, 120f);
         b._img_title = Add<Image>(bar, "icon");
         b._txt_title = Add<Text>(bar, "Text");
         b._sprites_title = new Sprite[8];
-        AutoCenterButtonInfo a = bar.AddComponent<AutoCenterButtonInfo>();
-        a.limit = (RectTransform)bar.transform;
-        a.img = b._img_title;
-        a.text = b._txt_title;
         b.iconBle_on = new[] { Child(h, "ble_on") };
         b.iconBle_off = new[] { Child(h, "ble_off") };
         b._button_exit = Child(h, "button_exit");
@@ -134,6 +129,19 @@ public static class Setup
         GameObject w = b.waitForConnection.gameObject;
         Serialized(b.waitForConnection, "image", Child(w, "image"), "successText", Child(w, "success"), "failText", Child(w, "fail"));
         w.SetActive(false);
+        return b;
+    }
+
+    // scenes/MainMenu: the header (GUI_Main_Base) and the menu with its four robot panels, flag and logo.
+    public static void MainMenu()
+    {
+        GUI_Main_Base b = Header();
+        GameObject h = b.gameObject, bar = b._img_title.transform.parent.gameObject;
+        bar.AddComponent<Image>().rectTransform.sizeDelta = new Vector2(800f, 120f);
+        AutoCenterButtonInfo a = bar.AddComponent<AutoCenterButtonInfo>();
+        a.limit = (RectTransform)bar.transform;
+        a.img = b._img_title;
+        a.text = b._txt_title;
         Add<Image>(h, "flag").gameObject.AddComponent<Flag>();
         Add<Image>(h, "logo").gameObject.AddComponent<Logo>().directory = "logo";
 

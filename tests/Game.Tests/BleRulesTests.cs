@@ -10,7 +10,6 @@ namespace Game.Tests
         [Fact]
         public void WritesWithResponseGoOneAtATimeEachOnTheAckBefore()
         {
-            Scenes.FreshBle();
             BLEController.InitBLEFramework();
             Device.Robot robot = Device.Robot.inRange[0];
             robot.connected = true;
@@ -30,7 +29,6 @@ namespace Game.Tests
         {
             Device.Robot.inRange.Add(new Device.Robot("00:11:22:33:44:66") { rssi = -40 });
             Device.Robot.inRange.Add(new Device.Robot("00:11:22:33:44:77") { name = "XStRobot2", rssi = -30 });
-            Scenes.FreshBle();
             Setup.Prefabs();
             Host.BuildScene(() => Object.Instantiate(Resources.Load("PLAYER")));
             Run(0.1f);

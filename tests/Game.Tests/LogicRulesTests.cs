@@ -20,7 +20,6 @@ namespace Game.Tests
         [Fact]
         public void EachLogicWritesItsLgcLineAndReadsItBack()
         {
-            Scenes.FreshBle();
             Scenes.Editor(RobotType.DRAWER);
             Place("green", "ActionoMove", 1, 3, "move_up");
             Place("green", "ActionoTurn", 1, 4, "turn_left");
@@ -52,7 +51,6 @@ namespace Game.Tests
         [Fact]
         public void MotorCommandsAreResentEveryTenthOfASecondUntilTheirTimeIsOut()
         {
-            Scenes.FreshBle();
             Scenes.MainMenu();
             Device.Robot robot = Connect();
             RobotControllerBLE.BlockMotorCommand(0, 1f, false, 0.35f);

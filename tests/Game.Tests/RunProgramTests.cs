@@ -21,7 +21,6 @@ namespace Game.Tests
 
         internal static Device.Robot EditorWithRobot()
         {
-            Scenes.FreshBle();
             Scenes.Editor(RobotType.DRAWER);
             return Connect();
         }

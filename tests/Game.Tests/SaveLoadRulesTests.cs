@@ -9,7 +9,6 @@ namespace Game.Tests
         [Fact]
         public void AnEmptyNameIsRefusedAndAnExistingNameAsksBeforeOverwriting()
         {
-            Scenes.FreshBle();
             Scenes.Editor(RobotType.ELEVATOR);
             GUI_Main_Base.s_current.Save_Build();
             LoadPopup lp = SystemPopup.s_current.lp;
@@ -38,7 +37,6 @@ namespace Game.Tests
         [Fact]
         public void TheWorkingProgramIsRestoredOnEnteringTheEditor()
         {
-            Scenes.FreshBle();
             Scenes.Editor(RobotType.ELEVATOR);
             Scenes.Drop(Scenes.Palette("green", "ActionoMove"), Scenes.Cell(1, 3));
             Scenes.Choose("move_down");

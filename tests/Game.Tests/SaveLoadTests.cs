@@ -47,7 +47,6 @@ namespace Game.Tests
         [Fact]
         public void AProgramIsSavedLoadedBackAndDeleted()
         {
-            Scenes.FreshBle();
             Scenes.Editor(RobotType.ELEVATOR);
             Run(0.1f);
             ManagerDeviceBLE.singleton().Connect(Device.Robot.inRange[0].address);

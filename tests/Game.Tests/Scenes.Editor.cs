@@ -135,15 +135,8 @@ namespace Game.Tests
             Setup.Add<Text>(tt.gameObject, "Text");
             tt.time = 0.3f;
 
-            GameObject h = new GameObject("GUI_Main_Base");
-            GUI_Main_Base b = h.AddComponent<GUI_Main_Base>();
-            b._img_title = Setup.Add<Image>(h, "icon");
-            b._txt_title = Setup.Add<Text>(h, "Text");
-            b._sprites_title = new Sprite[8];
-            b.iconBle_on = new[] { Setup.Child(h, "ble_on") };
-            b.iconBle_off = new[] { Setup.Child(h, "ble_off") };
-            b._button_exit = Setup.Child(h, "button_exit");
-            b.procedureField = Setup.Add<InputField>(h, "procedure_name");
+            GUI_Main_Base b = Setup.Header();
+            b.procedureField = Setup.Add<InputField>(b.gameObject, "procedure_name");
 
             new GameObject("SchemeSerializer").AddComponent<SchemeSerializer>().gridRaycaster = canvas.AddComponent<GraphicRaycaster>();
             new GameObject("LogicBlockManager").AddComponent<LogicBlockManager>();

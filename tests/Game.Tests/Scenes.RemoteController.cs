@@ -1,6 +1,6 @@
 // The remote controller (scenes/RemoteController) and the BLE connection, on top of Setup's prefabs and first scene.
 //   FreshBle(): the app's BLE statics (ManagerDeviceBLE, the plugin events, the write queue, the device) as at a phone's start.
-//   StartRemoteController(robot): FreshBle, the main menu (MainMenu()), the robot chosen, GoToRemoteControllerSel.
+//   StartRemoteController(robot): the main menu (MainMenu()), the robot chosen, GoToRemoteControllerSel.
 //   ConnectRobot(): the header's BLE icon, the popup's first row tapped; returns once the wait panel has closed (4 s).
 using System.Reflection;
 using BLE;
@@ -29,7 +29,6 @@ namespace Game.Tests
         // The app started into the main menu, the robot chosen, then the main menu's way into scenes/RemoteController.
         public static void StartRemoteController(RobotType robot)
         {
-            FreshBle();
             MainMenu();
             Host.RegisterScene("scenes/RemoteController", RemoteController);
             PlayerRobot.selected_robot = robot;
@@ -53,18 +52,7 @@ namespace Game.Tests
         // panels, IR light, sound dropdown and list, LED buttons, debug motors, countdown and camera layer, the main camera.
         public static void RemoteController()
         {
-            GameObject h = new GameObject("GUI_Main_Base");
-            GUI_Main_Base b = h.AddComponent<GUI_Main_Base>();
-            b._txt_title = Add<Text>(h, "title");
-            b._img_title = Add<Image>(h, "icon");
-            b._sprites_title = new Sprite[8];
-            b.iconBle_on = new[] { Child(h, "ble_on") };
-            b.iconBle_off = new[] { Child(h, "ble_off") };
-            b._button_exit = Child(h, "button_exit");
-            b.waitForConnection = Add<GUI_WaitConnection>(h, "wait_connection");
-            GameObject w = b.waitForConnection.gameObject;
-            Serialized(b.waitForConnection, "image", Child(w, "image"), "successText", Child(w, "success"), "failText", Child(w, "fail"));
-            w.SetActive(false);
+            GameObject h = Header().gameObject;
             GameObject bat = Child(h, "battery");
             Serialized(bat.AddComponent<GUI_BatteryLevel>(), "batteryTop", Child(bat, "top"), "batteryBar1", Child(bat, "bar1"),
                 "batteryBar2", Child(bat, "bar2"), "batteryBottom", Child(bat, "bottom"));

@@ -22,14 +22,7 @@ namespace Game.Tests
             info.info = "Motore";
             info.sprites = new[] { new TooltipInfo.MaterialSprite { image = Sprite.Create(new Texture2D(64, 32), new Rect(0, 0, 64, 32), new Vector2(0.5f, 0.5f)) } };
 
-            GameObject h = new GameObject("GUI_Main_Base");
-            GUI_Main_Base b = h.AddComponent<GUI_Main_Base>();
-            b._txt_title = Add<Text>(h, "title");
-            b._img_title = Add<Image>(h, "icon");
-            b._sprites_title = new Sprite[8];
-            b.iconBle_on = new[] { Child(h, "ble_on") };
-            b.iconBle_off = new[] { Child(h, "ble_off") };
-            b._button_exit = Child(h, "button_exit");
+            Header();
 
             GameObject cam = new GameObject("Main Camera");
             OrbitCamera orbit = cam.AddComponent<OrbitCamera>();

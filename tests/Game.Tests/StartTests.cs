@@ -28,7 +28,6 @@ namespace Game.Tests
         public void StartLoadsTheDeviceLanguageNamesTheRobotsAndScans()
         {
             CultureInfo.CurrentCulture = new CultureInfo("en-GB");
-            Scenes.FreshBle();
             Setup.Start();
             Run(1f);
             Assert.Equal("en", Localization.getLanguage());
