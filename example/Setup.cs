@@ -194,7 +194,7 @@ public static class Setup
 
     static RobotDescription Robot(RobotType rt, bool arm, bool ir0, bool ir1, bool pression, RobotDefinition[] learns, params RobotDefinition[] builds)
     {
-        return new RobotDescription { _rt = rt, _arm_motors = arm, _ir_0 = ir0, _ir_1 = ir1, _pression = pression, _led = true, _learns = learns, _builds = builds };
+        return new RobotDescription { _rt = rt, _direct_drive_motor = !arm, _arm_motors = arm, _ir_0 = ir0, _ir_1 = ir1, _pression = pression, _led = true, _learns = learns, _builds = builds };
     }
 
     static RobotDefinition Def(string id, string description, params string[] blocks)

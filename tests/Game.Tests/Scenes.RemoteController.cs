@@ -32,7 +32,6 @@ namespace Game.Tests
             MainMenu();
             Host.RegisterScene("scenes/RemoteController", RemoteController);
             PlayerRobot.selected_robot = robot;
-            PlayerRobot.selected_robot_decription._direct_drive_motor = true; // Setup's descriptions name no direct-drive robot
             GUI_main_menu.s_current.GoToRemoteControllerSel();
             Host.Frame(DT);
             Host.Frame(DT);
