@@ -20,7 +20,7 @@ namespace com.teldevio.ble
             return instance;
         }
 
-        // The robots' clock: notifications fall due by Time.time. Called by every plugin call; the engine may call it each frame.
+        // The robots' clock: notifications fall due by Time.time. The engine calls it each frame.
         public static void Step()
         {
             foreach (Robot r in Robot.inRange.ToArray()) r.Step();

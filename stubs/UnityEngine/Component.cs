@@ -1,5 +1,4 @@
 // Stand-in for Unity's Component, Behaviour and MonoBehaviour (enabled state, coroutines, SendMessage).
-using System;
 using System.Collections;
 
 namespace UnityEngine
@@ -17,7 +16,6 @@ namespace UnityEngine
         public string tag { get { return _go.tag; } set { _go.tag = value; } }
 
         public T GetComponent<T>() { return _go.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return _go.GetComponent(type); }
         public T[] GetComponents<T>() { return _go.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return _go.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() { return _go.GetComponentsInChildren<T>(); }

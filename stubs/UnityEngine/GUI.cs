@@ -2,7 +2,7 @@
 // Nothing is drawn: GUI.matrix and GUI.color are plain state, TextField returns its text.
 namespace UnityEngine
 {
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum TextAnchor { UpperLeft, MiddleCenter }
 
     public class GUIStyle
     {

@@ -19,7 +19,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return (Transform)_components[0]; } }
-        public GameObject gameObject { get { return this; } }
         public int layer { get; set; }
         public string tag { get { return _tag; } set { _tag = value; } }
         public bool activeSelf { get { return _activeSelf; } }

@@ -89,6 +89,5 @@ namespace UnityEngine
         readonly byte[] _bytes;
         internal TextAsset(byte[] bytes) { _bytes = bytes; }
         public string text { get { return Resources.Decode(_bytes); } }
-        public byte[] bytes { get { return _bytes; } }
     }
 }

@@ -12,15 +12,6 @@ namespace UnityEngine
         protected readonly Type type;
         protected readonly object instance;
 
-        public AndroidJavaObject(string className, params object[] args)
-        {
-            type = Find(className);
-            object[] a = Unwrap(args);
-            ConstructorInfo c = type.GetConstructors(BindingFlags.Instance | Any).FirstOrDefault(m => Fits(m.GetParameters(), a));
-            if (c == null) throw new Exception("java.lang.NoSuchMethodError: no constructor of " + className + " for " + a.Length + " arguments");
-            instance = c.Invoke(a);
-        }
-
         internal AndroidJavaObject(Type type, object instance) { this.type = type; this.instance = instance; }
 
         internal static Type Find(string className)
@@ -34,10 +25,7 @@ namespace UnityEngine
         public T Call<T>(string methodName, params object[] args) { return Convert<T>(Invoke(BindingFlags.Instance, methodName, args)); }
         public void CallStatic(string methodName, params object[] args) { Invoke(BindingFlags.Static, methodName, args); }
         public T CallStatic<T>(string methodName, params object[] args) { return Convert<T>(Invoke(BindingFlags.Static, methodName, args)); }
-        public T Get<T>(string fieldName) { return Convert<T>(Member(BindingFlags.Instance, fieldName, null, false)); }
-        public void Set<T>(string fieldName, T val) { Member(BindingFlags.Instance, fieldName, Unwrap(new object[] { val })[0], true); }
-        public T GetStatic<T>(string fieldName) { return Convert<T>(Member(BindingFlags.Static, fieldName, null, false)); }
-        public void SetStatic<T>(string fieldName, T val) { Member(BindingFlags.Static, fieldName, Unwrap(new object[] { val })[0], true); }
+        public T GetStatic<T>(string fieldName) { return Convert<T>(StaticMember(fieldName)); }
 
         public void Dispose() { }
 
@@ -50,15 +38,12 @@ namespace UnityEngine
             catch (TargetInvocationException e) { throw e.InnerException; }
         }
 
-        object Member(BindingFlags kind, string name, object val, bool set)
+        object StaticMember(string name)
         {
-            object target = kind == BindingFlags.Static ? null : instance;
-            FieldInfo f = type.GetField(name, kind | Any | BindingFlags.FlattenHierarchy);
-            PropertyInfo p = f == null ? type.GetProperty(name, kind | Any | BindingFlags.FlattenHierarchy) : null;
+            FieldInfo f = type.GetField(name, BindingFlags.Static | Any | BindingFlags.FlattenHierarchy);
+            PropertyInfo p = f == null ? type.GetProperty(name, BindingFlags.Static | Any | BindingFlags.FlattenHierarchy) : null;
             if (f == null && p == null) throw new Exception("java.lang.NoSuchFieldError: " + type.FullName + "." + name);
-            if (!set) return f != null ? f.GetValue(target) : p.GetValue(target, null);
-            if (f != null) f.SetValue(target, val); else p.SetValue(target, val, null);
-            return null;
+            return f != null ? f.GetValue(null) : p.GetValue(null, null);
         }
 
         static object[] Unwrap(object[] args) { return args.Select(x => x is AndroidJavaObject j ? j.instance : x).ToArray(); }

@@ -18,14 +18,7 @@ namespace UnityEngine
             return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, data = new float[lengthSamples * channels] };
         }
 
-        // both wrap round the end of the clip, as Unity's do
-        public bool GetData(float[] data, int offsetSamples)
-        {
-            if (this.data.Length == 0) return false;
-            for (int i = 0; i < data.Length; i++) data[i] = this.data[(offsetSamples * channels + i) % this.data.Length];
-            return true;
-        }
-
+        // wraps round the end of the clip, as Unity's does
         public bool SetData(float[] data, int offsetSamples)
         {
             if (this.data.Length == 0) return false;

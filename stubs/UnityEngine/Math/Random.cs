@@ -1,4 +1,4 @@
-// Stand-in for Unity: UnityEngine.Random, on a seedable System.Random.
+// Stand-in for Unity: UnityEngine.Random, on System.Random.
 using System;
 
 namespace UnityEngine
@@ -6,8 +6,6 @@ namespace UnityEngine
     public static class Random
     {
         static System.Random s_Rng = new System.Random();
-
-        public static void InitState(int seed) { s_Rng = new System.Random(seed); }
 
         // 0..1, both ends included
         public static float value { get { return s_Rng.Next(0, 0x1000001) / 16777216f; } }

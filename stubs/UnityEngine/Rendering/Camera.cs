@@ -9,5 +9,5 @@ namespace UnityEngine
 namespace UnityEngine.Rendering
 {
     // src imports this namespace (DeviceCameraController) without using a member of it
-    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
+    public enum ShadowCastingMode { }
 }

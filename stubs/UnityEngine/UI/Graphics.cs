@@ -34,12 +34,7 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
-
-        float m_FillAmount = 1f;
         public Sprite sprite { get; set; }
-        public Type type { get; set; }
-        public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
         public float preferredWidth => sprite == null ? 0 : sprite.rect.width;
 
         public override void SetNativeSize()
@@ -91,9 +86,6 @@ namespace UnityEngine.UI
         readonly List<Color32> m_Colors = new List<Color32>();
         readonly List<Vector2> m_Uv0 = new List<Vector2>(), m_Uv1 = new List<Vector2>();
         readonly List<int> m_Indices = new List<int>();
-
-        public int currentVertCount => m_Positions.Count;
-        public int currentIndexCount => m_Indices.Count;
 
         public void Clear() { m_Positions.Clear(); m_Colors.Clear(); m_Uv0.Clear(); m_Uv1.Clear(); m_Indices.Clear(); }
 

@@ -1,5 +1,5 @@
 // Stand-in for Unity: UnityEngine.UI interactive components. Plain state; a value set in code raises
-// onValueChanged as Unity's UI does. A click is whoever calls onClick.Invoke() (or sends a pointer click).
+// onValueChanged as Unity's UI does. A click is whoever calls onClick.Invoke().
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -13,30 +13,24 @@ namespace UnityEngine.UI
         public virtual void Select() { if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(gameObject); }
     }
 
-    public class Button : Selectable, IPointerClickHandler
+    public class Button : Selectable
     {
         [Serializable] public class ButtonClickedEvent : UnityEvent { }
         public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
-
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (eventData.button == PointerEventData.InputButton.Left && interactable) onClick.Invoke();
-        }
     }
 
     public class Slider : Selectable
     {
         [Serializable] public class SliderEvent : UnityEvent<float> { }
-        float m_MinValue, m_MaxValue = 1f, m_Value;
+        float m_MaxValue = 1f, m_Value;
 
         public SliderEvent onValueChanged { get; set; } = new SliderEvent();
-        public float minValue { get { return m_MinValue; } set { m_MinValue = value; Set(m_Value); } }
         public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; Set(m_Value); } }
         public virtual float value { get { return m_Value; } set { Set(value); } }
 
         void Set(float input)
         {
-            float v = Mathf.Clamp(input, m_MinValue, m_MaxValue);
+            float v = Mathf.Clamp(input, 0f, m_MaxValue);
             if (v == m_Value) return;
             m_Value = v;
             onValueChanged.Invoke(v);
@@ -48,8 +42,6 @@ namespace UnityEngine.UI
         [Serializable]
         public class OptionData
         {
-            public OptionData() { }
-            public OptionData(string text) { this.text = text; }
             public string text { get; set; }
             public Sprite image { get; set; }
         }
@@ -74,9 +66,6 @@ namespace UnityEngine.UI
                 onValueChanged.Invoke(m_Value);
             }
         }
-
-        public void AddOptions(List<OptionData> options) { m_Options.AddRange(options); RefreshShownValue(); }
-        public void ClearOptions() { m_Options.Clear(); m_Value = 0; RefreshShownValue(); }
 
         public void RefreshShownValue()
         {
@@ -159,7 +148,7 @@ namespace UnityEngine.UI
 
         public virtual void OnBeginDrag(PointerEventData eventData)
         {
-            if (eventData.button != PointerEventData.InputButton.Left || content == null) return;
+            if (content == null) return;
             m_PointerStart = eventData.position;
             m_ContentStart = content.anchoredPosition;
             m_Dragging = true;
@@ -168,7 +157,7 @@ namespace UnityEngine.UI
         // The content follows the pointer (no elasticity or inertia), in the view's local units.
         public virtual void OnDrag(PointerEventData eventData)
         {
-            if (!m_Dragging || eventData.button != PointerEventData.InputButton.Left || content == null) return;
+            if (!m_Dragging || content == null) return;
             Vector3 s = viewRect.lossyScale;
             Vector2 p = content.anchoredPosition;
             if (horizontal) p.x = m_ContentStart.x + (eventData.position.x - m_PointerStart.x) / s.x;
