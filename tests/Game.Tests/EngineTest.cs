@@ -11,7 +11,7 @@ namespace Game.Tests
     // Each test starts on a fresh engine: Assets/ of the repo, an empty persistent folder, no objects.
     public abstract class EngineTest : IDisposable
     {
-        public const float DT = 1f / 60f;
+        public const float DT = Setup.DT;
         protected readonly string persistent;
 
         protected EngineTest()
