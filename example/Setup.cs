@@ -1,4 +1,4 @@
-// The host's part of the start: the prefabs the start loads by name and the scenes it builds, made in code with just
+// The host's part of the start: the prefabs the app loads by name and every scene it loads, made in code with just
 // the children and fields the scripts look up or bind (Unity keeps them as assets). Tests reuse them.
 using System.Collections.Generic;
 using System.Reflection;
@@ -7,16 +7,23 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
-public static class Setup
+public static partial class Setup
 {
     public const float DT = 1f / 60f;
     public static readonly string[] Languages = { "it", "en" };
 
-    // The start as the phone runs it: prefabs, the first scene for half a second (its permission requests), then the main menu.
+    // The start as the phone runs it: prefabs and scenes, the first scene for half a second (its permission requests), then
+    // the main menu.
     public static void Start()
     {
         Prefabs();
         Host.RegisterScene("scenes/MainMenu", MainMenu);
+        Host.RegisterScene("scenes/RemoteController", RemoteController);
+        Host.RegisterScene("scenes/CreateFlowBlock", () => EditorScene());
+        Host.RegisterScene("EditProcedure", () => EditorScene());
+        Host.RegisterScene("scenes/ActivityTutorial", ActivityScene);
+        Host.RegisterScene("ActivityProcedure", ActivityScene);
+        Host.RegisterScene("TIMELINE/Viewer", Viewer);
         Host.BuildScene(FirstScene);
         for (int i = 0; i < 30; i++) Host.Frame(DT);
         SceneManager.LoadScene("scenes/MainMenu");
@@ -26,13 +33,13 @@ public static class Setup
     {
         GameObject p = Host.NewPrefab("PLAYER");
         p.AddComponent<PlayerRobot>()._robot_desc = new[] {
-            Robot(RobotType.DRAWER, false, true, true, true, new[] { Def("Attivita1", "$750$DISEGNA UNA LINEA"), Def("Attivita2", "$751$DISEGNA UN QUADRATO") },
+            Robot(RobotType.DRAWER, false, true, true, true, true, new[] { Def("Attivita1", "$750$DISEGNA UNA LINEA"), Def("Attivita2", "$751$DISEGNA UN QUADRATO") },
                 Def("DrawerBase", "$756$DISEGNATORE BASE", "MoveButton", "TurnButton", "MotorLineButton"), Def("DrawerAdvanced", "$757$DISEGNATORE AVANZATO", "MoveButton", "TurnButton", "MotorLineButton")),
-            Robot(RobotType.ELEVATOR, true, true, false, true, new[] { Def("Attivita3", "$752$SOLLEVA UN OGGETTO"), Def("Attivita4", "$753$TRASPORTA UN OGGETTO") },
+            Robot(RobotType.ELEVATOR, true, false, true, false, true, new[] { Def("Attivita3", "$752$SOLLEVA UN OGGETTO"), Def("Attivita4", "$753$TRASPORTA UN OGGETTO") },
                 Def("ElevatorBase", "$758$ELEVATORE BASE", "MoveButton", "TurnButton", "ArmButton", "MotorLineButton"), Def("ElevatorAdvanced", "$759$ELEVATORE AVANZATO", "MoveButton", "TurnButton", "ArmButton", "MotorLineButton")),
-            Robot(RobotType.ANALYZER, false, true, true, false, new[] { Def("Attivita5", "$754$SEGUI LA LUCE"), Def("Attivita6", "$755$EVITA GLI OSTACOLI") },
+            Robot(RobotType.ANALYZER, false, true, true, true, false, new[] { Def("Attivita5", "$754$SEGUI LA LUCE"), Def("Attivita6", "$755$EVITA GLI OSTACOLI") },
                 Def("AnalyzerBase", "$760$ANALIZZATORE BASE", "MoveButton", "TurnButton"), Def("AnalyzerAdvanced", "$761$ANALIZZATORE AVANZATO", "MoveButton", "TurnButton")),
-            Robot(RobotType.FREE, true, true, true, true, new RobotDefinition[0], Def("Free", "$019$Libero", "MotorLineButton")) };
+            Robot(RobotType.FREE, false, false, true, true, true, new RobotDefinition[0], Def("Free", "$019$Libero", "MotorLineButton")) };
         p.AddComponent<RobotControllerBLE>();
         p.AddComponent<AudioListener>();
 
@@ -65,8 +72,8 @@ public static class Setup
         s.faq._btn_right = Child(s.faq.gameObject, "right");
         s.faq._btn_left = Child(s.faq.gameObject, "left");
         s._button_tutorial = Child(sys, "tutorial_buttons");
-        Child(s._button_tutorial, "back");
-        Child(s._button_tutorial, "skip");
+        Child(s._button_tutorial, "button_skip");
+        Child(s._button_tutorial, "button_back").tag = "Tutorial"; // BlockProgramTutorial finds it by tag and name
         s._button_tutorial.SetActive(false);
         s.ble = Popup<BlePopup>(sys, "BlePopup");
         s.ble._anim = s.ble.GetComponent<Animator>(); // BlePopup's own Awake hides the one of SimplePopup that sets it
@@ -101,6 +108,12 @@ public static class Setup
         Dropdown d = Add<Dropdown>(pl.container, "Dropdown");
         d.captionText = Add<Text>(d.gameObject, "Label");
         Add<Image>(d.captionText.gameObject, "flag");
+
+        GameObject item = Host.NewPrefab("sound_item");
+        item.AddComponent<Button>().GetComponent<RectTransform>().sizeDelta = new Vector2(300f, 40f);
+        Add<Text>(item, "Text");
+        EditorPrefabs();
+        ViewerPrefabs();
     }
 
     // The first scene: the Localization object (with the UI sounds pool) and the permission requests.
@@ -192,9 +205,9 @@ public static class Setup
         return p;
     }
 
-    static RobotDescription Robot(RobotType rt, bool arm, bool ir0, bool ir1, bool pression, RobotDefinition[] learns, params RobotDefinition[] builds)
+    static RobotDescription Robot(RobotType rt, bool arm, bool drive, bool ir0, bool ir1, bool pression, RobotDefinition[] learns, params RobotDefinition[] builds)
     {
-        return new RobotDescription { _rt = rt, _direct_drive_motor = !arm, _arm_motors = arm, _ir_0 = ir0, _ir_1 = ir1, _pression = pression, _led = true, _learns = learns, _builds = builds };
+        return new RobotDescription { _rt = rt, _direct_drive_motor = drive, _arm_motors = arm, _ir_0 = ir0, _ir_1 = ir1, _pression = pression, _led = true, _learns = learns, _builds = builds };
     }
 
     static RobotDefinition Def(string id, string description, params string[] blocks)

@@ -13,13 +13,15 @@ namespace Game.Tests
         [Fact]
         public void RebuildsTheStoredProgramStepByStep()
         {
-            Scenes.Activity();
+            Scenes.MainMenu();
             Scenes.Learn();
             Assert.Equal("ActivityTutorial", SceneManager.GetActiveScene().name);
             Assert.Equal("Attivita1", BlockProgramTutorial.ACTIVITY);
             Block start = BlockGrid.instance.blockList.Single();
             Assert.False(start.enabled);
             Assert.False(GUI_Crea.s_current.play.gameObject.activeSelf);
+            Transform buttons = SystemPopup.s_current._button_tutorial.transform;
+            Assert.True(buttons.Find("button_skip").gameObject.activeInHierarchy && !buttons.Find("button_back").gameObject.activeSelf);
             SimplePopup sp = SystemPopup.s_current.sp;
             Assert.Equal("TUTORIAL", sp._txt_title.text);
             Assert.Equal("Draw a line: build the robot's program one step at a time.", sp._txt_body.text);

@@ -4,7 +4,7 @@ using Xunit;
 namespace Game.Tests
 {
     // J7: the panels the robot asks for, a held move button, its release, the debug motors, a LED mode, the exit to
-    // the main menu.
+    // the main menu; the free robot's single-motor panel.
     public class RemoteControlTests : EngineTest
     {
         [Fact]
@@ -37,6 +37,21 @@ namespace Game.Tests
             Assert.Equal(0, robot.led);
             Run(0.7f);
             Assert.NotNull(Object.FindObjectOfType<GUI_main_menu>());
+        }
+
+        [Fact]
+        public void TheFreeRobotDrivesEachMotorAlone()
+        {
+            Scenes.StartRemoteController(RobotType.FREE);
+            Device.Robot robot = Scenes.ConnectRobot();
+            GUI_remote_controller rc = GUI_remote_controller.s_current;
+            Assert.True(rc._generic_motor.activeSelf && !rc._move_motor.activeSelf && !rc._arms_motor.activeSelf);
+            Button_Move back = rc._generic_motor.transform.Find("motor1_back").GetComponent<Button_Move>();
+            back.OnPointerDown(null);
+            Assert.Equal(new byte[] { 0, 0, 0, 2, 255, 250 }, robot.motorsOut);
+            back.OnPointerUp(null);
+            Run(0.2f);
+            Assert.Equal(new byte[] { 0, 0, 0, 0, 0, 250 }, robot.motorsOut);
         }
     }
 }

@@ -15,7 +15,7 @@ namespace Game.Tests
             GameObject panel = null;
             Host.RegisterScene("LegacyTutorial", () =>
             {
-                EditorScene();
+                Setup.EditorScene();
                 new GameObject("TutorialManager").AddComponent<TutorialManager>().glow = new Material(Shader.Find("UI/Default"));
                 panel = new GameObject("panel");
                 panel.AddComponent<RectTransform>();

@@ -21,20 +21,20 @@ namespace Game.Tests
         [Fact]
         public void ResolveActsByStepTypeAndAction()
         {
-            Scenes.Activity(Scenes.Step(StepType.POPUP, ActionType.NONE, "", "", "$020$"),
-                Scenes.Step(StepType.ACTION, ActionType.CLICK, "Tutorial", "target", "$021$"),
-                Scenes.Step(StepType.ACTION, ActionType.HIGHLIGHT, "Tutorial", "target", ""),
-                Scenes.Step(StepType.ACTION, ActionType.NONE, "Tutorial", "target", ""),
-                Scenes.Step(StepType.NONE, ActionType.NONE, "Tutorial", "target", ""),
-                Scenes.Step(StepType.POPUP, ActionType.NONE, "", "", "$792$"));
-            Scenes.Learn();
+            Scenes.MainMenu();
+            Scenes.Learn(RobotType.DRAWER, RESPONSE_POPUP.OK, Setup.Step(StepType.POPUP, ActionType.NONE, "", "", "$020$"),
+                Setup.Step(StepType.ACTION, ActionType.CLICK, "ElementGreen", "ActionoMove", "$021$"),
+                Setup.Step(StepType.ACTION, ActionType.HIGHLIGHT, "ElementGreen", "ActionoMove", ""),
+                Setup.Step(StepType.ACTION, ActionType.NONE, "ElementGreen", "ActionoMove", ""),
+                Setup.Step(StepType.NONE, ActionType.NONE, "ElementGreen", "ActionoMove", ""),
+                Setup.Step(StepType.POPUP, ActionType.NONE, "", "", "$792$"));
             Assert.Equal("TUTORIAL", Popup._txt_title.text);
             Assert.Equal("BLOCK COMPLETED", Popup._txt_body.text);
             Ok();
             Assert.Equal("Keep this block aside, you will need it later.", Tip);
             Assert.Empty(Object.FindObjectsOfType<TutorialGlow>());
             TutorialListener l = Object.FindObjectOfType<TutorialListener>();
-            Assert.Equal("target", l.name);
+            Assert.Equal("ActionoMove", l.name);
             l.OnPointerClick(null);
             Run(0.5f);
             Assert.Null(Object.FindObjectOfType<TutorialListener>());
@@ -47,13 +47,13 @@ namespace Game.Tests
         [Fact]
         public void InputGoesOnOnlyAtTheExpectedValue()
         {
-            Step input = Scenes.Step(StepType.ACTION, ActionType.INPUT, "Tutorial", "field", "");
+            Step input = Setup.Step(StepType.ACTION, ActionType.INPUT, "Tutorial", "procedure_name", "");
             input.inputValue = 3;
-            Scenes.Activity(Scenes.Step(StepType.POPUP, ActionType.NONE, "", "", "$020$"), input,
-                Scenes.Step(StepType.POPUP, ActionType.NONE, "", "", "$792$"));
-            Scenes.Learn();
+            Scenes.MainMenu();
+            Scenes.Learn(RobotType.DRAWER, RESPONSE_POPUP.OK, Setup.Step(StepType.POPUP, ActionType.NONE, "", "", "$020$"), input,
+                Setup.Step(StepType.POPUP, ActionType.NONE, "", "", "$792$"));
             Ok();
-            InputField f = GameObject.FindGameObjectWithTag("Tutorial").GetComponentInChildren<InputField>();
+            InputField f = GUI_Main_Base.s_current.procedureField;
             Assert.True(f.enabled);
             f.text = "2";
             f.onEndEdit.Invoke(f.text);

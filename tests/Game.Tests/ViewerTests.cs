@@ -13,7 +13,6 @@ namespace Game.Tests
         public void BuildChoiceLoadsTheModelAndPlaysItsSteps()
         {
             Scenes.MainMenu();
-            Host.RegisterScene("TIMELINE/Viewer", Scenes.Viewer);
             GUI_main_menu.s_current.MoveTo("BUILD");
             GUI_main_menu.s_current.GoTo((int)RobotType.DRAWER);
             SystemPopup.current.selp.SelectionInPopup((int)RESPONSE_POPUP.OK);
