@@ -1,16 +1,20 @@
 // Stand-in for the Java BLE plugin com.teldevio.ble.BleFramework: talks to the robots in range (Device.Robot.inRange)
-// and answers through UnitySendMessage to the GameObject "BLEControllerEventHandler", fields separated by '~'.
+// and answers through UnitySendMessage to the GameObject "BLEControllerEventHandler", fields separated by '~'. A connect
+// to an address not in range is answered, as by Android's GATT, only at the connect timeout, with a disconnection.
 using System;
 using System.Collections.Generic;
 using System.Text;
 using Device;
+using UnityEngine;
 
 namespace com.teldevio.ble
 {
     public class BleFramework
     {
         internal static BleFramework instance;
+        const float CONNECT_TIMEOUT = 5f; // s of game time
         List<Robot> found = new List<Robot>();
+        Dictionary<string, float> connecting = new Dictionary<string, float>(); // address: Time.time of its timeout
         int advOffset, advBytes;
 
         public static BleFramework getInstance(object activity)
@@ -20,10 +24,13 @@ namespace com.teldevio.ble
             return instance;
         }
 
-        // The robots' clock: notifications fall due by Time.time. The engine calls it each frame.
+        // The robots' clock: notifications and connect timeouts fall due by Time.time. The engine calls it each frame.
         public static void Step()
         {
             foreach (Robot r in Robot.inRange.ToArray()) r.Step();
+            if (instance == null) return;
+            foreach (KeyValuePair<string, float> c in new List<KeyValuePair<string, float>>(instance.connecting))
+                if (Time.time >= c.Value) { instance.connecting.Remove(c.Key); Send("OnBleDidDisconnect", c.Key + "~Success"); }
         }
 
         internal static void Send(string method, string message)
@@ -103,8 +110,8 @@ namespace com.teldevio.ble
         public bool _ConnectPeripheral(string address)
         {
             Robot r = InRange(address);
-            if (r != null) r.connected = true;
-            Send("OnBleDidConnect", address + "~" + (r != null ? "Success" : "Failed"));
+            if (r == null) connecting[address] = Time.time + CONNECT_TIMEOUT;
+            else { r.connected = true; Send("OnBleDidConnect", address + "~Success"); }
             return r != null;
         }
 
@@ -126,6 +133,7 @@ namespace com.teldevio.ble
         {
             Robot r = InRange(peripheralID);
             if (r != null) r.Disconnect();
+            connecting.Remove(peripheralID);
             Send("OnBleDidDisconnect", peripheralID + "~Success");
         }
 

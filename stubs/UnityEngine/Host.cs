@@ -1,5 +1,6 @@
-// Not a Unity API: the host's side of the engine stand-in (paths, prefabs, scenes, the frame loop, queued messages)
-// and the engine's object lifecycle (Awake/OnEnable/Start/Update..., deferred destroys, scene loads).
+// Not a Unity API: the host's side of the engine stand-in (paths, prefabs and other assets, scenes, the frame loop, queued
+// messages) and the engine's object lifecycle (Awake/OnEnable/Start/Update..., animators, cameras' render messages,
+// deferred destroys, scene loads).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -20,12 +21,13 @@ namespace UnityEngine
         public static bool quitRequested { get; set; }
 
         internal static readonly List<GameObject> _objects = new List<GameObject>();
-        internal static readonly Dictionary<string, GameObject> _prefabs = new Dictionary<string, GameObject>(StringComparer.OrdinalIgnoreCase);
+        internal static readonly Dictionary<string, Object> _assets = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
         static readonly Dictionary<string, Action> _scenes = new Dictionary<string, Action>(StringComparer.OrdinalIgnoreCase);
         static readonly List<KeyValuePair<double, Object>> _destroys = new List<KeyValuePair<double, Object>>();
         static readonly Queue<string[]> _messages = new Queue<string[]>();
         static readonly List<AsyncOperation> _loadOps = new List<AsyncOperation>();
         static readonly Dictionary<Type, Dictionary<string, MethodInfo>> _methods = new Dictionary<Type, Dictionary<string, MethodInfo>>();
+        static RenderTexture _screen;
         static string _pendingScene;
         static double _fixed;
         internal static int _suspend;
@@ -35,10 +37,12 @@ namespace UnityEngine
         public static GameObject NewPrefab(string path)
         {
             var g = new GameObject(path.Substring(path.LastIndexOf('/') + 1)) { _asset = true };
-            _prefabs[path] = g;
+            _assets[path] = g;
             return g;
         }
-        public static void RegisterPrefab(string path, GameObject asset) { _prefabs[path] = asset; }
+        public static void RegisterPrefab(string path, GameObject asset) { _assets[path] = asset; }
+        // a Material or another asset that Resources.Load returns for path
+        public static void RegisterAsset(string path, Object asset) { _assets[path] = asset; }
         public static void RegisterScene(string name, Action builder) { _scenes[SceneKey(name)] = builder; }
 
         public static void BuildScene(Action builder)
@@ -81,7 +85,10 @@ namespace UnityEngine
                 }
                 Broadcast("Update");
                 Coroutines.Run(false);
+                foreach (GameObject g in SceneObjects(false))
+                    foreach (Component c in g._components.ToArray()) if (c is Animator a) a.Tick();
                 Broadcast("LateUpdate");
+                Render();
                 Coroutines.Run(true);
                 AudioSource.MixFrame(dt);
                 for (int pass = 0; pass < 10; pass++)
@@ -101,7 +108,7 @@ namespace UnityEngine
             foreach (GameObject g in _objects.ToArray()) if (!g._asset && g.transform._parent is null && g) DestroyNow(g);
             foreach (GameObject g in _objects) { g._destroyed = true; foreach (Component c in g._components) c._destroyed = true; }
             _objects.Clear();
-            _prefabs.Clear();
+            _assets.Clear();
             _scenes.Clear();
             _destroys.Clear();
             lock (_messages) _messages.Clear();
@@ -173,6 +180,7 @@ namespace UnityEngine
 
         internal static void RefreshComponent(Component c)
         {
+            if (_suspend == 0 && c is Animator a) a.Refresh(Active(a) && a._enabled);
             if (_suspend > 0 || !(c is MonoBehaviour m) || m._destroyed || m._go is null) return;
             if (!m._awoken && Active(m)) { m._awoken = true; Call(m, "Awake", null, false); }
             bool act = Active(m), want = act && m._enabled;
@@ -180,7 +188,7 @@ namespace UnityEngine
             else if (!want && m._live) { m._live = false; Call(m, "OnDisable", null, false); }
             if (!act) Coroutines.Stop(m, null);
         }
-        static bool Active(MonoBehaviour m) { return !m._destroyed && m._go is object && !m._go._asset && !m._go._destroyed && m._go.activeInHierarchy; }
+        static bool Active(Behaviour m) { return !m._destroyed && m._go is object && !m._go._asset && !m._go._destroyed && m._go.activeInHierarchy; }
 
         static void RunStarts()
         {
@@ -198,6 +206,21 @@ namespace UnityEngine
             foreach (GameObject g in SceneObjects(false))
                 foreach (Component c in g._components.ToArray())
                     if (c is MonoBehaviour m && m._live && m._started && !m._destroyed) Call(m, message, null, false);
+        }
+
+        // The end of the frame's rendering: each enabled camera's components get OnPreRender, OnPostRender and
+        // OnRenderImage(source: the blank screen, destination: null, the screen).
+        static void Render()
+        {
+            foreach (GameObject g in SceneObjects(true))
+            {
+                Camera cam = g.GetComponent<Camera>();
+                if (cam is null || !cam._enabled) continue;
+                if (_screen is null || _screen.width != Screen.width || _screen.height != Screen.height) _screen = new RenderTexture(Screen.width, Screen.height, 24);
+                foreach (string message in new[] { "OnPreRender", "OnPostRender", "OnRenderImage" })
+                    foreach (Component c in g._components.ToArray())
+                        if (c is MonoBehaviour m && m._live && !m._destroyed) Call(m, message, _screen, true, null);
+            }
         }
 
         internal static void ScheduleDestroy(Object o, float t) { _destroys.Add(new KeyValuePair<double, Object>(Time._time + t, o)); }
@@ -252,15 +275,16 @@ namespace UnityEngine
             if (!found) Debug.LogError("SendMessage " + method + " has no receiver!");
         }
 
-        // Calls a message by name: the most derived declaration, any visibility, 0 or 1 parameter. Exceptions are logged.
-        internal static object Call(object target, string method, object arg, bool withArg)
+        // Calls a message by name: the most derived declaration, any visibility, 0, 1 or 2 parameters. Exceptions are logged.
+        internal static object Call(object target, string method, object arg, bool withArg, object arg2 = null)
         {
             MethodInfo mi = Find(target.GetType(), method);
             if (mi == null) return null;
             try
             {
                 ParameterInfo[] ps = mi.GetParameters();
-                object[] args = ps.Length == 0 ? null : new[] { withArg ? arg : ps[0].ParameterType.IsValueType ? Activator.CreateInstance(ps[0].ParameterType) : null };
+                object[] args = ps.Length == 0 ? null : ps.Length == 2 ? new[] { arg, arg2 }
+                    : new[] { withArg ? arg : ps[0].ParameterType.IsValueType ? Activator.CreateInstance(ps[0].ParameterType) : null };
                 object r = mi.Invoke(target, args);
                 if (r is IEnumerator e && target is MonoBehaviour mb && method == "Start") mb.StartCoroutine(e);
                 return r;
@@ -276,7 +300,7 @@ namespace UnityEngine
             if (d.TryGetValue(method, out MethodInfo mi)) return mi;
             for (Type t = type; mi == null && t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
                 foreach (MethodInfo x in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (x.Name == method && !x.IsGenericMethodDefinition && x.GetParameters().Length <= 1) { mi = x; break; }
+                    if (x.Name == method && !x.IsGenericMethodDefinition && x.GetParameters().Length <= 2) { mi = x; break; }
             return d[method] = mi;
         }
     }

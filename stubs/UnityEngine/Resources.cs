@@ -1,5 +1,6 @@
-// Stand-in for Unity's Resources: prefabs the host registered, and files under Assets/Resources: TextAsset from
-// .txt/.json/.xml/.bytes/.csv, AudioClip from a PCM .wav, blank Texture2D/Sprite of the image's size from .png/.jpg.
+// Stand-in for Unity's Resources: prefabs and other assets (a Material) the host registered, and files under
+// Assets/Resources: TextAsset from .txt/.json/.xml/.bytes/.csv, AudioClip from a PCM .wav, blank Texture2D/Sprite of
+// the image's size from .png/.jpg.
 // Names match without case, as in Unity; each asset is loaded once.
 using System;
 using System.Collections.Generic;
@@ -18,7 +19,7 @@ namespace UnityEngine
         public static Object Load(string path, Type systemTypeInstance)
         {
             Type t = systemTypeInstance;
-            if (Host._prefabs.TryGetValue(path, out GameObject g) && g && t.IsAssignableFrom(typeof(GameObject))) return g;
+            if (Host._assets.TryGetValue(path, out Object a) && a && t.IsInstanceOfType(a)) return a;
             foreach (string file in Files(path))
             {
                 string ext = Path.GetExtension(file).ToLowerInvariant();

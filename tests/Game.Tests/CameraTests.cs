@@ -18,7 +18,6 @@ namespace Game.Tests
                 SimplePopup popup = SystemPopup.s_current.sp;
                 rc.TakePhoto();
                 Assert.False(rc.gameObject.activeSelf);
-                rc.screenshot.SendMessage("OnPostRender", null); // the camera's render: the host's part
                 Host.Frame(DT);
                 Assert.True(rc.gameObject.activeSelf);
                 Assert.Single(Directory.GetFiles(Path.Combine(persistent, "MyImages"), "Robomaker_*.jpg"));

@@ -1,4 +1,5 @@
-// Stand-in for Unity: Camera and Light as plain components (nothing is rendered).
+// Stand-in for Unity: Camera and Light as plain components (nothing is rendered; Host.Frame sends an enabled camera's
+// components its render messages).
 namespace UnityEngine
 {
     public sealed class Camera : Behaviour { }
