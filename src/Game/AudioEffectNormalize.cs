@@ -126,7 +126,7 @@ namespace Game
       if ( elements_num == samples_window.Capacity && max_val >= threshold_min ) {
         // Blends the output peak from max_val toward 1 as max_val moves from threshold_min to
         // threshold_max.
-        float smooth_factor = box.Math.smootherstep( max_val, threshold_min, threshold_max );
+        float smooth_factor = box.Math.smootherstep( threshold_min, threshold_max, max_val );
         float threshold_max_blend = max_val * (1f - smooth_factor) + smooth_factor * 1f;
 
 

@@ -329,8 +329,8 @@ namespace Game
 				System.Action<RESPONSE_POPUP> callback_pop_up = ResponseSelectBuild;
 				string popup_message = "$437$SELEZIONA IL ROBOT";
 
-				GameObject b1 = GetLearnButton( 0, false );
-				GameObject b2 = GetLearnButton( 1, false );
+				GameObject b1 = GetLearnButton( 0, PlayerRobot.last_active_main_panel == MAIN_PANEL.BUILD );
+				GameObject b2 = GetLearnButton( 1, PlayerRobot.last_active_main_panel == MAIN_PANEL.BUILD );
 
 				if( PlayerRobot.last_active_main_panel == MAIN_PANEL.LEARN )
 				{

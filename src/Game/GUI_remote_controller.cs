@@ -231,6 +231,10 @@ namespace Game
 
         public static void ExitToMainMenu()
         {
+			// Leaving is blocked while a video is being recorded.
+			if( s_current.videoCapture.isRunning == true )
+				return;
+
 			if(RobotControllerBLE.isConnected())
             {
 				// Stopping coroutines and passing the current mode to LedToggle turns LEDs off
@@ -241,10 +245,6 @@ namespace Game
 				s_current.ledMode = -1;
 				s_current.goToMain = false;
 			}
-
-			// Leaving is blocked while a video is being recorded.
-			if( s_current.videoCapture.isRunning == true )
-				return;
 
 			s_current.GoToMainMenu();
         }

@@ -355,7 +355,7 @@ namespace Game
             //removing last comma (if not, json syntax error)
             tutorialSteps = tutorialSteps.Substring(0, tutorialSteps.Length - 2);
 
-            tutorialSteps += "\n}";
+            tutorialSteps += "\n\t]\n}";
         
             string path = Application.persistentDataPath + "/newTutorial.tut";
             //Write some text to the file

@@ -91,7 +91,7 @@ namespace TORDAZA{
 			}
 			public void	Read(NetworkStream stream){
 				stream.Read(buffer, 0, n);
-				Marshal.Copy(buffer, 0, source, n);
+				if(source!=System.IntPtr.Zero) Marshal.Copy(buffer, 0, source, n);
 			}
 
 			// MUCH TIGHT WITHOUT SERIALIZING BUT LESS FLEXIBLE
@@ -497,6 +497,8 @@ namespace TORDAZA{
 						if(do_logging) Log("Client "+node.name+" reconnected");
 						node.last_disconnection=0;
 						node.mask=mask;
+						node.socket=lsocket;
+						node.stream=stream;
 					}else{
 						Node node=new Node();
 						node.socket=lsocket;
@@ -565,7 +567,7 @@ namespace TORDAZA{
 						}
 						if(pk!=null && pk.direction==Net.LOOK){
 							if(do_logging) Log("packet Read "+ (head&0xFFFF) );
-							pk.Read(s);
+							if(pk.n<0) pk.Deserialize(s); else pk.Read(s);
 						}else{
 							SkipData(s, (head&0xFFFF)-4);
 						}
@@ -591,7 +593,7 @@ namespace TORDAZA{
 					Maths.UNPACK4(pack.code, packet, 4);
 					if(do_logging) Log("write packet "+now );
 					s.Write (packet, 0, 4+4);
-					pack.Write(s);
+					if(pack.n<0) pack.Serialize(s); else pack.Write(s);
 				}
 			}
 
@@ -618,7 +620,11 @@ namespace TORDAZA{
 				}
 
 				if(node.socket.Connected){
-					Communication(node.stream, now, update_packets);
+					try{
+						Communication(node.stream, now, update_packets);
+					}catch(IOException){
+						node.last_disconnection=now;
+					}
 				}
 
 				update_packets=false;

@@ -48,8 +48,7 @@ public class Sounds : Singleton<Sounds>{
 					if ( n > 1 && inx < n ) {
 							if (inx < 0) {
 								switch ( inx ) {
-									// The call receives n - 1 as its upper bound.
-									case (int)Mode.RANDOM: inx = Sounds.instance.rnd.Next(0, n - 1); break;
+									case (int)Mode.RANDOM: inx = Sounds.instance.rnd.Next(0, n); break;
 									case (int)Mode.NEXT:
 											inx = this.index;
 											// NEXT plays the stored index and then advances it,

@@ -146,9 +146,7 @@ namespace TORDAZA
                         Position += pos;
                         TokenType = Token.Type.STRING;
                         TokenContents = lineRemaining.Substring(1, pos-1);
-                        // Cuts at pos, not pos + 1, so the closing quote is left in the remaining
-                        // text and is read by the next call.
-                        lineRemaining = lineRemaining.Substring(pos);
+                        lineRemaining = lineRemaining.Substring(Math.Min(pos + 1, max));
                         if (lineRemaining.Length == 0) nextLine();
                         return true;
                     }

@@ -67,15 +67,15 @@ namespace Game.Tests
             y = Record("gcos.wav", 1f, Sine(0.4f), go => { go.AddComponent<Mic>(); var g = go.AddComponent<AudioEffectGranularSynthCos>(); g.grain_size_sec = 0.005f; g.cross_fade_seconds = 0.001f; g.pitch_multiplier_min = 0.5f; g.pitch_multiplier_max = 1.5f; });
             Assert.InRange(Crossings(y, 0, 4800), 120, 140);
             Assert.InRange(Crossings(y, 21600, 26400), 40, 50);
-            y = Record("norm.wav", 1.5f, Sine(0.3f), go => { go.AddComponent<Mic>(); go.AddComponent<AudioEffectNormalize>(); });
-            Near(new[] { 0.3, 1.0 }, y.Take(40000).Max(), y.Skip(50000).Max());
+            y = Record("norm.wav", 1.5f, Sine(0.25f), go => { go.AddComponent<Mic>(); go.AddComponent<AudioEffectNormalize>().threshold_max = 0.5f; });
+            Near(new[] { 0.25, 0.4564 }, y.Take(40000).Max(), y.Skip(50000).Max()); // peak blended toward 1 by smootherstep(0.1, 0.5, 0.25)
             var groups = new[] { new AudioMixerGroup(), new AudioMixerGroup() };
             AudioSource src = null;
             y = Record("mix.wav", 2.1f, dc, go => { src = go.GetComponent<AudioSource>(); var m = go.AddComponent<MicMix>(); m.GroupEffects = groups; m.auto_loop_effects = true; });
             Assert.Same(groups[1], src.outputAudioMixerGroup);
             Near(new[] { 0.2 }, y.Last());
 
-            AudioClip button = AudioClip.Create("Button", 4800, 1, 48000, false), wood = AudioClip.Create("Wood", 4800, 1, 48000, false);
+            AudioClip button = AudioClip.Create("Button", 4800, 1, 48000, false), wood = AudioClip.Create("Wood", 4800, 1, 48000, false), wood2 = AudioClip.Create("Wood2", 4800, 1, 48000, false);
             Sounds sounds = null;
             SoundOnTrigger trigger = null;
             Collider floor = null;
@@ -83,7 +83,7 @@ namespace Game.Tests
             {
                 sounds = new GameObject("Sounds").AddComponent<Sounds>();
                 sounds.clips.SafeAdd("Button", button);
-                sounds.sounds = new[] { new Sounds.Sound { Name = "Wood", clips = new[] { wood }, pitch = new Vector2(0.1f, 0.2f), volume = Vector2.one, volumeScale = 0.5f } };
+                sounds.sounds = new[] { new Sounds.Sound { Name = "Wood", clips = new[] { wood, wood2 }, pitch = new Vector2(0.1f, 0.2f), volume = Vector2.one, volumeScale = 0.5f } };
                 trigger = new GameObject("Door").AddComponent<SoundOnTrigger>();
                 floor = new GameObject("Floor") { tag = "Wood" }.AddComponent<Collider>();
             });
@@ -91,8 +91,8 @@ namespace Game.Tests
             Assert.True(trigger.GetComponent<Collider>().isTrigger && trigger.GetComponent<Rigidbody>().isKinematic);
             AudioSource a = Sounds.PlayClip("Button");
             Assert.True(a.clip == button && a.isPlaying);
-            trigger.SendMessage("OnTriggerEnter", floor);
-            AudioSource b = sounds.GetComponents<AudioSource>().Single(s => s.clip == wood);
+            for (int i = 0; i < 3; i++) trigger.SendMessage("OnTriggerEnter", floor);
+            AudioSource b = sounds.GetComponents<AudioSource>().First(s => s.clip == wood2); // a random clip, the last one too
             Assert.True(b.isPlaying && b != a && b.volume == 0.5f);
             Assert.InRange(b.pitch, 1.1f, 1.2f);
             Assert.Equal(6, sounds.GetComponents<AudioSource>().Length);

@@ -47,6 +47,14 @@ namespace Game.Tests
             Assert.Null(At(5, 3));
             Assert.False(turn);
 
+            Input.SetKey(KeyCode.LeftControl, true); // Ctrl+T writes the tutorial skeleton of the grid
+            Input.SetKey(KeyCode.T, true);
+            Host.Frame(DT);
+            Input.SetKey(KeyCode.T, false);
+            Host.Frame(DT);
+            Input.SetKey(KeyCode.LeftControl, false);
+            Assert.Equal(3, SchemeSerializer.LoadTutorial(persistent + "/newTutorial.tut")["steps"].Count);
+
             GUI_Crea.s_current.ResetGrid();
             Host.Frame(DT);
             SimplePopup sp = SystemPopup.s_current.sp;

@@ -1,12 +1,14 @@
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using UnityEngine.UI.Extensions;
 using Xunit;
 
 namespace Game.Tests
 {
-    // J21: the legacy JSON tutorial stepping through a lesson of the test's own (Tutorial/Attivita1.lab and .tut).
+    // J21: the legacy JSON tutorial stepping through a lesson of the test's own (Tutorial/Attivita1.lab and .tut); testHref.
     public class LegacyTutorialTests : EngineTest
     {
         [Fact]
@@ -52,6 +54,16 @@ namespace Game.Tests
             Run(0.1f);
             Assert.Null(play.GetComponent<TutorialNotifier>());
             Assert.Single(Object.FindObjectsOfType<TutorialGlow>()); // the play button's glow stays while no robot is connected
+
+            TextPic pic = panel.AddComponent<TextPic>(); // testHref logs the link clicked
+            pic.text = "Build <a href=robot>the robot</a>, then <a href=menu>go back</a>";
+            panel.AddComponent<testHref>();
+            var log = new StringWriter();
+            TextWriter console = System.Console.Out;
+            System.Console.SetOut(log);
+            try { panel.GetComponent<IPointerClickHandler>().OnPointerClick(null); } // the click as the EventSystem finds its handler
+            finally { System.Console.SetOut(console); }
+            Assert.Equal("Click on the robot", log.ToString().Trim());
         }
     }
 }

@@ -52,6 +52,10 @@ namespace Game.Tests
             SceneManager.LoadScene("scenes/MainMenu");
             Run(DT);
             GUI_main_menu.s_current.MoveTo("BUILD");
+            GUI_main_menu.s_current.GoTo((int)RobotType.DRAWER);
+            Assert.Equal("SELECT THE ROBOT", selp._txt_title.text);
+            Assert.Equal("ADVANCED DRAWER", selp._sel_b.GetComponentInChildren<SelectGeneric>()._txt.text);
+            selp.SelectionInPopup((int)RESPONSE_POPUP.CLOSE);
             GUI_main_menu.s_current.GoTo((int)RobotType.FREE);
             Run(0.6f);
             Assert.Equal("Viewer", SceneManager.GetActiveScene().name);

@@ -4,7 +4,7 @@ using Xunit;
 namespace Game.Tests
 {
     // J7: the panels the robot asks for, a held move button, its release, the debug motors, a LED mode, the exit to
-    // the main menu.
+    // the main menu, refused while a video records.
     public class RemoteControlTests : EngineTest
     {
         [Fact]
@@ -33,6 +33,11 @@ namespace Game.Tests
             Assert.Equal(2, robot.led);
             Run(0.5f);
             Assert.Equal(1, robot.led);
+            rc.StartVideo();
+            Host.Frame(DT);
+            GUI_remote_controller.ExitToMainMenu();
+            Run(10.1f);
+            Assert.False(rc.videoCapture.isRunning);
             GUI_remote_controller.ExitToMainMenu();
             Assert.Equal(0, robot.led);
             Run(0.7f);

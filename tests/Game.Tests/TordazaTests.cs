@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -15,7 +16,7 @@ namespace Game.Tests
     public class TordazaTests : EngineTest
     {
         [Fact]
-        public void ServerAcceptsANodeAndTheyExchangePackets()
+        public void ServerAcceptsANodeExchangesPacketsAndTakesItBackAfterItLeaves()
         {
             var l = new TcpListener(IPAddress.Loopback, 0);
             l.Start();
@@ -24,6 +25,7 @@ namespace Game.Tests
             int[] toNode = { 7, 9 }, toServer = { 3, 4 }, atNode = new int[2], atServer = new int[2];
             var server = new Net();
             var client = new Net();
+            var again = new Net();
             server.Let(Net.SEND, 1, toNode);
             server.Let(Net.LOOK, 2, atServer);
             client.Let(Net.LOOK, 1, atNode);
@@ -46,15 +48,33 @@ namespace Game.Tests
                 Assert.True(Net.node.accepted);
                 Assert.Equal(toNode, atNode);
                 Assert.Equal(toServer, atServer);
+
+                // the node leaves and the server goes on; back under its name, it gets a byte packet and a serialized one
+                Net.Node robot = nodes["robot".GetHashCode()];
+                server.Let(Net.SEND, 3, new byte[] { 5, 6 }, 0, 2);
+                server.Serialize(Net.SEND, 4, "Drawer");
+                Net.node.socket.Close();
+                for (int i = 0; i < 200 && robot.last_disconnection == 0; i++) { server.ListenAsServer(); Thread.Sleep(5); }
+                Assert.NotEqual(0, robot.last_disconnection);
+                Net.Packet bytes = again.Let(Net.LOOK, 3, new byte[2], 0, 2), obj = again.Serialize(Net.LOOK, 4, null);
+                Assert.True(again.AsNode("robot", 0x01020304, IPAddress.Loopback.ToString(), port, false));
+                for (int i = 0; i < 200 && obj.target == null; i++)
+                {
+                    server.ListenAsServer();
+                    again.Communication(Net.node.stream, Net.now(), true);
+                    Thread.Sleep(5);
+                }
+                Assert.Equal(new byte[] { 5, 6 }, bytes.buffer.Take(2));
+                Assert.Equal("Drawer", obj.target);
             }
-            finally { server.Close(); client.Close(); }
+            finally { server.Close(); client.Close(); again.Close(); }
         }
 
         [Fact]
         public void EditorsTokenizerChronosContainersAndExtensions()
         {
             string dir = Path.Combine(persistent, "sub"), txt = Path.Combine(dir, "mesh.wrl"), bin = Path.Combine(dir, "v.bin");
-            Assert.True(Editors.SaveText(txt, "shape = [ 1 2 3, 4.5 -1 0, ]\n\n[ 0, 1, 2, -1, 3, 4, 5, -1, ]\n{ a { b } c } d"));
+            Assert.True(Editors.SaveText(txt, "shape = [ 1 2 3, 4.5 -1 0, ]\n\n[ 0, 1, 2, -1, 3, 4, 5, -1, ]\n{ a { b } c } d \"Drawer\" wheels 2"));
             Assert.True(Editors.FileExists(txt));
             Assert.Equal("", Editors.LoadText(Path.Combine(dir, "none.txt"), true));
             Assert.True(Editors.FileExists(Path.Combine(dir, "none.txt")));
@@ -77,6 +97,7 @@ namespace Game.Tests
             Assert.Equal(new[] { 0, 2, 1, 3, 5, 4 }, ints);
             Assert.Equal("a { b } c ", tk.Between("{", "}", true));
             Assert.Equal(Token.Type.WORD, tk.Next().type);
+            Assert.Equal("STRING:Drawer WORD:wheels INT:2", string.Join(" ", new[] { tk.Next(), tk.Next(), tk.Next() }.Select(t => t.type + ":" + t.value)));
             Assert.Equal(Token.Type.NULL, tk.Next().type);
 
             var c = new Chronos();
