@@ -75,7 +75,7 @@ public static partial class Setup
         lb.linesContainer = Rect(g, "Lines", 960f, 700f);
 
         GameObject crea = Rect(canvas, "GUI_Crea", 960f, 540f);
-        crea.AddComponent<Animator>().Play("TabAnim");
+        crea.AddComponent<Animator>().controller = new AnimatorController("TabAnim").Bool("delete_mode", true, "tab_closed").Trigger("close_delete", "TabAnim");
         GUI_Crea gc = crea.AddComponent<GUI_Crea>();
         Child(crea, "TEMP_PARENT").AddComponent<RectTransform>();
         gc.play = Add<Button>(crea, "button_play");
@@ -106,7 +106,7 @@ public static partial class Setup
         foreach (string n in new[] { "condition", "setcondition", "diverter", "end" }) Entry(yellow, n, "graphic_block/gb_" + n, g);
 
         GameObject tip = Rect(canvas, "UITooltip", 960f, 540f);
-        tip.AddComponent<Animator>();
+        tip.AddComponent<Animator>().controller = new AnimatorController("hideTooltip").Event("UiToolTip_close", "EndClose");
         UITooltip ut = tip.AddComponent<UITooltip>();
         ut._canvas = cv;
         foreach (string n in new[] { "pointer_up", "pointer_down", "bkg" }) Add<Image>(tip, n);

@@ -36,6 +36,9 @@ public static partial class Setup
         }
         rc._dp_sound = Add<Dropdown>(g, "dp_sound");
         rc._dp_sound.onValueChanged.AddListener(v => rc.setActualSound());
+        GameObject select = Child(g, "select_sound");
+        select.AddComponent<Animator>().controller = new AnimatorController("closed_selected").Trigger("open", "opened_selected").Trigger("close", "closed_selected");
+        select.AddComponent<GUI_select_sound>();
         rc._sound_list = Child(g, "sound_list");
         Serialized(rc._sound_list.AddComponent<GUI_SoundList>(), "soundItem", Resources.Load("sound_item"), "contentTransform", Child(rc._sound_list, "content").AddComponent<RectTransform>(),
             "listRect", Add<ScrollRect>(rc._sound_list, "scroll"), "arrowUp", Child(rc._sound_list, "up"), "arrowDown", Child(rc._sound_list, "down"),
@@ -52,6 +55,7 @@ public static partial class Setup
         }
         GUI_countdown cd = Child(g, "countdown").AddComponent<GUI_countdown>();
         cd._anim = cd.gameObject.AddComponent<Animator>();
+        cd._anim.controller = Closing("EndCloseAnim");
         cd._tx_num = Add<Text>(cd.gameObject, "num");
         rc._btn_camera = Add<Button>(g, "camera").gameObject;
         rc._btn_photo = Add<Button>(g, "photo").gameObject;

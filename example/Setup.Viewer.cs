@@ -7,7 +7,8 @@ using UnityEngine.UI;
 
 public static partial class Setup
 {
-    // The part prefabs Projects/aliases.json names, blank placeholders; TooltipPrefab/motor gives the motor's tooltip.
+    // The part prefabs Projects/aliases.json names and the materials, blank placeholders; TooltipPrefab/motor gives the
+    // motor's tooltip.
     static void ViewerPrefabs()
     {
         foreach (string path in new[] { "Parts/base", "Parts/motor", "Parts/wheel" })
@@ -16,6 +17,8 @@ public static partial class Setup
             part.AddComponent<MeshFilter>();
             part.AddComponent<MeshRenderer>();
         }
+        foreach (string m in System.Enum.GetNames(typeof(PART.MaterialType))) Host.RegisterAsset("Materials/" + m, new Material(Shader.Find("Standard")));
+        Host.RegisterAsset("BezierPointMat", new Material(Shader.Find("Standard")));
         TooltipInfo info = Host.NewPrefab("TooltipPrefab/motor").AddComponent<TooltipInfo>();
         info.info = "Motore";
         info.sprites = new[] { new TooltipInfo.MaterialSprite { image = Sprite.Create(new Texture2D(64, 32), new Rect(0, 0, 64, 32), new Vector2(0.5f, 0.5f)) } };

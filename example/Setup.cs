@@ -89,7 +89,7 @@ public static partial class Setup
         dl.bt_icon = Child(line, "bt_icon");
         dl.bt_icon.SetActive(false);
         s.lp = Add<LoadPopup>(sys, "LoadPopup"); // left active: its own Awake hides it
-        s.lp.gameObject.AddComponent<Animator>();
+        s.lp.gameObject.AddComponent<Animator>().controller = Closing("ClosedPopUp");
         s.lp._cnt = Child(s.lp.gameObject, "files");
         s.lp._cnt.AddComponent<RectTransform>();
         s.lp._btn_load = Child(s.lp.gameObject, "load");
@@ -161,6 +161,9 @@ public static partial class Setup
         GameObject m = new GameObject("GUI_main_menu");
         GUI_main_menu menu = m.AddComponent<GUI_main_menu>();
         menu._animator_main = m.AddComponent<Animator>();
+        menu._animator_main.controller = new AnimatorController("anim_enter_main").Trigger("remote_controller", "anim_enter_sel_controller")
+            .Trigger("remote_controller_start", "anim_enter_sel_controller").Trigger("back", "anim_enter_main").Trigger("test_sound", "anim_test_sound")
+            .Event("anim_enter_main", "PlaySlide").Event("anim_enter_sel_controller", "PlaySlide");
         menu._panel_robot = Child(m, "panel_robot");
         for (int i = 0; i < 4; i++) {
             GameObject r = Child(Child(menu._panel_robot, "sel robot_" + i), "robot");
@@ -195,7 +198,7 @@ public static partial class Setup
         GameObject g = Child(parent, name);
         g.SetActive(false);
         g.AddComponent<RawImage>();
-        g.AddComponent<Animator>();
+        g.AddComponent<Animator>().controller = Closing("ClosedPopUp");
         T p = g.AddComponent<T>();
         p._txt_title = Add<Text>(g, "title");
         p._txt_body = Add<Text>(g, "body");
@@ -203,6 +206,12 @@ public static partial class Setup
         p._go_to_add = Child(g, "content");
         p._buttons = new List<Button> { Add<Button>(g, "ok"), Add<Button>(g, "no"), Add<Button>(g, "yes") };
         return p;
+    }
+
+    // The controller of a panel that closes: "close" plays the closing clip, whose end sends the method.
+    static AnimatorController Closing(string method)
+    {
+        return new AnimatorController("open").Trigger("close", "close").Event("close", method);
     }
 
     static RobotDescription Robot(RobotType rt, bool arm, bool drive, bool ir0, bool ir1, bool pression, RobotDefinition[] learns, params RobotDefinition[] builds)

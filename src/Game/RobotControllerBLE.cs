@@ -109,7 +109,7 @@ namespace Game
 		}
 		public void OnDisconnected( DeviceBLE d ) {
 			//..............Deactivate all coroutine
-			StopCoroutine (DEVICE.FIFO_SendByte());
+			if (DEVICE!=null) StopCoroutine (DEVICE.FIFO_SendByte());
 			DEVICE = null;
 		}
 		public static bool isConnectionReady () {

@@ -26,7 +26,7 @@ namespace Game.Tests
             Assert.Equal("TUTORIAL", sp._txt_title.text);
             Assert.Equal("Draw a line: build the robot's program one step at a time.", sp._txt_body.text);
             sp.ClosePopup((int)RESPONSE_POPUP.OK);
-            sp.ClosedPopUp();
+            Host.Frame(DT);
             Run(0.5f);
             Text tip = Object.FindObjectOfType<TutorialTooltip>().GetComponentInChildren<Text>();
             Assert.Equal("Drag the highlighted block into the lit cell.", tip.text);
@@ -38,7 +38,7 @@ namespace Game.Tests
             Assert.Equal(Localization.getTranslation("$414$"), sp._txt_body.text);
             Assert.Single(BlockGrid.instance.blockList);
             sp.ClosePopup((int)RESPONSE_POPUP.OK);
-            sp.ClosedPopUp();
+            Host.Frame(DT);
             Block b = Scenes.Drop(move, Scenes.Cell(2, 3));
             Scenes.Choose("move_up");
             Run(0.1f);
@@ -46,7 +46,7 @@ namespace Game.Tests
             Assert.Null(BlockGrid.instance.transform.Find("gb_move(Clone)"));
             Assert.Equal("Link the START block to the MOVE block.", sp._txt_body.text);
             sp.ClosePopup((int)RESPONSE_POPUP.OK);
-            sp.ClosedPopUp();
+            Host.Frame(DT);
 
             start.GetComponentsInChildren<LinkSlot>()[0].ClickCallback(null);
             b.GetComponentInChildren<LinkSlot>().ClickCallback(null);

@@ -1,5 +1,4 @@
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -23,16 +22,13 @@ namespace Game.Tests
                 Assert.Single(Directory.GetFiles(Path.Combine(persistent, "MyImages"), "Robomaker_*.jpg"));
                 Host.Frame(DT);
                 Assert.Equal(Localization.getTranslation("$408$").ToUpper(), popup._txt_title.text);
-                popup.ClosedPopUp();
+                popup.ClosePopup((int)RESPONSE_POPUP.OK);
+                Host.Frame(DT);
 
                 rc.StartVideo();
-                MethodInfo render = typeof(Capture).GetMethod("OnRenderImage", BindingFlags.Instance | BindingFlags.NonPublic);
-                for (float t = 0; t < 10.1f; t += DT) {
-                    Host.Frame(DT);
-                    render.Invoke(rc.videoCapture, new object[] { null, null });
-                }
-                Assert.True(GUI_countdown.s_current.gameObject.activeSelf);
+                Run(10.1f);
                 Assert.Equal("9", GUI_countdown.s_current._tx_num.text);
+                Assert.False(GUI_countdown.s_current.gameObject.activeSelf); // closed at 10 s, its clip ended
                 Host.Frame(DT);
                 string video = Assert.Single(Directory.GetFiles(Path.Combine(persistent, "DCIM", "Camera"), "game_capturing-*.mp4"));
                 Assert.InRange(File.ReadAllLines(video).Length - 1, 148, 152);

@@ -5,7 +5,8 @@ using Xunit;
 namespace Game.Tests
 {
     // J5 from the header's BLE icon: the popup's rows, a row tapped, the wait panel, a motor packet and the battery, then
-    // disconnect from the popup (also issue 6's test of the connect job); a robot dropping out, BLE off and on.
+    // disconnect from the popup (also issue 6's test of the connect job); a robot dropping out, BLE off and on; a robot
+    // switched off after the scan.
     public class ConnectTests : EngineTest
     {
         [Fact]
@@ -66,6 +67,23 @@ namespace Game.Tests
             RobotControllerBLE.ToggleConnection();
             Host.Frame(DT);
             Assert.Equal(-45, Assert.Single(ManagerDeviceBLE.singleton().devices).rssi);
+        }
+
+        [Fact]
+        public void ARobotSwitchedOffAfterTheScanFailsToConnect()
+        {
+            Scenes.StartRemoteController(RobotType.DRAWER);
+            GUI_Main_Base.s_current.ToggleBLEConnection();
+            Host.Frame(DT);
+            Device.Robot.inRange.Clear();
+            SystemPopup.s_current.ble._cnt.GetComponentInChildren<DeviceLine>().SelectDevice();
+            GameObject wait = GUI_Main_Base.s_current.waitForConnection.gameObject;
+            Run(4.5f);
+            Assert.True(wait.transform.Find("image").gameObject.activeSelf);
+            Run(1f);
+            Assert.True(wait.transform.Find("fail").gameObject.activeSelf);
+            Assert.False(RobotControllerBLE.isConnected() || GUI_Main_Base.s_current.iconBle_on[0].activeSelf);
+            Assert.True(GUI_Main_Base.s_current.iconBle_off[0].activeSelf);
         }
     }
 }

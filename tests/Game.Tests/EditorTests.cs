@@ -46,6 +46,8 @@ namespace Game.Tests
             Host.Frame(DT);
             Assert.Null(At(5, 3));
             Assert.False(turn);
+            GUI_Crea.s_current.PencilClick();
+            Assert.False(BlockGrid.instance.deleting);
 
             Input.SetKey(KeyCode.LeftControl, true); // Ctrl+T writes the tutorial skeleton of the grid
             Input.SetKey(KeyCode.T, true);
@@ -59,7 +61,7 @@ namespace Game.Tests
             Host.Frame(DT);
             SimplePopup sp = SystemPopup.s_current.sp;
             sp.ClosePopup((int)RESPONSE_POPUP.YES);
-            sp.ClosedPopUp();
+            Host.Frame(DT);
             Host.Frame(DT);
             Assert.IsType<BloccoStart>(BlockGrid.instance.blockList.Single());
             Assert.IsType<BloccoStart>(At(0, 3));

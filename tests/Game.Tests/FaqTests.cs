@@ -32,7 +32,7 @@ namespace Game.Tests
             Assert.True(faq._btn_left.activeSelf);
 
             faq.ClosePopup(0);
-            faq.ClosedPopUp();
+            Host.Frame(DT);
             Run(DT);
             Assert.False(SystemPopup.isOpen);
         }

@@ -38,7 +38,7 @@ namespace Game.Tests
             SimplePopup sp = SystemPopup.s_current.sp;
             Assert.Equal("Tocca il bottone", sp._txt_body.text);
             sp.ClosePopup((int)RESPONSE_POPUP.OK);
-            sp.ClosedPopUp();
+            Host.Frame(DT);
             Host.Frame(DT);
             GameObject target = panel.transform.Find("target").gameObject;
             Assert.Single(Object.FindObjectsOfType<TutorialGlow>());

@@ -4,27 +4,33 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // The main menu (J3): panels, routes of the chosen robot, the back key's quit question.
+    // The main menu (J3): panels, routes of the chosen robot, the back key: to the main panel, then the quit question.
     public class MainMenuTests : EngineTest
     {
         [Fact]
         public void MakeRoutesTheRobotToTheEditorAndBackAsksToQuit()
         {
             Scenes.MainMenu();
-            Input.SetKey(KeyCode.Escape, true);
-            Run(DT);
-            Input.SetKey(KeyCode.Escape, false);
-            Run(DT);
+            Animator menu = GUI_main_menu.s_current._animator_main;
+            GUI_main_menu.s_current.MoveTo("REMOTE_CONTROLLER");
+            Assert.True(menu.GetCurrentAnimatorStateInfo(0).IsName("anim_enter_sel_controller"));
             SimplePopup sp = SystemPopup.s_current.sp;
+            for (int back = 0; back < 2; back++) {
+                Input.SetKey(KeyCode.Escape, true);
+                Run(DT);
+                Input.SetKey(KeyCode.Escape, false);
+                Run(DT);
+                Assert.True(menu.GetCurrentAnimatorStateInfo(0).IsName("anim_enter_main"));
+                Assert.Equal(back == 1, sp.gameObject.activeSelf);
+            }
             Assert.Equal("EXIT", sp._txt_title.text);
             Assert.Equal("Are you sure you want to close the app?", sp._txt_body.text);
             sp.ClosePopup((int)RESPONSE_POPUP.YES);
-            sp.ClosedPopUp();
+            Host.Frame(DT);
             Assert.True(Host.quitRequested);
 
             GUI_main_menu.s_current.MoveTo("MAKE");
             Assert.Equal("MAKE", GUI_Main_Base.s_current._txt_title.text);
-            Assert.True(GUI_main_menu.s_current._animator_main.GetCurrentAnimatorStateInfo(0).IsName("remote_controller"));
             GUI_main_menu.s_current.GoTo((int)RobotType.ELEVATOR);
             Run(DT);
             Assert.Equal("CreateFlowBlock", SceneManager.GetActiveScene().name);

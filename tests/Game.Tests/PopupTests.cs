@@ -22,7 +22,7 @@ namespace Game.Tests
             Assert.True(SystemPopup.isOpen);
 
             sp.ClosePopup((int)RESPONSE_POPUP.YES);
-            sp.ClosedPopUp();
+            Host.Frame(DT);
             Assert.Equal(RESPONSE_POPUP.YES, answer);
             Assert.False(sp.gameObject.activeSelf);
             Run(2 * DT);

@@ -27,7 +27,7 @@ namespace Game.Tests
             Host.Frame(DT);
             SimplePopup sp = SystemPopup.s_current.sp;
             sp.ClosePopup((int)RESPONSE_POPUP.YES);
-            sp.ClosedPopUp();
+            Host.Frame(DT);
             Run(0.2f);
             string dir = Path.Combine(persistent, "current_" + GUI_Crea.ROBOT);
             Assert.True(File.Exists(Path.Combine(dir, "P1.prc")) && File.Exists(Path.Combine(dir, "logic", "P1.lgc")));

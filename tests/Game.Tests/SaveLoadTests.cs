@@ -39,7 +39,7 @@ namespace Game.Tests
             SimplePopup sp = SystemPopup.s_current.sp;
             string body = sp._txt_body.text;
             sp.ClosePopup((int)rp);
-            sp.ClosedPopUp();
+            Host.Frame(DT);
             Host.Frame(DT);
             return body;
         }
@@ -78,7 +78,7 @@ namespace Game.Tests
             Assert.Equal("walk.lab", lp._cnt.GetComponentInChildren<SaveLine>()._text_name.text);
             Assert.True(File.Exists(persistent + "/programs_section/walk/walk.lab"));
             lp.SimpleClose();
-            lp.ClosedPopUp();
+            Host.Frame(DT);
 
             GUI_Crea.s_current.ResetGrid();
             Answer(RESPONSE_POPUP.YES);

@@ -1,7 +1,7 @@
 // The block editor's drivers, on the scenes the example builds (Setup.EditorScene).
 //   Editor(robot): the start, then the main menu's GoToMake for the robot's first build (MAKE_FREE).
 //   Palette(tab, name) opens a tab and gives its entry; Drop(entry, Cell(x, y)) drags it as the EventSystem does and
-//     resolves the drop (a frame); Choose(answer) picks a tooltip button and plays its close event.
+//     resolves the drop (a frame); Choose(answer) picks a tooltip button and lets it close (a frame).
 using System;
 using System.Linq;
 using UnityEngine;
@@ -51,14 +51,14 @@ namespace Game.Tests
             return block ? block.GetComponent<Block>() : null;
         }
 
-        // A button of the open tooltip (UIButtomTooltip.StartAction), then the close animation's event (UITooltip.EndClose).
+        // A button of the open tooltip (UIButtomTooltip.StartAction), then a frame for the close animation's end (EndClose).
         public static void Choose(string answer)
         {
             Transform c = UITooltip.s_current._content.transform;
             c = c.GetChild(c.childCount - 1);
             if (c.Find(answer) == null) throw new InvalidOperationException("the open tooltip has no " + answer);
             c.GetComponent<UIButtomTooltip>().StartAction(answer);
-            UITooltip.s_current.EndClose();
+            Host.Frame(Setup.DT);
         }
     }
 }

@@ -14,7 +14,7 @@ namespace Game.Tests
         static void Ok()
         {
             Popup.ClosePopup((int)RESPONSE_POPUP.OK);
-            Popup.ClosedPopUp();
+            Host.Frame(DT);
             Run(0.5f);
         }
 

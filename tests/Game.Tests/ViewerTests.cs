@@ -50,9 +50,13 @@ namespace Game.Tests
             Assert.True(SystemPopup.isOpen && light.gameObject.activeSelf);
             Assert.Equal(Localization.getTranslation("$780$"), light._txt_body.text);
 
-            // Next shows the cable, Prev goes back to step 1, the slider jumps to step 2
+            // Next fades the cable in, Prev goes back to step 1, the slider jumps to step 2
             hud.next.onClick.Invoke();
-            Run(2f);
+            Run(1.4f);
+            Material cable = line1.Find("7001").GetComponent<PART>().material;
+            Assert.InRange(cable.color.a, 0.1f, 0.9f);
+            Run(0.6f);
+            Assert.Equal(1f, cable.color.a);
             Assert.True(line1.Find("7001").gameObject.activeSelf && Near(cam.position, new Vector3(-1, 1, -2)));
             hud.prev.onClick.Invoke();
             Run(2f);
