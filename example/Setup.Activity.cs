@@ -1,6 +1,8 @@
 // The guided activities: scenes ActivityTutorial (MAKE_ACTIVITY) and ActivityProcedure (EDIT_ACTIVITY), the block editor
 // whose BlockProgramTutorial gets its glow and its tutorials, serialized scene data: tutorials[N-1] is AttivitaN, rebuilding
-// StreamingAssets/Programs/AttivitaN/AttivitaN.lab. Attivita1: start, move, a link start -> move, a turn under the move.
+// StreamingAssets/Programs/AttivitaN/AttivitaN.lab. Each: start, a block linked from it, one or two blocks under that one;
+// Attivita6: its procedure P1 made first (tap the tab, EDIT; in ActivityProcedure: IN, turn, timer; BACK), then start,
+// P1 linked, a move after P1. A tab's content is found once the tab is open: a CLICK on the tab, then a NEW_PHASE.
 // Every editor scene holds a BlockProgramTutorial: Block.EndDragR calls TutorialRuntime.Execute on every drop, which needs
 // the instance. It is disabled in CreateFlowBlock and EditProcedure (no Start, so no Init; BlockPlaced answers true while
 // disabled; GUI_Crea's exit destroys it) and enabled here, where Init handles MAKE_ACTIVITY and EDIT_ACTIVITY.
@@ -17,13 +19,24 @@ public static partial class Setup
         BlockProgramTutorial bpt = EditorScene(true);
         bpt.glow = new Material(Shader.Find("UI/Default"));
         Serialized(bpt, "tutorials", new List<TutorialAsset> {
-            Tutorial(Step(StepType.POPUP, ActionType.NONE, "", "", "$790$"),
-                Step(StepType.ACTION, ActionType.PLACE, "ElementGreen", "ActionoMove", "$791$"),
-                Step(StepType.POPUP, ActionType.NONE, "", "", "$792$"),
-                Step(StepType.ACTION, ActionType.LINK, "", "", "$793$"),
-                Step(StepType.POPUP, ActionType.NONE, "", "", "$794$"),
-                Step(StepType.ACTION, ActionType.PLACE, "ElementGreen", "ActionoTurn", "$791$")) });
+            Tutorial(Popup("$790$"), Place("Move"), Popup("$792$"), Link(), Popup("$794$"), Place("Turn")),
+            Tutorial(Popup("$795$"), Place("Turn"), Popup("$796$"), Link(), Popup("$797$"), Place("Move")),
+            Tutorial(Popup("$798$"), Place("Move"), Popup("$792$"), Link(), Popup("$799$"), Place("Arm")),
+            Tutorial(Popup("$800$"), Place("Arm"), Popup("$801$"), Link(), Popup("$802$"), Place("Move"), Popup("$803$"), Place("Turn")),
+            Tutorial(Popup("$804$"), Place("Turn"), Popup("$796$"), Link(), Popup("$797$"), Place("Move")),
+            Tutorial(Popup("$805$"), Open("cyan"), Act(ActionType.EDIT, "Tab", "tab_cyan", "$807$"),
+                Popup("$808$"), Place("Turn"), Popup("$809$"), Open("yellow"), Phase(), Act(ActionType.PLACE, "Element", "condition", "$791$"),
+                Popup("$810$"), Act(ActionType.CLICK, "Tutorial", "button_back", "$811$"),
+                Popup("$812$"), Open("cyan"), Phase(), Act(ActionType.PLACE, "Element", "P1", "$791$"), Popup("$813$"), Link(),
+                Popup("$814$"), Open("green"), Phase(), Place("Move")) });
     }
+
+    static Step Popup(string text) { return Step(StepType.POPUP, ActionType.NONE, "", "", text); }
+    static Step Phase() { return Step(StepType.NEW_PHASE, ActionType.NONE, "", "", ""); }
+    static Step Act(ActionType action, string tag, string name, string text) { return Step(StepType.ACTION, action, tag, name, text); }
+    static Step Place(string block) { return Act(ActionType.PLACE, "ElementGreen", "Actiono" + block, "$791$"); }
+    static Step Link() { return Act(ActionType.LINK, "", "", "$793$"); }
+    static Step Open(string tab) { return Act(ActionType.CLICK, "Tab", "tab_" + tab, "$806$"); }
 
     public static TutorialAsset Tutorial(params Step[] steps)
     {

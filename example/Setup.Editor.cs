@@ -6,7 +6,7 @@
 //     "move_up"); "line_rect", "slot_grid".
 //   EditorScene(tutorial): the scene's objects; tutorial enables its BlockProgramTutorial (returned).
 //   Tabs: "green" (loc_<i>: Actiono<id>), "pink" (led, sound<id>), "cyan" (P1..P4), "yellow" (condition, setcondition,
-//     diverter, end).
+//     diverter, end). Tab buttons "tab_<id>" are tagged "Tab", the cyan and yellow entries "Element" (tutorial subjects).
 using System;
 using System.Linq;
 using Game;
@@ -21,7 +21,7 @@ public static partial class Setup
     static void EditorPrefabs()
     {
         StartBlock("start").tag = "Start";
-        StartBlock("in");
+        StartBlock("in").tag = "Start"; // the tutorial disables the "Start"-tagged block: IN in ActivityProcedure
         PaletteEntry("MoveButton", Action("gb_move", GraphicBlockType.MOVE, GB_ParameterType.MOVE, typeof(MoveLogic), "up", "down", "stop"));
         PaletteEntry("TurnButton", Action("gb_turn", GraphicBlockType.TURN, GB_ParameterType.TURN, typeof(TurnLogic), "right", "left", "stop"));
         PaletteEntry("ArmButton", Action("gb_arm", GraphicBlockType.ARM, GB_ParameterType.ARM, typeof(MotorLogic), "up", "down", "stop"));
@@ -143,6 +143,7 @@ public static partial class Setup
     static SingleTab Tab(GameObject tabs, string id, int n, bool shown)
     {
         GameObject btn = Rect(tabs, "tab_" + id, 960f, 280f);
+        btn.tag = "Tab";
         btn.AddComponent<Animator>();
         btn.AddComponent<Button>();
         GameObject panel = Rect(tabs, "panel_" + id, 960f, 150f);
@@ -159,6 +160,7 @@ public static partial class Setup
     static GameObject Entry(GameObject cnt, string name, string block, GameObject grid)
     {
         GameObject e = Rect(cnt, name, 200f + 150f * cnt.transform.childCount, 150f);
+        e.tag = "Element";
         e.AddComponent<Image>();
         DraggableInstantiator di = e.AddComponent<DraggableInstantiator>();
         di.itemToIntantiate = Prefab(block).GetComponent<DraggableItem>();

@@ -109,6 +109,7 @@ namespace Tutorial
             savedNB = savedNL = 0;
 
             savedPrj = null;
+            tutorialValid = false;
             ResetTutorial();
             Destroy(instance.gameObject);
         }
@@ -185,9 +186,10 @@ namespace Tutorial
 
             if(forceEnd)
             {                                
-                // On a forced end, the project saved before the switch is put back before
-                // skipping, so the rest of the tutorial state is not rebuilt from disk.
+                // On a forced end, the project and bookmark saved before the switch are put back
+                // before skipping, so the rest of the tutorial state is not rebuilt from disk.
                 if (savedPrj != null) scheme.Project = savedPrj;
+                if (savedNB >= 0 && savedNL >= 0) scheme.Bookmark = new int[] { savedNB, savedNL };
 
                 GameObject btnBack = GetObject("Tutorial", "button_back");                            
                 if(btnBack != null)
@@ -227,9 +229,11 @@ namespace Tutorial
         public void SkipEdit()
         {
             savedPrj = scheme.Project;
+            int[] bookmark = scheme.Bookmark;
             SchemeSerializer.ReloadSingleProcedure(Application.streamingAssetsPath + "/Programs/" + ACTIVITY + "/", 0);
             SchemeSerializer.ReloadSingleProcedure(Application.streamingAssetsPath + "/Programs/" + ACTIVITY + "/", 1);
             scheme.Project = savedPrj;
+            scheme.Bookmark = bookmark;
         }
         #endregion
 
@@ -483,7 +487,7 @@ namespace Tutorial
                 to.enabled = false;
 
                 string path = Application.streamingAssetsPath + "/Programs/" + ACTIVITY + "/";
-                if (!SchemeSerializer.DeserializePrjFromDisk(path + "P" + GUI_Crea.n_EditProcedure + ".prc"))
+                if (!SchemeSerializer.DeserializePrjFromDisk(path + "P" + GUI_Crea.n_EditProcedure + ".prc", false))
                 {
                     Debug.Log("PROCEDURA TUTORIAL INESISTENTE");
                     return false;

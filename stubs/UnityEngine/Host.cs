@@ -84,13 +84,7 @@ namespace UnityEngine
                 Broadcast("LateUpdate");
                 Coroutines.Run(true);
                 AudioSource.MixFrame(dt);
-                for (int pass = 0; pass < 10; pass++)
-                {
-                    var due = _destroys.FindAll(d => d.Key <= Time._time);
-                    if (due.Count == 0) break;
-                    _destroys.RemoveAll(d => d.Key <= Time._time);
-                    foreach (var d in due) if (d.Value) DestroyNow(d.Value);
-                }
+                DestroyDue();
                 if (_pendingScene != null) LoadScene();
             }
             finally { Input.EndFrame(); }
@@ -149,6 +143,18 @@ namespace UnityEngine
             if (_scenes.TryGetValue(sceneName, out Action builder)) BuildScene(builder);
             foreach (AsyncOperation op in _loadOps) op.isDone = true;
             _loadOps.Clear();
+            DestroyDue(); // what the new scene's Awake destroyed is gone before any Start, as at the end of Unity's loading frame
+        }
+
+        static void DestroyDue()
+        {
+            for (int pass = 0; pass < 10; pass++)
+            {
+                var due = _destroys.FindAll(d => d.Key <= Time._time);
+                if (due.Count == 0) break;
+                _destroys.RemoveAll(d => d.Key <= Time._time);
+                foreach (var d in due) if (d.Value) DestroyNow(d.Value);
+            }
         }
 
         internal static void Reparented(GameObject g)

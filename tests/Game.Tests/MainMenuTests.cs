@@ -49,7 +49,7 @@ namespace Game.Tests
             Assert.Equal("Attivita2", Tutorial.BlockProgramTutorial.ACTIVITY);
             Assert.Equal("DrawerAdvanced", GUI_Crea.ROBOT);
 
-            SceneManager.LoadScene("scenes/MainMenu");
+            GUI_Crea.ExitMainMenu();
             Run(DT);
             GUI_main_menu.s_current.MoveTo("BUILD");
             GUI_main_menu.s_current.GoTo((int)RobotType.FREE);

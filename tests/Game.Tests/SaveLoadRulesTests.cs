@@ -33,11 +33,17 @@ namespace Game.Tests
             Assert.NotEqual(saved, File.ReadAllBytes(file));
         }
 
-        // Leaving for the main menu saves current_<ROBOT>/current.lab; entering again rebuilds it, a motor stop as stop.
+        // Leaving for the main menu saves current_<ROBOT>/current.lab, also after an activity left before its end; entering
+        // again rebuilds it, a motor stop as stop.
         [Fact]
         public void TheWorkingProgramIsRestoredOnEnteringTheEditor()
         {
-            Scenes.Editor(RobotType.ELEVATOR);
+            Scenes.MainMenu();
+            Scenes.Learn(RobotType.ELEVATOR);
+            GUI_Crea.ExitMainMenu();
+            Run(0.1f);
+            GUI_main_menu.s_current.GoToMake();
+            Run(0.1f);
             Scenes.Drop(Scenes.Palette("green", "ActionoMove"), Scenes.Cell(1, 3));
             Scenes.Choose("move_down");
             Block motor = Scenes.Drop(Scenes.Palette("green", "ActionoMotorLine"), Scenes.Cell(4, 5));

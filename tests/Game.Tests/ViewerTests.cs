@@ -80,6 +80,33 @@ namespace Game.Tests
             Assert.True(player == null && GUI_main_menu.s_current != null);
         }
 
+        // Every build of the start's robot descriptions, from the menu's BUILD: its model loads and the HUD shows.
+        [Fact]
+        public void EveryBuildReachesItsHud()
+        {
+            Scenes.MainMenu();
+            foreach (var (robot, answer, build, steps) in new[] { (RobotType.DRAWER, RESPONSE_POPUP.OK, "DrawerBase", "/4"),
+                (RobotType.DRAWER, RESPONSE_POPUP.SELECT_B, "DrawerAdvanced", "/2"), (RobotType.ELEVATOR, RESPONSE_POPUP.OK, "ElevatorBase", "/2"),
+                (RobotType.ELEVATOR, RESPONSE_POPUP.SELECT_B, "ElevatorAdvanced", "/2"), (RobotType.ANALYZER, RESPONSE_POPUP.OK, "AnalyzerBase", "/2"),
+                (RobotType.ANALYZER, RESPONSE_POPUP.SELECT_B, "AnalyzerAdvanced", "/2"), (RobotType.FREE, RESPONSE_POPUP.NONE, "Free", "/2") })
+            {
+                GUI_main_menu.s_current.MoveTo("BUILD");
+                GUI_main_menu.s_current.GoTo((int)robot);
+                if (robot != RobotType.FREE) SystemPopup.current.selp.SelectionInPopup((int)answer);
+                Run(1.6f);
+                Assert.Equal(build, LoaderModelTimeline.MODEL_SELECTED);
+                Assert.Equal(1f, LoaderModelTimeline.loadingProgress);
+                HUDPlayer hud = PlayerModelTimeline.s_current.hud;
+                Assert.True(hud.gameObject.activeSelf && Object.FindObjectOfType<GUI_Loading>() == null);
+                Assert.Equal(steps, hud.totalStep.text);
+                Input.SetKey(KeyCode.Escape, true);
+                Run(0.1f);
+                Input.SetKey(KeyCode.Escape, false);
+                Run(0.1f);
+                Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+            }
+        }
+
         [Fact]
         public void StepPositionsSlideTraslatingPartsAndFadeFadingOnes()
         {
