@@ -18,7 +18,6 @@ namespace Game.Tests
             Run(0.1f);
             SimplePopup sp = SystemPopup.s_current.sp;
             sp.ClosePopup((int)RESPONSE_POPUP.OK);
-            sp.ClosedPopUp();
             Run(0.5f);
         }
 
