@@ -63,7 +63,9 @@ public static partial class Setup
 
         GameObject scroll = Rect(canvas, "GridScroll", 960f, 700f);
         ScrollRect sr = scroll.AddComponent<ScrollRect>();
-        scroll.AddComponent<PinchZoom>().canvas = cv;
+        PinchZoom pz = scroll.AddComponent<PinchZoom>();
+        pz.canvas = cv;
+        pz.zoomSpeed = 0.001f;
         GameObject content = Rect(scroll, "Content", 960f, 700f);
         sr.content = (RectTransform)content.transform;
         GameObject g = Rect(content, "Grid", 960f, 700f);

@@ -116,12 +116,16 @@ public static partial class Setup
         ViewerPrefabs();
     }
 
-    // The first scene: the Localization object (with the UI sounds pool) and the permission requests.
+    // The first scene: the Localization object (with the UI sounds pool and its clips) and the permission requests.
     public static void FirstScene()
     {
         GameObject l = new GameObject("Localization");
         l.AddComponent<Localization>().stores = new[] { Store("Italiano", "it", "it", "it"), Store("English", "en", "en", "gb") };
-        l.AddComponent<TORDAZA.Sounds>();
+        TORDAZA.Sounds sounds = l.AddComponent<TORDAZA.Sounds>();
+        // blank placeholder clips under every name src plays
+        foreach (string n in new[] { "Alert", "BLE_switch_on", "BLE_switch_off", "Build_01", "Build_02", "Build_Special_01", "Build_Special_02",
+            "Button", "Cancel", "slide", "Camera_start", "Camera_stop", "Click_photo" })
+            sounds.clips.SafeAdd(n, AudioClip.Create(n, 4410, 1, 44100, false));
         new GameObject("AndroidPermissions").AddComponent<AndroidPermissions>().permissions = new[] {
             "android.permission.ACCESS_COARSE_LOCATION", "android.permission.RECORD_AUDIO", "android.permission.CAMERA", "android.permission.WRITE_EXTERNAL_STORAGE" };
     }

@@ -114,6 +114,8 @@ namespace Game.Tests
                 GUI_Crea.s_current.ReturMainMenu();
                 Run(0.1f);
             }
+            // Attivita6's skip reloaded both of its procedures, each under its own name
+            Assert.Equal(new[] { "P1", "P2" }, GUI_Crea.procedureNames.Take(2));
         }
 
         // Attivita6: P1 first. Its EDIT step opens ActivityProcedure on the stored P1, rebuilt step by step; BACK returns to

@@ -1,5 +1,7 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -43,7 +45,12 @@ namespace Game.Tests
         public void LearnAsksForTheActivityAndBuildOpensTheViewer()
         {
             Scenes.MainMenu();
+            // the robots with a picture show it at full scale; FREE has none: the placeholder at half scale, hidden in LEARN
+            Transform[] panels = Enumerable.Range(0, 4).Select(i => GUI_main_menu.s_current._panel_robot.transform.Find("sel robot_" + i)).ToArray();
+            Assert.Equal(new[] { 1f, 1f, 1f, 0.5f }, panels.Select(p => p.Find("robot/image").localScale.x));
+            Assert.Equal("work_in_progress", panels[3].Find("robot/image").GetComponent<Image>().sprite.name);
             GUI_main_menu.s_current.MoveTo("LEARN");
+            Assert.Equal(new[] { true, true, true, false }, panels.Select(p => p.gameObject.activeSelf));
             GUI_main_menu.s_current.GoTo((int)RobotType.DRAWER);
             SelectPopup selp = SystemPopup.s_current.selp;
             Assert.Equal("SELECT THE ACTIVITY", selp._txt_title.text);
