@@ -3,7 +3,7 @@ using UnityEngine;
 namespace Game
 {
 	/// <summary>
-	/// Terminal block: placement is always allowed, and SetNext and LinkCreated ignore their
+	/// Terminal block: placement needs only an empty cell, and SetNext and LinkCreated ignore their
 	/// arguments.
 	/// </summary>
 	public class BloccoEnd : Block
@@ -32,8 +32,8 @@ namespace Game
 
 		public override bool CanPlace(int x, int y)
 		{
-			// No emptiness or neighbour check is made.
-			return true;
+			// Only an empty cell is checked; no neighbour check is made.
+			return BlockGrid.instance.IsEmpty(x, y);
 		}
 
 		public override void Place(int x, int y)

@@ -61,8 +61,8 @@ namespace Game {
 			LogicBlock[] l = new LogicBlock [blocks.Length+1];
       l[0] = LogicBlockInChildren()[0]; // Condition
 			for(int i = 0; i < blocks.Length; i++) {
-        // Output order is yes first, then no.
-        l[i+1] = blocks[i].GetComponent<LogicBlock>(); // Yes-No (Da 1 a N)
+        // Output order is yes first, then no; an unlinked exit stays null, which ends the program.
+        l[i+1] = blocks[i] == null ? null : blocks[i].GetComponent<LogicBlock>(); // Yes-No (Da 1 a N)
       }
 			Setup (l);
 		}

@@ -17,7 +17,7 @@ namespace Game
 
 		public XDDOPtionData( SoundSource ss )
 		{
-			text = ss.short_name;
+			text = Localization.getTranslation( ss.short_name );
 			_id = ss.id;
 		}
 	}

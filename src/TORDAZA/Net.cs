@@ -117,8 +117,8 @@ namespace TORDAZA{
 					packet_stream.Position = 0;
 					stream.Read(temp, 0, 4);
 					int n=Maths.PACK4(temp, 0);
-					stream.Read(packet, 0, n);
 					packet_stream.SetLength( n );
+					stream.Read(packet, 0, n);
 					target=binary_formatter.Deserialize(packet_stream);
 				}catch(UnauthorizedAccessException){
 					UnityEngine.Debug.Log("Exception streaming and Serializing on Net");

@@ -84,6 +84,11 @@ namespace Game.Tests
             Assert.Null(Scenes.Drop(Scenes.Palette("yellow", "condition"), Scenes.Cell(3, 4)));
             Assert.IsType<BloccoVerde>(Scenes.Drop(Scenes.Palette("green", "ActionoTurn"), Scenes.Cell(3, 4)));
             Assert.Same(red, At(2, 3));
+
+            // the end block needs only an empty cell: not the start's
+            Assert.Null(Scenes.Drop(Scenes.Palette("yellow", "end"), Scenes.Cell(0, 3)));
+            Assert.IsType<BloccoStart>(At(0, 3));
+            Assert.IsType<BloccoEnd>(Scenes.Drop(Scenes.Palette("yellow", "end"), Scenes.Cell(5, 5)));
         }
 
         [Fact]

@@ -85,16 +85,21 @@ namespace Game.Tests
             Timer(2, 3);
             GameObject[] exits = Place("yellow", "diverter", 3, 3, "controllerdiv_pression").GetComponent<GBDiverterBlock>()._exits;
             Link(exits[0], Place("pink", "led", 5, 1, "led_fix"));
-            Link(exits[1], Place("green", "ActionoTurn", 5, 5, "turn_right"));
             const string turnRight = "M2,255,250,1,255,250";
+            // the no exit unlinked: yes still runs, no ends the program
             robot.button = 1;
             GUI_Crea.s_current.StartScheme();
             string yes = string.Join(" ", Watch(robot, 1.2f));
             GUI_Crea.s_current.StopScheme();
             robot.button = 0;
             GUI_Crea.s_current.StartScheme();
+            string end = string.Join(" ", Watch(robot, 1.2f));
+            Assert.True(yes.Contains(":L3"), yes);
+            Assert.True(!end.Contains(":L3") && !LogicBlockManager.isPlaying, end);
+
+            Link(exits[1], Place("green", "ActionoTurn", 5, 5, "turn_right"));
+            GUI_Crea.s_current.StartScheme();
             string no = string.Join(" ", Watch(robot, 1.2f));
-            Assert.True(yes.Contains(":L3") && !yes.Contains(turnRight), yes);
             Assert.True(no.Contains(turnRight) && !no.Contains(":L3"), no);
         }
     }

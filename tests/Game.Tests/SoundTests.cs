@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -43,7 +44,7 @@ namespace Game.Tests
             Scenes.ConnectRobot();
             GUI_remote_controller rc = GUI_remote_controller.s_current;
             AudioSource source = PlayerRobot.s_current.GetComponent<RobotControllerBLE>().BLEBot.GetComponent<AudioSource>();
-            Assert.Equal(3, rc._dp_sound.options.Count);
+            Assert.Equal(new[] { "Siren", "Horn", "Laugh" }, rc._dp_sound.options.Select(o => o.text));
             rc._dp_sound.value = 1;
             rc.GUI_PlaySound();
             Assert.Equal("horn", source.clip.name);

@@ -52,7 +52,7 @@ namespace Game.Tests
                 // the node leaves and the server goes on; back under its name, it gets a byte packet and a serialized one
                 Net.Node robot = nodes["robot".GetHashCode()];
                 server.Let(Net.SEND, 3, new byte[] { 5, 6 }, 0, 2);
-                server.Serialize(Net.SEND, 4, "Drawer");
+                Net.Packet drawer = server.Serialize(Net.SEND, 4, "Drawer");
                 Net.node.socket.Close();
                 for (int i = 0; i < 200 && robot.last_disconnection == 0; i++) { server.ListenAsServer(); Thread.Sleep(5); }
                 Assert.NotEqual(0, robot.last_disconnection);
@@ -66,6 +66,13 @@ namespace Game.Tests
                 }
                 Assert.Equal(new byte[] { 5, 6 }, bytes.buffer.Take(2));
                 Assert.Equal("Drawer", obj.target);
+
+                // one more small object is on its way, then a larger one: the node reads both, the larger whole
+                server.ListenAsServer();
+                drawer.target = "Drawer, Elevator, Analyzer";
+                server.ListenAsServer();
+                for (int i = 0; i < 200 && (string)obj.target != "Drawer, Elevator, Analyzer"; i++) { again.Communication(Net.node.stream, Net.now(), true); Thread.Sleep(5); }
+                Assert.Equal("Drawer, Elevator, Analyzer", obj.target);
             }
             finally { server.Close(); client.Close(); again.Close(); }
         }
