@@ -272,14 +272,17 @@ namespace BLE
         }
 
         /// <summary>
-        /// Pending writes are discarded; a write already in flight still produces an ACK, which
-        /// then finds an empty queue.
+        /// Pending writes are discarded; a write already in flight still produces an ACK, so it
+        /// stays at the head for that ACK to pop.
         /// </summary>
         public static void ClearWriteCommands()
         {
-            commands.Clear();
-            uuidCommands.Clear();
-            peripheralCommands.Clear();
+            if (commands.Count > 1)
+            {
+                commands.RemoveRange(1, commands.Count - 1);
+                uuidCommands.RemoveRange(1, uuidCommands.Count - 1);
+                peripheralCommands.RemoveRange(1, peripheralCommands.Count - 1);
+            }
         }
 
 

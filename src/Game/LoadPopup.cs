@@ -155,8 +155,8 @@ namespace Game
 			_file_info_selected = _info_save_files[n_line];
 			string s_tmp = _file_info_selected.Name;
 			string[] s_split = s_tmp.Split('.');
-			// Only the part before the first dot is kept, so "a.b.lab" shows as "a".
-			s_tmp = s_split[0];
+			// Only the extension is dropped, so "a.b.lab" shows as "a.b".
+			s_tmp = string.Join(".", s_split, 0, s_split.Length - 1);
 			_if_name_file.text = s_tmp;
 		}
 
@@ -180,9 +180,9 @@ namespace Game
         {
 			if (rp == RESPONSE_POPUP.YES && _file_info_selected != null)
 			{
-                // The folder name comes from the file name before the first dot, which matches how
+                // The folder name is the file name without its extension, which matches how
                 // SaveFile names the .lab after its folder.
-                string file_name = _file_info_selected.Name.Split('.')[0];
+                string file_name = Path.GetFileNameWithoutExtension(_file_info_selected.Name);
                 SchemeSerializer.DeleteProjectFolder(file_name);
 
                 _file_info_selected = null;

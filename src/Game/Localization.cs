@@ -41,7 +41,7 @@ namespace Game
 				language_info = language_manager.GetCultureInfo(lang);				
 			}
 
-			if (language_info==null) {
+			if (language_info==null && lang!=null) {
 				language_info = language_manager.GetCultureInfo(lang.Substring(0,2));
 			}
 
@@ -89,9 +89,9 @@ namespace Game
 				setLanguage(NO_SET_LANGUAGE);
 			}
 
-			// This also runs after a saved index is loaded, so the first store with the same
-			// language code replaces it.
-			for (int i=0; i<stores.Length; i++) {
+			// This also runs after a saved index is loaded, so a saved store whose language fell
+			// back to another is replaced by the first store with the language in use.
+			for (int i=0; i<stores.Length && stores[storeSelected].codeLang!=language; i++) {
 				if (stores[i].codeLang==language) {
 					storeSelected = i;
 					break;

@@ -101,13 +101,13 @@ namespace Game
 
         void Update()
         {
-            // Fires the callback while moving into the named state; this can run on more than one
-            // frame of the transition.
+            // Fires the callback once while moving into the named state; it is then cleared, so
+            // later frames of the transition and ClosedPopUp do not fire it again.
             if (_anim.IsInTransition(0))
             {
                 if (_anim.GetNextAnimatorStateInfo(0).IsName(" animController.stateA"))
                 {
-                    if (_callback_popup != null) { _callback_popup(_last_rp); }
+                    if (_callback_popup != null) { _callback_popup(_last_rp); _callback_popup = null; }
                     Debug.Log(" -- Update --");
                 }
             }

@@ -22,6 +22,15 @@ namespace Game.Tests
             Assert.Equal(m[1], robot.motorsOut);
             Host.Frame(DT);
             Assert.Equal(m[2], robot.motorsOut);
+            // a disconnect drops the pending writes while m[2] is in flight: the next ones still wait for its ACK
+            BLEController.ClearWriteCommands();
+            BLEController.WriteCommand(robot.address, Device.Robot.MOTORS_OUT, m[0]);
+            BLEController.WriteCommand(robot.address, Device.Robot.MOTORS_OUT, m[1]);
+            Assert.Equal(m[2], robot.motorsOut);
+            Host.Frame(DT);
+            Assert.Equal(m[0], robot.motorsOut);
+            Host.Frame(DT);
+            Assert.Equal(m[1], robot.motorsOut);
         }
 
         [Fact]

@@ -72,11 +72,11 @@ namespace Game.Tests
             GUI_Main_Base.s_current.Save_Build();
             LoadPopup lp = SystemPopup.s_current.lp;
             Assert.True(lp.gameObject.activeSelf && lp._btn_save.activeSelf && lp._if_name_file.enabled);
-            lp._if_name_file.text = "walk";
+            lp._if_name_file.text = "walk.v2";
             lp.CallSaveGame();
             Answer(RESPONSE_POPUP.OK);
-            Assert.Equal("walk.lab", lp._cnt.GetComponentInChildren<SaveLine>()._text_name.text);
-            Assert.True(File.Exists(persistent + "/programs_section/walk/walk.lab"));
+            Assert.Equal("walk.v2.lab", lp._cnt.GetComponentInChildren<SaveLine>()._text_name.text);
+            Assert.True(File.Exists(persistent + "/programs_section/walk.v2/walk.v2.lab"));
             lp.SimpleClose();
             Host.Frame(DT);
 
@@ -87,7 +87,7 @@ namespace Game.Tests
             GUI_Main_Base.s_current.Load_Build();
             Assert.True(lp._btn_load.activeSelf && !lp._if_name_file.enabled);
             lp._cnt.GetComponentInChildren<SaveLine>().SelectFile();
-            Assert.Equal("walk", lp._if_name_file.text);
+            Assert.Equal("walk.v2", lp._if_name_file.text);
             lp.CallLoadGame();
             Run(0.2f);
             Assert.Equal(program, Program());
@@ -96,7 +96,7 @@ namespace Game.Tests
             GUI_Main_Base.s_current.Load_Build();
             lp._cnt.GetComponentInChildren<SaveLine>().CancelFile();
             Answer(RESPONSE_POPUP.YES);
-            Assert.False(Directory.Exists(persistent + "/programs_section/walk"));
+            Assert.False(Directory.Exists(persistent + "/programs_section/walk.v2"));
             Assert.Null(lp._cnt.GetComponentInChildren<SaveLine>());
         }
     }

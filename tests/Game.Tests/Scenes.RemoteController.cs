@@ -20,7 +20,8 @@ namespace Game.Tests
             ManagerDeviceBLE.onDisconnectionDone = null;
             ManagerDeviceBLE.onPeripheralScanDone = null;
             foreach (FieldInfo f in typeof(BLEControllerEventHandler).GetFields(S)) f.SetValue(null, null);
-            BLEController.ClearWriteCommands();
+            foreach (string q in new[] { "commands", "uuidCommands", "peripheralCommands" })
+                ((System.Collections.IList)typeof(BLEController).GetField(q, S).GetValue(null)).Clear();
             typeof(RobotControllerBLE).GetField("DEVICE", S).SetValue(null, null);
         }
 

@@ -55,5 +55,36 @@ namespace Game.Tests
             Assert.Equal("en", Localization.getLanguage());
             Assert.Equal("Drawer", RobotNames()[0]);
         }
+
+        [Fact]
+        public void AKeptStoreSharingItsLanguageWithAnotherStaysChosen()
+        {
+            PlayerPrefs.SetInt("langSelected", 2);
+            Setup.Prefabs();
+            Host.BuildScene(() => {
+                Setup.FirstScene();
+                Localization l = UnityEngine.Object.FindObjectOfType<Localization>();
+                l.stores = l.stores.Concat(new[] { new Localization.Store { name = "English (US)", codeStore = "us", codeLang = "en", codeFlag = "us" } }).ToArray();
+            });
+            Assert.Equal("en", Localization.getLanguage());
+            Assert.Equal(2, Localization.store);
+            Assert.Equal("us", Localization.codeFlag());
+        }
+
+        [Fact]
+        public void AnUnsupportedDeviceLanguageFallsBackToItalian()
+        {
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            Setup.Start();
+            Run(0.5f);
+            Assert.Equal("it", Localization.getLanguage());
+            UnityEngine.Object.FindObjectOfType<Flag>().OpenPopupLanguage();
+            Run(0.5f);
+            UnityEngine.Object.FindObjectOfType<Dropdown>().value = 1;
+            Assert.Equal("en", Localization.getLanguage());
+            Localization.setLanguage(null);
+            Assert.Equal("it", Localization.getLanguage());
+            Assert.Equal("Disegnatore", RobotNames()[0]);
+        }
     }
 }
