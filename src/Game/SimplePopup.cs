@@ -212,8 +212,8 @@ namespace Game
         public virtual void ClosedPopUp()
         {
             Debug.Log("ClosedPopUp " + _txt_title.text);
-            // The action response fires only for a real answer, while the queue callback always
-            // fires so the queue moves on even on NONE.
+            // The action response fires only for a real answer, while the queue callback fires
+            // unless Update already did, so the queue moves on even on NONE.
             if (_action_response != null && _last_rp != RESPONSE_POPUP.NONE) { _action_response(_last_rp); }
             if (_callback_popup != null) { _callback_popup(_last_rp); }
             _last_rp = RESPONSE_POPUP.NONE;
