@@ -121,6 +121,7 @@ namespace Game {
             oldTouchPos0 = touch0.position;
             break;
 
+          case TouchPhase.Stationary:
           case TouchPhase.Ended:
             dragValue = Vector2.zero;
             break;
@@ -131,8 +132,8 @@ namespace Game {
         TOUCH touch0 = touches[0];
         TOUCH touch1 = touches[1];
 
-        // Lifting the first finger resets pinch to neutral 1.
-        if (touch0.phase == TouchPhase.Ended || touch0.phase == TouchPhase.Canceled) {
+        // Lifting either finger resets pinch to neutral 1.
+        if (touch0.phase == TouchPhase.Ended || touch0.phase == TouchPhase.Canceled || touch1.phase == TouchPhase.Ended || touch1.phase == TouchPhase.Canceled) {
           pinchValue = 1.0f;
         } else {
 

@@ -413,8 +413,8 @@ namespace Game
 			return (ON - OFF);
 		}
 		public static bool CheckTouch() {
-			// Throws when no device is connected. There is no null check here, unlike the other
-			// accessors.
+			if (DEVICE == null)
+				return false;
 			return DEVICE.ButtonValue()!=0;
 		}
 		public static int[] GetLeds() {

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // J6: the robot's SENSOR and BUTTON notifications come out of the IR checks, the touch, the battery notches and the IR light.
+    // J6: the robot's SENSOR and BUTTON notifications come out of the IR checks, the touch (none once the robot drops), the battery notches and the IR light.
     public class SensorTests : EngineTest
     {
         [Fact]
@@ -29,6 +29,12 @@ namespace Game.Tests
             Assert.Equal(0, RobotControllerBLE.CheckVisibilityIR(0));
             Assert.False(RobotControllerBLE.CheckTouch() || light.activeSelf);
             Assert.Equal("1000", Lit());
+
+            // a dropped robot reads as not touched
+            robot.button = 1;
+            robot.Drop();
+            Host.Frame(DT);
+            Assert.False(RobotControllerBLE.CheckTouch());
         }
     }
 }

@@ -111,6 +111,54 @@ namespace Game.Tests
             }
         }
 
+        // One finger drags the orbit and stops it when it rests; two fingers pinch the zoom and stop it when one lifts.
+        [Fact]
+        public void DragAndPinchMoveTheCameraOnlyWhileTheFingersMove()
+        {
+            Scenes.MainMenu();
+            GUI_main_menu.s_current.MoveTo("BUILD");
+            GUI_main_menu.s_current.GoTo((int)RobotType.DRAWER);
+            SystemPopup.current.selp.SelectionInPopup((int)RESPONSE_POPUP.OK);
+            Run(1.6f);
+            Transform cam = PlayerModelTimeline.s_current.cameraActive.transform;
+            Touch At(float x, float y, TouchPhase phase) { return new Touch { position = new Vector2(x, y), phase = phase }; }
+
+            // the camera reads INPUT's touches of the frame before
+            Input.SetTouches(At(500, 500, TouchPhase.Began));
+            Host.Frame(DT);
+            Input.SetTouches(At(520, 500, TouchPhase.Moved));
+            Host.Frame(DT);
+            Input.SetTouches(At(540, 500, TouchPhase.Moved));
+            Host.Frame(DT);
+            Input.SetTouches(At(540, 500, TouchPhase.Stationary));
+            Host.Frame(DT);
+            Vector3 moved = cam.position;
+            Assert.False(Near(moved, new Vector3(0, 2, -4)));
+            Run(0.5f);
+            Assert.True(Near(cam.position, moved));
+            Input.SetTouches(At(540, 500, TouchPhase.Ended));
+            Host.Frame(DT);
+
+            Input.SetTouches(At(400, 500, TouchPhase.Began), At(600, 500, TouchPhase.Began));
+            Host.Frame(DT);
+            Input.SetTouches(At(399, 500, TouchPhase.Moved), At(601, 500, TouchPhase.Moved));
+            Host.Frame(DT);
+            Input.SetTouches(At(398, 500, TouchPhase.Moved), At(602, 500, TouchPhase.Moved));
+            Host.Frame(DT);
+            Input.SetTouches(At(398, 500, TouchPhase.Stationary), At(602, 500, TouchPhase.Ended));
+            Host.Frame(DT);
+            Vector3 pinched = cam.position;
+            Assert.False(Near(pinched, moved));
+            Input.SetTouches(At(398, 500, TouchPhase.Stationary));
+            Host.Frame(DT);
+            Input.SetTouches(At(398, 500, TouchPhase.Stationary), At(602, 500, TouchPhase.Began));
+            Host.Frame(DT);
+            Input.SetTouches(At(398, 500, TouchPhase.Stationary), At(602, 500, TouchPhase.Stationary));
+            Run(0.5f);
+            Assert.True(Near(cam.position, pinched));
+            Input.SetTouches();
+        }
+
         [Fact]
         public void StepPositionsSlideTraslatingPartsAndFadeFadingOnes()
         {
