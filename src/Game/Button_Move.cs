@@ -75,7 +75,7 @@ namespace Game {
 
         public void OnPointerUp(PointerEventData eventData) {
 
-            if (but != null && !but.interactable) return;
+            if (but != null && !but.interactable && !this.click) return;
 
             if (this.click) {
 
@@ -88,7 +88,7 @@ namespace Game {
         }
 
         public void OnPointerExit(PointerEventData eventData) {
-            if (but != null && !but.interactable) return;
+            if (but != null && !but.interactable && !this.click) return;
 
             // Leaving the button counts as a release, so the held action stops when the finger
             // slides off.
@@ -124,7 +124,7 @@ namespace Game {
 
         /// <summary>
         /// Interactable follows the connection every frame. While disconnected, the handlers above
-        /// return early.
+        /// return early, except the release of a press already held.
         /// </summary>
         void Update() {
             if (RobotControllerBLE.isConnectionReady()) {

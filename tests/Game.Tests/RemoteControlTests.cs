@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // J7: the panels the robot asks for, a held move button, its release, the debug motors, a LED mode, the exit to
+    // J7: the panels the robot asks for, a held move button, its release (also while the robot is away), the debug motors, a LED mode, the exit to
     // the main menu, refused while a video records; the free robot's single-motor panel.
     public class RemoteControlTests : EngineTest
     {
@@ -42,6 +42,28 @@ namespace Game.Tests
             Assert.Equal(0, robot.led);
             Run(0.7f);
             Assert.NotNull(Object.FindObjectOfType<GUI_main_menu>());
+        }
+
+        // A hold released while the robot is away ends there: nothing repeats once it is back, and the next press drives.
+        [Fact]
+        public void AHoldReleasedWhileTheRobotIsAwayEndsThere()
+        {
+            Scenes.StartRemoteController(RobotType.DRAWER);
+            Device.Robot robot = Scenes.ConnectRobot();
+            GUI_remote_controller rc = GUI_remote_controller.s_current;
+            Button_Move up = rc._move_motor.transform.Find("up").GetComponent<Button_Move>();
+            Button_Move down = rc._move_motor.transform.Find("down").GetComponent<Button_Move>();
+            up.OnPointerDown(null);
+            robot.Drop();
+            Run(0.1f);
+            Assert.False(up.but.interactable);
+            up.OnPointerUp(null);
+            Scenes.ConnectRobot();
+            robot.motorsOut = null;
+            Run(1.05f);
+            Assert.Null(robot.motorsOut);
+            down.OnPointerDown(null);
+            Assert.Equal(new byte[] { 1, 255, 250, 2, 255, 250 }, robot.motorsOut);
         }
 
         [Fact]
