@@ -3,8 +3,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // J7: the panels the robot asks for, a held move button, its release (also while the robot is away), the debug motors, a LED mode, the exit to
-    // the main menu, refused while a video records; the free robot's single-motor panel.
+    // J7: the panels the robot asks for, a held move button, its release (also while the robot is away), the debug
+    // motors, a LED mode, the exit to the main menu, refused while a video records; the free robot's single-motor panel.
     public class RemoteControlTests : EngineTest
     {
         [Fact]
