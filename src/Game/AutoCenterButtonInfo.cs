@@ -22,7 +22,7 @@ namespace Game {
 
 		void AutoResize() {
 			float totalWidth = img.preferredWidth + 20f + text.preferredWidth;
-			Vector2 sizeDeltaText = text.rectTransform.sizeDelta;
+			Vector2 sizeDeltaText = new Vector2(text.preferredWidth, text.rectTransform.sizeDelta.y);
 
 			if(totalWidth > limit.sizeDelta.x) {
 				sizeDeltaText.x = limit.sizeDelta.x - 20f - img.preferredWidth;
@@ -36,8 +36,8 @@ namespace Game {
 			img.rectTransform.anchoredPosition = new Vector2(nextPosX + img.preferredWidth/2f, 0f);
 
 			nextPosX += img.preferredWidth + 20f;
-			text.rectTransform.anchoredPosition = new Vector2(nextPosX + text.preferredWidth/2f, 0f);
-			text.rectTransform.sizeDelta = new Vector2(text.preferredWidth, sizeDeltaText.y);
+			text.rectTransform.anchoredPosition = new Vector2(nextPosX + sizeDeltaText.x/2f, 0f);
+			text.rectTransform.sizeDelta = sizeDeltaText;
 		}
 
 		void OnDestroy() {

@@ -44,7 +44,11 @@ namespace Game.Tests
             Assert.Equal("Disegnatore", RobotNames()[0]);
             UnityEngine.Object.FindObjectOfType<Flag>().OpenPopupLanguage();
             Run(0.5f);
+            Text title = GUI_Main_Base.s_current._txt_title;
+            title.fontSize = 400; // "MAKE" 800 wide, more than its 800 bar less the 20 gap
             UnityEngine.Object.FindObjectOfType<Dropdown>().value = 1;
+            Assert.Equal(new Vector2(780f, 100f), title.rectTransform.sizeDelta);
+            Assert.Equal(10f, title.rectTransform.anchoredPosition.x);
             Assert.Equal("Exit", Localization.getTranslation("$999998$Uscita"));
             Assert.Equal(new[] { "Drawer", "Elevator", "Analyzer", "Free" }, RobotNames());
             Assert.Equal("gb", Localization.codeFlag());
