@@ -47,7 +47,7 @@ namespace Game {
 
 					key = s[1];				
 					curLine = input.ReadLine();
-					string text = curLine.Replace("\t", string.Empty).Replace("<value>", string.Empty).Replace("</value>", string.Empty);
+					string text = curLine.Replace("\t", string.Empty).Replace("<value>", string.Empty).Replace("</value>", string.Empty).Replace("&lt;", "<").Replace("&gt;", ">").Replace("&amp;", "&");
 					if (text==value) {
 						input.Close();
 						return key;
@@ -84,7 +84,7 @@ namespace Game {
 		public static void AddValue(string key, string value) {			
 			string tosave = "\t"+"<data name=\""+key+"\" xml:space=\"preserve\">";  			
         	lines.Add(tosave);
-        	tosave = "\t\t"+"<value>"+value+"</value>";  			
+        	tosave = "\t\t"+"<value>"+value.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;")+"</value>";  			
         	lines.Add(tosave);
         	lines.Add("\t"+"</data>");        	        	
 		}
