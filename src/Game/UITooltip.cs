@@ -91,7 +91,8 @@ namespace Game
         }
 
 	/// <summary>
-	/// Places the tooltip in screen pixels; canvas sizes are multiplied by scaleFactor. Returns
+	/// Places the tooltip in screen pixels; canvas sizes are multiplied by scaleFactor, while the
+	/// reference's bounds already carry it through lossyScale. Returns
 	/// true when it sits below the reference with the up pointer, false when it moves above.
 	/// </summary>
 	public bool SetupPosition(GameObject go){
@@ -108,9 +109,9 @@ namespace Game
 	        pos.z = 0;
 	        // Moves x from the reference's pivot to its horizontal centre. Example: pivot.x 0,
 	        // width 100, scale 1 gives +50.
-	        pos.x = pos.x - bounds.x * pivot.x * scale_factor + bounds.x * 0.5f * scale_factor;
+	        pos.x = pos.x - bounds.x * pivot.x + bounds.x * 0.5f;
 
-	        float y = pos.y - bounds.y * pivot.y * scale_factor - _up.transform.GetComponent<RectTransform>().sizeDelta.y * scale_factor;
+	        float y = pos.y - bounds.y * pivot.y - _up.transform.GetComponent<RectTransform>().sizeDelta.y * scale_factor;
 	        bool IS_UP = true;
 	        float pointy = _up_y;
 	        Transform pointer_t = null;
@@ -118,7 +119,7 @@ namespace Game
 	        // Too little room below, measured against the full tooltip height, so the tooltip goes
 	        // above the reference.
 	        if (y < sizet.y * scale_factor) {
-	            y = pos.y + bounds.y * pivot.y * scale_factor + sizet.y * scale_factor + _down.transform.GetComponent<RectTransform>().sizeDelta.y * scale_factor;
+	            y = pos.y + bounds.y * pivot.y + sizet.y * scale_factor + _down.transform.GetComponent<RectTransform>().sizeDelta.y * scale_factor;
 	            IS_UP = false;
 	            pointer_t = _down.transform;
 	            pointy = _down_y;
