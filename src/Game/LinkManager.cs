@@ -84,8 +84,8 @@ namespace Game {
         Debug.Log((object) "NON COMPATIBILI");
       }
       else {
-        // A start slot that already has a link, or a target that already receives one, is refused.
-        if (!LinkManager.recreating && (LinkManager.activeLinks.ContainsKey(LinkManager.startSlot) || LinkManager.activeLinks.ContainsValue(slot)))
+        // A slot that already has a link, clicked first or second, is refused.
+        if (!LinkManager.recreating && (LinkManager.activeLinks.ContainsKey(LinkManager.startSlot) || LinkManager.activeLinks.ContainsValue(LinkManager.startSlot) || LinkManager.activeLinks.ContainsKey(slot) || LinkManager.activeLinks.ContainsValue(slot)))
           return;
         LinkManager.ResetWalkableLimit(LinkManager.startPoint, LinkManager.startSlot.linkType);
         LinkManager.ResetWalkableLimit(end, slot.linkType);

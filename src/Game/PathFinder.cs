@@ -67,13 +67,14 @@ namespace Game {
 
       bool path_found = false;
 
-      // Returning here skips ResetLimitWalkable, so limit tiles stay walkable after this call.
       if (!_grid[(int)_start_tile.x, (int)_start_tile.y]._walkable) {
         Debug.Log("The Start tile is not walkable");
+        ResetLimitWalkable();
         return path_found;
       }
       if (!_grid[(int)_end_tile.x, (int)_end_tile.y]._walkable) {
         Debug.Log("The End tile is not walkable");
+        ResetLimitWalkable();
         return path_found;
       }
 
