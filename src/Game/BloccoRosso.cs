@@ -81,6 +81,9 @@ namespace Game
             // against the cell at y + 1, which is also this block's own upper cell.
             if (y < BlockGrid.instance.num_cells_y - 1 && (BlockGrid.instance.GetCompatibilityMask(x, y + 1, SLOT_DIRECTION.TOP) & type) != type) return false;
 
+            // The cell beyond the upper cell must take this block too.
+            if (y < BlockGrid.instance.num_cells_y - 2 && (BlockGrid.instance.GetCompatibilityMask(x, y + 2, SLOT_DIRECTION.TOP) & type) != type) return false;
+
             return true;
         }
 

@@ -129,17 +129,55 @@ namespace Game
                     if (x < BlockGrid.instance.num_cells_x - 1 && !BlockGrid.instance.IsEmpty(x + 1, y + 1) && BlockGrid.instance.GetBlock(x + 1, y + 1).GetBlockType() != 16u)
                         return false;
                 }
+            }
 
-                // Only one sound block is allowed per vertical column of green blocks; the walk
-                // goes down and then up until it reaches a cell that is not green.
-                GBSoundBlock playsound_b = GetComponent<GBSoundBlock>();
-                if (playsound_b != null)
+            // Only one sound block is allowed per vertical column of green blocks; the walk
+            // goes down and then up until it reaches a cell that is not green.
+            GBSoundBlock playsound_b = GetComponent<GBSoundBlock>();
+            if (playsound_b != null)
+            {
+                int yTemp = y - 1;
+                BloccoVerde bu_temp = BlockGrid.instance.GetBlock(x, yTemp) as BloccoVerde;
+                while (bu_temp != null)
                 {
+                    if (bu_temp.GetComponent<GBSoundBlock>() != null)
+                        return false;
+
+                    yTemp = yTemp - 1;
+
+                    //prendere il blocco sotto
+                    bu_temp = BlockGrid.instance.GetBlock(x, yTemp) as BloccoVerde;
+                }
+
+                yTemp = y + 1;
+                //prendere il blocco sopra
+                bu_temp = BlockGrid.instance.GetBlock(x, yTemp) as BloccoVerde;
+                while (bu_temp != null)
+                {
+                    if (bu_temp.GetComponent<GBSoundBlock>() != null)
+                        return false;
+
+                    yTemp = yTemp + 1;
+
+                    //prendere il blocco sopra
+                    bu_temp = BlockGrid.instance.GetBlock(x, yTemp) as BloccoVerde;
+                }
+            }
+
+            GBActionBlock action_b = GetComponent<GBActionBlock>();
+            if (action_b != null)
+            {
+                GraphicBlockType graphicBlockType = action_b._graphic_block_type;
+                // In the same way, only one LED action block is allowed per column of green
+                // blocks.
+                if (graphicBlockType == GraphicBlockType.LED)
+                {
+                    //controllo i blocchi sotto
                     int yTemp = y - 1;
                     BloccoVerde bu_temp = BlockGrid.instance.GetBlock(x, yTemp) as BloccoVerde;
                     while (bu_temp != null)
                     {
-                        if (bu_temp.GetComponent<GBSoundBlock>() != null)
+                        if (bu_temp.GetComponent<GBActionBlock>()._graphic_block_type == GraphicBlockType.LED)
                             return false;
 
                         yTemp = yTemp - 1;
@@ -148,57 +186,19 @@ namespace Game
                         bu_temp = BlockGrid.instance.GetBlock(x, yTemp) as BloccoVerde;
                     }
 
+                    //controllo i blocchi sopra
                     yTemp = y + 1;
                     //prendere il blocco sopra
                     bu_temp = BlockGrid.instance.GetBlock(x, yTemp) as BloccoVerde;
                     while (bu_temp != null)
                     {
-                        if (bu_temp.GetComponent<GBSoundBlock>() != null)
+                        if (bu_temp.GetComponent<GBActionBlock>()._graphic_block_type == GraphicBlockType.LED)
                             return false;
 
                         yTemp = yTemp + 1;
 
                         //prendere il blocco sopra
                         bu_temp = BlockGrid.instance.GetBlock(x, yTemp) as BloccoVerde;
-                    }
-                }
-
-                GBActionBlock action_b = GetComponent<GBActionBlock>();
-                if (action_b != null)
-                {
-                    GraphicBlockType graphicBlockType = action_b._graphic_block_type;
-                    // In the same way, only one LED action block is allowed per column of green
-                    // blocks.
-                    if (graphicBlockType == GraphicBlockType.LED)
-                    {
-                        //controllo i blocchi sotto
-                        int yTemp = y - 1;
-                        BloccoVerde bu_temp = BlockGrid.instance.GetBlock(x, yTemp) as BloccoVerde;
-                        while (bu_temp != null)
-                        {
-                            if (bu_temp.GetComponent<GBActionBlock>()._graphic_block_type == GraphicBlockType.LED)
-                                return false;
-
-                            yTemp = yTemp - 1;
-
-                            //prendere il blocco sotto
-                            bu_temp = BlockGrid.instance.GetBlock(x, yTemp) as BloccoVerde;
-                        }
-
-                        //controllo i blocchi sopra
-                        yTemp = y + 1;
-                        //prendere il blocco sopra
-                        bu_temp = BlockGrid.instance.GetBlock(x, yTemp) as BloccoVerde;
-                        while (bu_temp != null)
-                        {
-                            if (bu_temp.GetComponent<GBActionBlock>()._graphic_block_type == GraphicBlockType.LED)
-                                return false;
-
-                            yTemp = yTemp + 1;
-
-                            //prendere il blocco sopra
-                            bu_temp = BlockGrid.instance.GetBlock(x, yTemp) as BloccoVerde;
-                        }
                     }
                 }
             }

@@ -116,8 +116,7 @@ public class BlockGrid : MonoBehaviour
 
         BloccoStart script = bloccoS.GetComponent<BloccoStart>();
 
-        // Row 3 is the first row below the top band reserved by CheckBorder... placed at the left
-        // column.
+        // Placed at row 3 of the left column.
         script.ManualPlace(new Vector2(0, 3));
         script.orderIdentifier = globalIndex++;
     }
@@ -238,7 +237,7 @@ public class BlockGrid : MonoBehaviour
     public uint GetCompatibilityMask(int x, int y, SLOT_DIRECTION direction)
     {
         int flatIndex = GridToFlatIndex(x, y);
-        if (flatIndex >= cells.Length)
+        if (flatIndex >= cells.Length || flatIndex < 0)
         {
             return 0x64;       // è fuori lo spazio di gioco
         }
@@ -304,6 +303,10 @@ public class BlockGrid : MonoBehaviour
 		// The band of rows at y >= num_cells_y - 3 returns false; only the start or input block
 		// belongs there.
 		if (y >= (BlockGrid.instance.num_cells_y -3))  // solo il blocco di start o di input
+			res = false;
+
+		// A drop beside or above the grid falls on no cell of it.
+		if (x < 0 || y < 0 || x >= BlockGrid.instance.num_cells_x)
 			res = false;
 
 		return res;

@@ -89,6 +89,19 @@ namespace Game.Tests
             Assert.Null(Scenes.Drop(Scenes.Palette("yellow", "end"), Scenes.Cell(0, 3)));
             Assert.IsType<BloccoStart>(At(0, 3));
             Assert.IsType<BloccoEnd>(Scenes.Drop(Scenes.Palette("yellow", "end"), Scenes.Cell(5, 5)));
+
+            // the cell beyond the red block's second cell must take it too, whichever comes first
+            Block under = Scenes.Drop(Scenes.Palette("green", "ActionoMove"), Scenes.Cell(7, 5));
+            Scenes.Choose("move_up");
+            Assert.Null(Scenes.Drop(Scenes.Palette("yellow", "setcondition"), Scenes.Cell(7, 3)));
+            Assert.Same(under, At(7, 5));
+            Assert.Null(At(7, 3));
+
+            // a drop beside or above the grid takes no cell
+            Assert.Null(Scenes.Drop(Scenes.Palette("green", "ActionoTurn"), Scenes.Cell(10, 5)));
+            Assert.Null(At(0, 6));
+            Assert.Null(Scenes.Drop(Scenes.Palette("yellow", "diverter"), Scenes.Cell(3, -2)));
+            Assert.Null(Block.s_current_block);
         }
 
         [Fact]
@@ -112,6 +125,11 @@ namespace Game.Tests
             Assert.Single(pf.DrawPath());
             Assert.True(pf.SearchPath(new Vector2(2, 2), new Vector2(5, 9)));
             Assert.False(tiles[5, 9]._walkable);
+            pf.SetWalkable(new Vector2(8, 2), false);
+            Assert.False(pf.SearchPath(new Vector2(5, 9), new Vector2(8, 2))); // no route to a blocked end
+            pf.SetWalkable(new Vector2(8, 2), true);
+            Assert.False(tiles[5, 9]._walkable);
+            Assert.False(pf.SearchPath(new Vector2(2, 2), new Vector2(8, 2)));
         }
 
         [Fact]
@@ -137,6 +155,10 @@ namespace Game.Tests
             Assert.False(PathFinder.singleton().GetTile(cond.GetCurrentPosition() * BlockGrid.SUB_GRID_SIZE + o.localPosition)._walkable);
             o.ClickCallback(null);
             Slot(b, LinkType.IN).ClickCallback(null);
+            Assert.Single(LinkManager.activeLinks);
+            Assert.Same(a, cond.GetNext()[0]);
+            Slot(b, LinkType.IN).ClickCallback(null); // the linked slot clicked second
+            o.ClickCallback(null);
             Assert.Single(LinkManager.activeLinks);
             Assert.Same(a, cond.GetNext()[0]);
         }
