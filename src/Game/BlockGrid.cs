@@ -220,8 +220,8 @@ public class BlockGrid : MonoBehaviour
     public bool IsEmpty(int x, int y)
     {
         int flatIndex = GridToFlatIndex(x, y);
-        // Out-of-range cells count as empty; x beyond the row can still wrap into the next row.
-        if (flatIndex < 0 || flatIndex >= cells.Length)
+        // Out-of-range cells count as empty; x beyond the row does not wrap into the next row.
+        if (flatIndex < 0 || flatIndex >= cells.Length || x < 0 || x >= num_cells_x)
         {
             return true;
         }
@@ -248,7 +248,7 @@ public class BlockGrid : MonoBehaviour
     public Block GetBlock(int x, int y)
     {
         int flatIndex = GridToFlatIndex(x, y);
-        if (flatIndex >= cells.Length || flatIndex < 0)
+        if (flatIndex >= cells.Length || flatIndex < 0 || x < 0 || x >= num_cells_x)
         {
             return null;
         }

@@ -38,10 +38,11 @@ namespace Game {
     }
 
     /// <summary>
-    /// Redraws every stored link by replaying both clicks. With recreating set, EndLink skips the
-    /// duplicate check and does not add the link again.
+    /// Redraws every stored link by replaying both clicks, after dropping a link in progress. With
+    /// recreating set, EndLink skips the duplicate check and does not add the link again.
     /// </summary>
     public static void RecreateLinks() {
+      LinkManager.Discard();
       LinesBuilder.instance.Reset();
       LinkManager.recreating = true;
       foreach (LinkSlot key in LinkManager.activeLinks.Keys) {

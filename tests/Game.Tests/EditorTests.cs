@@ -97,9 +97,16 @@ namespace Game.Tests
             Assert.Same(under, At(7, 5));
             Assert.Null(At(7, 3));
 
+            // a block in the first column is no neighbour of one at the end of the row above
+            Block last = Scenes.Drop(Scenes.Palette("green", "ActionoMove"), Scenes.Cell(9, 5));
+            Scenes.Choose("move_up");
+            Assert.IsType<BloccoVerde>(Scenes.Drop(Scenes.Palette("green", "ActionoTurn"), Scenes.Cell(0, 6)));
+            Scenes.Choose("turn_left");
+            Assert.Null(last.GetNext()[0]);
+
             // a drop beside or above the grid takes no cell
-            Assert.Null(Scenes.Drop(Scenes.Palette("green", "ActionoTurn"), Scenes.Cell(10, 5)));
-            Assert.Null(At(0, 6));
+            Assert.Null(Scenes.Drop(Scenes.Palette("green", "ActionoTurn"), Scenes.Cell(10, 4)));
+            Assert.Null(At(0, 5));
             Assert.Null(Scenes.Drop(Scenes.Palette("yellow", "diverter"), Scenes.Cell(3, -2)));
             Assert.Null(Block.s_current_block);
         }
@@ -161,6 +168,15 @@ namespace Game.Tests
             o.ClickCallback(null);
             Assert.Single(LinkManager.activeLinks);
             Assert.Same(a, cond.GetNext()[0]);
+
+            Slot(b, LinkType.IN).ClickCallback(null); // a link begun, then a block deleted
+            GUI_Crea.s_current.RubberClick();
+            Block c = At(1, 3);
+            c.ClickDelete();
+            Host.Frame(DT);
+            Assert.False(c);
+            Assert.Same(a, cond.GetNext()[0]);
+            Assert.Single(LinkManager.activeLinks);
         }
     }
 }
