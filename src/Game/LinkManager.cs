@@ -38,10 +38,11 @@ namespace Game {
     }
 
     /// <summary>
-    /// Redraws every stored link by replaying both clicks. With recreating set, EndLink skips the
-    /// duplicate check and does not add the link again.
+    /// Redraws every stored link by replaying both clicks, after dropping a link in progress. With
+    /// recreating set, EndLink skips the duplicate check and does not add the link again.
     /// </summary>
     public static void RecreateLinks() {
+      LinkManager.Discard();
       LinesBuilder.instance.Reset();
       LinkManager.recreating = true;
       foreach (LinkSlot key in LinkManager.activeLinks.Keys) {
@@ -84,8 +85,8 @@ namespace Game {
         Debug.Log((object) "NON COMPATIBILI");
       }
       else {
-        // A start slot that already has a link, or a target that already receives one, is refused.
-        if (!LinkManager.recreating && (LinkManager.activeLinks.ContainsKey(LinkManager.startSlot) || LinkManager.activeLinks.ContainsValue(slot)))
+        // A slot that already has a link, clicked first or second, is refused.
+        if (!LinkManager.recreating && (LinkManager.activeLinks.ContainsKey(LinkManager.startSlot) || LinkManager.activeLinks.ContainsValue(LinkManager.startSlot) || LinkManager.activeLinks.ContainsKey(slot) || LinkManager.activeLinks.ContainsValue(slot)))
           return;
         LinkManager.ResetWalkableLimit(LinkManager.startPoint, LinkManager.startSlot.linkType);
         LinkManager.ResetWalkableLimit(end, slot.linkType);
