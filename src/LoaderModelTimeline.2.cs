@@ -245,9 +245,9 @@ public class MountingLine
         foreach (int partId in parts)
         {
             GameObject part = index_to_go[partId];
-            // Stops at the first part with no object instead of skipping it.
+            // A part with no object is skipped.
             if (part == null)
-                break;
+                continue;
 
             part.SetActive(visible);
 
@@ -284,10 +284,10 @@ public class MountingLine
         {
             GameObject go = index_to_go[i];
             if (go == null)
-                break;
+                continue;
 
             if (!go.activeInHierarchy)
-                break;
+                continue;
 
             Transform parttr = go.transform;
             PART partComponent = go.GetComponent<PART>();

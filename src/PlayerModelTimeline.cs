@@ -175,7 +175,7 @@ public class PlayerModelTimeline : MonoBehaviour
         Sounds.PlayClip ("Cancel");
         timeline.Restart();
         callbackSliderEnabled = false;
-        _currentStepIndex = timeline.steps_num;
+        _currentStepIndex = 0;
         StartAnimationCamera(startCameraToPos, startCameraToRot);
         hud.SetStep(0);
         hud.Hide();

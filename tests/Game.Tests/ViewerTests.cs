@@ -77,6 +77,13 @@ namespace Game.Tests
             Assert.True(line2.GetChild(1).gameObject.activeSelf && !line2.GetChild(2).gameObject.activeSelf);
             Assert.True(Near(line2.GetChild(1).localPosition, new Vector3(0, 0, 0.5f)) && Near(cam.position, new Vector3(-2, 1, 0)));
 
+            // Restart shows the finished model again; Play then plays it from its first step
+            hud.restart.onClick.Invoke();
+            Run(1.2f);
+            Assert.True(line2.gameObject.activeSelf && hud.step.text == "00");
+            hud.play.onClick.Invoke();
+            Assert.Equal("01", hud.step.text);
+
             // Home: the back key leaves for the main menu
             Input.SetKey(KeyCode.Escape, true);
             Run(0.1f);
@@ -115,6 +122,7 @@ namespace Game.Tests
         public void StepPositionsSlideTraslatingPartsAndFadeFadingOnes()
         {
             var ml = new MountingLine { parts = new[] {
+                new MountingLine.Part { id = 4, step = 0, visibility = 1f }, // its prefab is missing: no object
                 new MountingLine.Part { id = 1, step = 0, direction = 2f, position = new Vector3(1, 0, 0), orientation = new Vector3(0, 90, 0), visibility = 1f },
                 new MountingLine.Part { id = 2, step = 0, visibility = 0.8f, entrance = MountingLine.EntranceType.FADING },
                 new MountingLine.Part { id = 3, step = 1, visibility = 1f } } };
@@ -125,7 +133,7 @@ namespace Game.Tests
             {
                 go[i] = new GameObject("p" + i);
                 go[i].transform.SetParent(root.transform, false);
-                go[i].AddComponent<PART>().InitializeParams(ml.parts[i]);
+                go[i].AddComponent<PART>().InitializeParams(ml.parts[i + 1]);
             }
             PART fading = go[1].GetComponent<PART>();
             fading.material = new Material(Shader.Find("Standard"));
@@ -147,8 +155,9 @@ namespace Game.Tests
             Assert.False(go[0].activeSelf);
             Assert.True(go[2].activeSelf);
 
-            // fading a line out hides its shown parts and puts their alpha back
+            // fading a line out hides its shown parts and puts their alpha back, past a part not shown
             ml.UpdateStepPositions(0, 0f);
+            go[0].SetActive(false);
             ml.UpdateStepFadingOut(0.5f);
             Assert.Equal(0.4f, fading.material.color.a, 4);
             ml.UpdateStepFadingOut(1f);
