@@ -159,8 +159,7 @@ public class LoaderModelTimeline : MonoBehaviour
                 LoadSplines(mline);
                 yield return new WaitForEndOfFrame();
 
-                // A line that fails to load leaves a null slot here, and later code that walks
-                // mlines does not skip nulls.
+                // A line that fails to load leaves a null slot here, dropped once all are loaded.
                 mlines[i] = mline;
 
                 currentProgress = 0.1f;
@@ -187,6 +186,8 @@ public class LoaderModelTimeline : MonoBehaviour
             progress += 0.9f * factorProgress;
             currentProgress = 0;
         }
+
+        mlines = System.Array.FindAll(mlines, ml => ml != null);
 
         if (modelTimelineInitialized != null)
         {

@@ -1,3 +1,4 @@
+using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -116,6 +117,33 @@ namespace Game.Tests
                 Run(0.1f);
                 Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
             }
+        }
+
+        // A line whose data file fails to load is left out; the model loads with the others.
+        [Fact]
+        public void ALineThatFailsToLoadIsLeftOut()
+        {
+            string assets = Path.Combine(persistent, "Assets");
+            foreach (string f in Directory.GetFiles(Host.assetsPath, "*", SearchOption.AllDirectories))
+            {
+                string to = assets + f.Substring(Host.assetsPath.Length);
+                Directory.CreateDirectory(Path.GetDirectoryName(to));
+                File.Copy(f, to);
+            }
+            string projects = Path.Combine(assets, "StreamingAssets", "Projects", "robot_projects.json");
+            File.WriteAllText(projects, File.ReadAllText(projects).Replace("[\"line_1\", \"line_2\"]", "[\"line_1\", \"line_3\", \"line_2\"]"));
+            Host.assetsPath = assets;
+            Scenes.MainMenu();
+            GUI_main_menu.s_current.MoveTo("BUILD");
+            GUI_main_menu.s_current.GoTo((int)RobotType.DRAWER);
+            SystemPopup.current.selp.SelectionInPopup((int)RESPONSE_POPUP.OK);
+            Run(1.6f);
+            Assert.Equal(1f, LoaderModelTimeline.loadingProgress);
+            HUDPlayer hud = PlayerModelTimeline.s_current.hud;
+            Assert.True(hud.gameObject.activeSelf && Object.FindObjectOfType<GUI_Loading>() == null);
+            Assert.Equal("/4", hud.totalStep.text);
+            Transform root = PlayerModelTimeline.s_current.transform.Find("root");
+            Assert.True(root.Find("root_3").gameObject.activeSelf && !root.Find("root_1").gameObject.activeSelf);
         }
 
         [Fact]
