@@ -112,7 +112,7 @@ public class SplineManipulator : MonoBehaviour
             // The collider mesh is cleared first so the new mesh is applied even when the
             // reference is the same.
             meshCollider.sharedMesh = null;
-            meshCollider.sharedMesh = meshFilter.mesh;
+            meshCollider.sharedMesh = meshFilter.sharedMesh;
         }
 
         // The center is the middle of the points' bounding box, not an average.
@@ -193,6 +193,7 @@ public class SplineManipulator : MonoBehaviour
         mesh.SetTriangles(triangles, 0);
         mesh.RecalculateNormals();
         mesh.UploadMeshData(false);
+        if (meshFilter.sharedMesh != null) DestroyImmediate(meshFilter.sharedMesh);
         meshFilter.sharedMesh = mesh;
     }
 

@@ -59,6 +59,13 @@ namespace Game.Tests
             Run(0.6f);
             Assert.Equal(1f, cable.color.a);
             Assert.True(line1.Find("7001").gameObject.activeSelf && Near(cam.position, new Vector3(-1, 1, -2)));
+            // moving a point rebuilds the tube's mesh in place of the old one, which is destroyed
+            MeshFilter tube = line1.Find("7001").GetComponent<MeshFilter>();
+            Mesh old = tube.sharedMesh;
+            tube.transform.GetChild(0).position += Vector3.up * 0.1f;
+            Host.Frame(DT);
+            Assert.True(old == null && tube.sharedMesh != null);
+            Assert.Same(tube.sharedMesh, tube.GetComponent<MeshCollider>().sharedMesh);
             hud.prev.onClick.Invoke();
             Run(2f);
             Assert.False(line1.Find("7001").gameObject.activeSelf);
