@@ -512,7 +512,7 @@ namespace Game
                     // auto-advancing entries (glowColor, disable, removeTag) do not call
                     // NextCommand themselves; the group then waits for an event from one of its
                     // other entries.
-                    ActivateCommand(a[i], a.Count > 1);
+                    ActivateCommand(a[i], a.Count == 1);
                 }
             }
             else

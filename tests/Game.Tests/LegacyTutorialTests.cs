@@ -25,7 +25,7 @@ namespace Game.Tests
             using (FileStream s = File.Create(Path.Combine(tut, "Attivita1.lab"))) new BinaryFormatter().Serialize(s, new SerializableProject());
             File.WriteAllText(Path.Combine(tut, "Attivita1.tut"), @"{ ""steps"": [ { ""what"": ""x"", ""tutorials"": [
                 { ""popup"": ""popup text"" },
-                { ""command"": [ { ""highlight"": [ ""Panel"", ""target"" ] }, { ""click"": [ ""Panel"", ""target"", ""disable"" ] } ] },
+                { ""command"": [ { ""highlight"": [ ""Panel"", ""target"" ] }, { ""glowColor"": [ 0, 1, 0 ] }, { ""click"": [ ""Panel"", ""target"", ""disable"" ] } ] },
                 { ""disable"": [ ""Panel"", ""panel"" ] },
                 { ""removeTag"": [ ""Panel"", ""panel"" ] } ] },
                 { ""what"": ""end"", ""tutorials"": [] } ] }");
@@ -43,6 +43,8 @@ namespace Game.Tests
             GameObject target = panel.transform.Find("target").gameObject;
             Assert.Single(Object.FindObjectsOfType<TutorialGlow>());
             Assert.False(panel.transform.Find("other").GetComponent<Button>().enabled);
+            Run(0.1f);
+            Assert.True(panel.tag == "Panel" && !TutorialManager.isActivityEnded); // the group waits for its click
             target.GetComponent<TutorialNotifier>().OnPointerClick(null);
             Run(0.1f);
             Assert.Null(target.GetComponent<TutorialNotifier>());
