@@ -28,11 +28,11 @@ namespace Tutorial {
 
         IEnumerator RegistrationCoroutine()
         {
-            // Retries every 0.05 s. Registration throws while no tutorial is loaded, since
+            // Retries every 0.05 s. Registration waits for a tutorial to be loaded, since
             // AssignStepsID reads currentTutorial.
             while (!registered)
             {
-                RequestRegistration();
+                if (TutorialRuntime.CheckIsTutorial(id)) RequestRegistration();
                 yield return new WaitForSeconds(0.05f);
             }
         }

@@ -234,7 +234,7 @@ namespace Tutorial
         {
             if (currentTutorial == null || currentTutorial.steps.Count == 0 || tutorialEnded) return;
             forceEnd = true;
-            if (currentStep.stepType == StepType.ACTION)
+            if (currentStep != null && currentStep.stepType == StepType.ACTION)
             {
                 currentStep.ForceResolve(null);
             }
