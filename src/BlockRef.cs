@@ -13,7 +13,7 @@ public class BlockRef : MonoBehaviour
 		p_parent.transform.parent.position = this.transform.position;
 
 		block_copy.transform.SetParent(p_parent);
-		block_copy.transform.position = Vector3.zero;
+		block_copy.transform.localPosition = Vector3.zero;
 		block_copy.transform.localScale = Vector3.one;
 	}
 }

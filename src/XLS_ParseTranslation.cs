@@ -48,11 +48,11 @@ public class XLS_ParseTranslation : XLSParser
 		}
 
 		translations = new Dictionary<string, string> ();
-		// Keys are consecutive integers starting at 153, running through the ten activities in
+		// Keys are consecutive integers starting at 153, running through the activities in
 		// order. If activities[0] holds 3 strings, activities[1] starts at "156".
 		int k = 153;
-		// Expects at least ten entries in activities.
-		for (int i = 0; i < 10; i++)
+		// Reads up to ten entries in activities.
+		for (int i = 0; i < 10 && i < activities.Length; i++)
 		{
 			string[] strings = activities [i].strings;
 			for (int j = 0; j < strings.Length; j++)

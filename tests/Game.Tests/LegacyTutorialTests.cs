@@ -31,7 +31,15 @@ namespace Game.Tests
                 { ""what"": ""end"", ""tutorials"": [] } ] }");
             Host.assetsPath = assets;
             Scenes.Editor(RobotType.DRAWER);
-            XLS_ParseTranslation.current.activities[0].strings = new[] { "Tocca il bottone" };
+            // the lesson's strings, one activity of them, in the language chosen again
+            Resources.Load<GameObject>("XLS_TUTORIAL/EN").GetComponent<XLS_ParseTranslation>().activities =
+                new[] { new XLS_ParseTranslation.Translations { strings = new[] { "Tocca il bottone" } } };
+            var awake = new StringWriter();
+            TextWriter stdout = System.Console.Out;
+            System.Console.SetOut(awake);
+            try { Localization.setLanguage("en"); }
+            finally { System.Console.SetOut(stdout); }
+            Assert.DoesNotContain("Exception", awake.ToString());
             GameObject panel = Scenes.Legacy("Attivita1");
             Host.Frame(DT);
             Assert.True(TutorialManager.isActive && TutorialManager.isActivity);
