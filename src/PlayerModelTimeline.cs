@@ -249,7 +249,7 @@ public class PlayerModelTimeline : MonoBehaviour
         {
             _currentStepIndex++;
             callbackSliderEnabled = false;
-            hud.SetStep(_currentStepIndex);
+            SetStep(_currentStepIndex);
             StartAnimationStep(cameraActive.transform.position, cameraActive.transform.eulerAngles, MountingLine.CameraType.LINEAR);
         }
         StartAnimationCamera(parentCameraPositions, timeline.currentStartCameraRotation, MountingLine.CameraType.LINEAR, distance < 0.01f ? 0.01f : 1);

@@ -91,6 +91,9 @@ namespace Game.Tests
             Assert.True(line2.gameObject.activeSelf && hud.step.text == "00");
             hud.play.onClick.Invoke();
             Assert.Equal("01", hud.step.text);
+            Run(1.2f);
+            Assert.True(line1.gameObject.activeSelf && !line2.gameObject.activeSelf && !line1.Find("7001").gameObject.activeSelf);
+            Assert.True(motor.gameObject.activeSelf && motor.localPosition.x > 0.5f);
 
             // Home: the back key leaves for the main menu
             Input.SetKey(KeyCode.Escape, true);
