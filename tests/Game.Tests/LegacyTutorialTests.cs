@@ -25,13 +25,21 @@ namespace Game.Tests
             using (FileStream s = File.Create(Path.Combine(tut, "Attivita1.lab"))) new BinaryFormatter().Serialize(s, new SerializableProject());
             File.WriteAllText(Path.Combine(tut, "Attivita1.tut"), @"{ ""steps"": [ { ""what"": ""x"", ""tutorials"": [
                 { ""popup"": ""popup text"" },
-                { ""command"": [ { ""highlight"": [ ""Panel"", ""target"" ] }, { ""click"": [ ""Panel"", ""target"", ""disable"" ] } ] },
+                { ""command"": [ { ""highlight"": [ ""Panel"", ""target"" ] }, { ""glowColor"": [ 0, 1, 0 ] }, { ""click"": [ ""Panel"", ""target"", ""disable"" ] } ] },
                 { ""disable"": [ ""Panel"", ""panel"" ] },
                 { ""removeTag"": [ ""Panel"", ""panel"" ] } ] },
                 { ""what"": ""end"", ""tutorials"": [] } ] }");
             Host.assetsPath = assets;
             Scenes.Editor(RobotType.DRAWER);
-            XLS_ParseTranslation.current.activities[0].strings = new[] { "Tocca il bottone" };
+            // the lesson's strings, one activity of them, in the language chosen again
+            Resources.Load<GameObject>("XLS_TUTORIAL/EN").GetComponent<XLS_ParseTranslation>().activities =
+                new[] { new XLS_ParseTranslation.Translations { strings = new[] { "Tocca il bottone" } } };
+            var awake = new StringWriter();
+            TextWriter stdout = System.Console.Out;
+            System.Console.SetOut(awake);
+            try { Localization.setLanguage("en"); }
+            finally { System.Console.SetOut(stdout); }
+            Assert.DoesNotContain("Exception", awake.ToString());
             GameObject panel = Scenes.Legacy("Attivita1");
             Host.Frame(DT);
             Assert.True(TutorialManager.isActive && TutorialManager.isActivity);
@@ -43,6 +51,8 @@ namespace Game.Tests
             GameObject target = panel.transform.Find("target").gameObject;
             Assert.Single(Object.FindObjectsOfType<TutorialGlow>());
             Assert.False(panel.transform.Find("other").GetComponent<Button>().enabled);
+            Run(0.1f);
+            Assert.True(panel.tag == "Panel" && !TutorialManager.isActivityEnded); // the group waits for its click
             target.GetComponent<TutorialNotifier>().OnPointerClick(null);
             Run(0.1f);
             Assert.Null(target.GetComponent<TutorialNotifier>());

@@ -1,3 +1,4 @@
+using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -58,6 +59,13 @@ namespace Game.Tests
             Run(0.6f);
             Assert.Equal(1f, cable.color.a);
             Assert.True(line1.Find("7001").gameObject.activeSelf && Near(cam.position, new Vector3(-1, 1, -2)));
+            // moving a point rebuilds the tube's mesh in place of the old one, which is destroyed
+            MeshFilter tube = line1.Find("7001").GetComponent<MeshFilter>();
+            Mesh old = tube.sharedMesh;
+            tube.transform.GetChild(0).position += Vector3.up * 0.1f;
+            Host.Frame(DT);
+            Assert.True(old == null && tube.sharedMesh != null);
+            Assert.Same(tube.sharedMesh, tube.GetComponent<MeshCollider>().sharedMesh);
             hud.prev.onClick.Invoke();
             Run(2f);
             Assert.False(line1.Find("7001").gameObject.activeSelf);
@@ -76,6 +84,16 @@ namespace Game.Tests
             Assert.True(line2.gameObject.activeSelf && !line1.gameObject.activeSelf && hud.step.text == "03");
             Assert.True(line2.GetChild(1).gameObject.activeSelf && !line2.GetChild(2).gameObject.activeSelf);
             Assert.True(Near(line2.GetChild(1).localPosition, new Vector3(0, 0, 0.5f)) && Near(cam.position, new Vector3(-2, 1, 0)));
+
+            // Restart shows the finished model again; Play then plays it from its first step
+            hud.restart.onClick.Invoke();
+            Run(1.2f);
+            Assert.True(line2.gameObject.activeSelf && hud.step.text == "00");
+            hud.play.onClick.Invoke();
+            Assert.Equal("01", hud.step.text);
+            Run(1.2f);
+            Assert.True(line1.gameObject.activeSelf && !line2.gameObject.activeSelf && !line1.Find("7001").gameObject.activeSelf);
+            Assert.True(motor.gameObject.activeSelf && motor.localPosition.x > 0.5f);
 
             // Home: the back key leaves for the main menu
             Input.SetKey(KeyCode.Escape, true);
@@ -159,10 +177,38 @@ namespace Game.Tests
             Input.SetTouches();
         }
 
+        // A line whose data file fails to load is left out; the model loads with the others.
+        [Fact]
+        public void ALineThatFailsToLoadIsLeftOut()
+        {
+            string assets = Path.Combine(persistent, "Assets");
+            foreach (string f in Directory.GetFiles(Host.assetsPath, "*", SearchOption.AllDirectories))
+            {
+                string to = assets + f.Substring(Host.assetsPath.Length);
+                Directory.CreateDirectory(Path.GetDirectoryName(to));
+                File.Copy(f, to);
+            }
+            string projects = Path.Combine(assets, "StreamingAssets", "Projects", "robot_projects.json");
+            File.WriteAllText(projects, File.ReadAllText(projects).Replace("[\"line_1\", \"line_2\"]", "[\"line_1\", \"line_3\", \"line_2\"]"));
+            Host.assetsPath = assets;
+            Scenes.MainMenu();
+            GUI_main_menu.s_current.MoveTo("BUILD");
+            GUI_main_menu.s_current.GoTo((int)RobotType.DRAWER);
+            SystemPopup.current.selp.SelectionInPopup((int)RESPONSE_POPUP.OK);
+            Run(1.6f);
+            Assert.Equal(1f, LoaderModelTimeline.loadingProgress);
+            HUDPlayer hud = PlayerModelTimeline.s_current.hud;
+            Assert.True(hud.gameObject.activeSelf && Object.FindObjectOfType<GUI_Loading>() == null);
+            Assert.Equal("/4", hud.totalStep.text);
+            Transform root = PlayerModelTimeline.s_current.transform.Find("root");
+            Assert.True(root.Find("root_3").gameObject.activeSelf && !root.Find("root_1").gameObject.activeSelf);
+        }
+
         [Fact]
         public void StepPositionsSlideTraslatingPartsAndFadeFadingOnes()
         {
             var ml = new MountingLine { parts = new[] {
+                new MountingLine.Part { id = 4, step = 0, visibility = 1f }, // its prefab is missing: no object
                 new MountingLine.Part { id = 1, step = 0, direction = 2f, position = new Vector3(1, 0, 0), orientation = new Vector3(0, 90, 0), visibility = 1f },
                 new MountingLine.Part { id = 2, step = 0, visibility = 0.8f, entrance = MountingLine.EntranceType.FADING },
                 new MountingLine.Part { id = 3, step = 1, visibility = 1f } } };
@@ -173,7 +219,7 @@ namespace Game.Tests
             {
                 go[i] = new GameObject("p" + i);
                 go[i].transform.SetParent(root.transform, false);
-                go[i].AddComponent<PART>().InitializeParams(ml.parts[i]);
+                go[i].AddComponent<PART>().InitializeParams(ml.parts[i + 1]);
             }
             PART fading = go[1].GetComponent<PART>();
             fading.material = new Material(Shader.Find("Standard"));
@@ -195,8 +241,9 @@ namespace Game.Tests
             Assert.False(go[0].activeSelf);
             Assert.True(go[2].activeSelf);
 
-            // fading a line out hides its shown parts and puts their alpha back
+            // fading a line out hides its shown parts and puts their alpha back, past a part not shown
             ml.UpdateStepPositions(0, 0f);
+            go[0].SetActive(false);
             ml.UpdateStepFadingOut(0.5f);
             Assert.Equal(0.4f, fading.material.color.a, 4);
             ml.UpdateStepFadingOut(1f);
