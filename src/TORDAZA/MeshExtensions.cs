@@ -20,6 +20,7 @@ namespace TORDAZA
 			
 			// Each submesh keeps its own index list.
 			if (mesh.subMeshCount > 1) {
+				newmesh.subMeshCount = mesh.subMeshCount;
 				for (int i = 0; i < mesh.subMeshCount; i++) {
 					newmesh.SetTriangles(mesh.GetTriangles(i), i);
 				}
@@ -47,7 +48,7 @@ namespace TORDAZA
 			// and 2.
 			float magToWeight = nodeMax / magnitude;
 			for (int i = 0; i < numVertices; i++) {
-				Vector3 proj = Vector3.Project(vertices[i], lineDir);
+				Vector3 proj = Vector3.Project(vertices[i] - from, lineDir);
 				float w = Vector3.Dot(proj, lineDir);
 				float weightfloat = Mathf.Clamp(w * magToWeight, 0f, nodeMax);
 				float wholeWeight = Mathf.Floor(weightfloat);

@@ -89,7 +89,7 @@ namespace TORDAZA{
 							string repeated=infos[i].Name;
 							string notrepeated=repeated;
 
-							var internal_type = System.Type.GetType(  outside.Namespace  +"."+  opponent  +"+"+  notrepeated  );
+							var internal_type = System.Type.GetType(  opponent  +"+"+  notrepeated  );
 							if (internal_type != null)
 								return internal_type;
 						}

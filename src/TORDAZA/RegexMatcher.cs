@@ -8,7 +8,7 @@ namespace TORDAZA
 
         public RegexMatcher(string regex)
         {
-            this.regex = new Regex(string.Format("^{0}", regex));
+            this.regex = new Regex(string.Format("^(?:{0})", regex));
         }
 
         public int Match(string text)

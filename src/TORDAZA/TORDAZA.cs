@@ -63,17 +63,18 @@ namespace TORDAZA
                     for (int j = 0; j < l; j++)
                     {
                         cc++;
-                        // On a mismatch s goes back to zero without checking the current character
-                        // again. With h = "aab" and text "aaab", the third 'a' resets s, so that
-                        // match is not seen.
+                        // On a mismatch the search starts again one past where the partial match
+                        // began on this line, so with h = "aab" and text "aaab" the match from the
+                        // second 'a' is seen.
                         if (h[s] == lineRemaining[j]) s++;
-                        else s = 0;
+                        else { j -= Math.Min(s, j + 1); s = 0; }
                         if (s == i)
                         {
                             // What follows the marker stays in lineRemaining and becomes the next
-                            // input for Next(). If the marker ends the line, lineRemaining is left
-                            // empty.
+                            // input for Next(). If the marker ends the line, the next non-empty
+                            // line is read.
                             lineRemaining = lineRemaining.Substring(j + 1);
+                            if (lineRemaining.Length == 0) nextLine();
                             return true;
                         }
                     }
@@ -96,12 +97,11 @@ namespace TORDAZA
                     Position++;
                 }
                 // After the leading whitespace is cut away, a line that held only spaces is
-                // replaced by the next non-empty line.
+                // replaced by the next non-empty line, whose own leading whitespace is cut in turn.
                 if(pos > 0)
                 {
                     lineRemaining = lineRemaining.Substring(pos);
-                    if (lineRemaining.Length == 0) nextLine();
-                    if (lineRemaining == null) return false;
+                    if (lineRemaining.Length == 0) { nextLine(); return Next(); }
                 }
 
                 // Single character tokens
@@ -188,6 +188,9 @@ namespace TORDAZA
                     if (character >= 'a' && character <= 'z' || character >= 'A' && character <= 'Z' || character == '_' || isNum(character)) pos++;
                     else break;
                 }
+                // A character that no rule takes, such as '=' or ';', is read as a one-character
+                // word, so the input always moves on.
+                if (pos == 0) pos = 1;
                 Position += pos;
                 TokenType = Token.Type.WORD;
                 TokenContents = lineRemaining.Substring(0, pos);
@@ -245,7 +248,7 @@ namespace TORDAZA
             string pth = path;
             canvas = Editors.LoadText(pth,false);
             reader = new StringReader(canvas);
-            return canvas != null;
+            return canvas != string.Empty;
         }
 
         /// <summary>
@@ -335,9 +338,9 @@ namespace TORDAZA
                 if (!Maths.StringAsInt(t.value, out v)) return Parserr(t.value);
                 if (Next().type != Token.Type.COMMA) return Parserr("COMMA");
                 if (v == endI) { if (fi != N) Debug.LogError("Error reading Int Array by " + N + " elements at " + i); if (N == 3) { l.Add(set[0]); l.Add(set[invI?2:1]); l.Add(set[invI?1:2]); } fi = 0; continue; }
-                // set has N slots. A group longer than N before endI goes past the array and
-                // throws.
-                set[fi] = v;
+                // set has N slots; values past N in a group are counted, for the error at endI,
+                // but not kept.
+                if (fi < N) set[fi] = v;
                 fi++;
                 i++;
             } while (!br);

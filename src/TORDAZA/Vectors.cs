@@ -38,15 +38,14 @@ public static class Vectors {
     }
 
     /// <summary>
-    /// Vector3 is a value type, so the clamped components are written to the local copy only; the
-    /// caller's vector is left unchanged.
+    /// Vector3 is a value type, so v is taken by reference and the caller's vector is clamped.
     /// </summary>
-    public static void Clamp( this Vector3 v, float min, float max ) {
+    public static void Clamp( ref this Vector3 v, float min, float max ) {
         v.x = Mathf.Clamp( v.x, min, max );
         v.y = Mathf.Clamp( v.y, min, max );
         v.z = Mathf.Clamp( v.z, min, max );
     }
-    public static void Clamp( this Vector3 v, Vector3 min, Vector3 max ) {
+    public static void Clamp( ref this Vector3 v, Vector3 min, Vector3 max ) {
         v.x = Mathf.Clamp( v.x, min.x, max.x );
         v.y = Mathf.Clamp( v.y, min.y, max.y );
         v.z = Mathf.Clamp( v.z, min.z, max.z );
@@ -348,11 +347,10 @@ public static class Vectors {
             if (n == 0) {
                 return Vector3.zero;
             }
-            // d / n is measured along the unnormalized direction but is then applied to the
-            // normalized one, so the result lands on the plane only when direction has unit
-            // length.
+            // d / n is measured along the unnormalized direction, so it is applied to that same
+            // direction.
             var distance = d / n;
-            return origin + direction.normalized * distance;
+            return origin + direction * distance;
         }
 
         /// <summary>

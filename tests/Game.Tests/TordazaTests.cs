@@ -134,5 +134,62 @@ namespace Game.Tests
             Assert.Equal(new Vector2(4f, 0f), new Rect(0f, 0f, 4f, 2f).GetClosestPointToPoint(new Vector2(5f, -1f)));
             Assert.Equal("FF3300", new Color(1f, 0.2f, 0f).ToHex(false));
         }
+
+        [Fact]
+        public void TokenizerReadsEveryCharacterFindsOverlappingMarkersAndKeepsLongGroupsApart()
+        {
+            string txt = Path.Combine(persistent, "rules.wrl");
+            Assert.True(Editors.SaveText(txt, "a=b; \n  c\nxaaab\n[ 0, 1, 2, 3, -1, 4, 5, 6, -1, ]"));
+            var tk = new Tokenizer();
+            Assert.False(tk.LoadFile(Path.Combine(persistent, "none.wrl")));
+            Assert.True(tk.LoadFile(txt));
+            tk.Begin();
+            // '=' and ';' are tokens of their own, and the indented line after a trailing space is read
+            Assert.Equal(new[] { "a", "=", "b", ";", "c" }, Enumerable.Range(0, 5).Select(i => tk.Next().value));
+            // the marker overlaps a partial match and ends its line
+            Assert.True(tk.SkipTo("aab"));
+            // a group of four before -1 is reported, not a crash
+            var ints = new List<int>();
+            Assert.True(tk.ParseN(3, -1, ref ints, "[", "]"));
+            Assert.Equal(new[] { 0, 1, 2, 4, 5, 6 }, ints);
+            Assert.Equal(Token.Type.NULL, tk.Next().type);
+
+            var m = new RegexMatcher("[0-9]+|[a-z]+");
+            Assert.Equal(2, m.Match("ab--"));
+            Assert.Equal(0, m.Match("--ab"));
+        }
+
+        [Fact]
+        public void VectorAndMeshExtensionsWorkOnWhatTheyAreGivenAndNestedTypesAreFoundByName()
+        {
+            Vector3 v = new Vector3(-2f, 0.5f, 3f);
+            v.Clamp(0f, 1f);
+            Assert.Equal(new Vector3(0f, 0.5f, 1f), v);
+            v.Clamp(new Vector3(0.25f, 0f, 0f), new Vector3(1f, 0.25f, 0.5f));
+            Assert.Equal(new Vector3(0.25f, 0.25f, 0.5f), v);
+            // a direction of length 2 still meets the plane y = 1
+            Assert.Equal(new Vector3(0f, 1f, 0f), Vectors.LineToPlane(Vector3.zero, new Vector3(0f, 2f, 0f), Vector3.up, new Vector3(5f, 1f, 5f)));
+
+            var part = new Mesh { name = "part Instance", vertices = new[] { Vector3.zero, Vector3.right, Vector3.up, Vector3.forward } };
+            part.subMeshCount = 2;
+            part.SetTriangles(new[] { 0, 1, 2 }, 0);
+            part.SetTriangles(new[] { 0, 2, 3 }, 1);
+            var copy = new Mesh();
+            copy.Copy(part);
+            Assert.Equal(2, copy.subMeshCount);
+            Assert.Equal(new[] { 0, 2, 3 }, copy.GetTriangles(1));
+
+            // three bones along a line from x = 2 to x = 4
+            var arm = new Mesh { vertices = new[] { new Vector3(2f, 0f, 0f), new Vector3(3.5f, 1f, 0f) } };
+            arm.SkinAlongLine(new Vector3(2f, 0f, 0f), new Vector3(4f, 0f, 0f), 3);
+            BoneWeight[] bw = arm.boneWeights;
+            Assert.Equal(0, bw[0].boneIndex0);
+            Assert.Equal(1f, bw[0].weight0);
+            Assert.Equal(1, bw[1].boneIndex0);
+            Assert.Equal(2, bw[1].boneIndex1);
+            Assert.Equal(0.5f, bw[1].weight1);
+
+            Assert.Equal(typeof(Token.Type), Objects.GetType("TORDAZA.Token.Type"));
+        }
     }
 }

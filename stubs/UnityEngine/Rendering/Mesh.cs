@@ -30,7 +30,7 @@ namespace UnityEngine
         public Color[] colors { get { return Copy(c); } set { c = Copy(value); } }
         public Vector4[] tangents { get { return Copy(tan); } set { tan = Copy(value); } }
         public BoneWeight[] boneWeights { get { return Copy(bw); } set { bw = Copy(value); } }
-        public int subMeshCount { get { return subs.Count; } }
+        public int subMeshCount { get { return subs.Count; } set { while (subs.Count < value) subs.Add(new int[0]); if (subs.Count > value) subs.RemoveRange(value, subs.Count - value); } }
         public int[] triangles { get { return subs.SelectMany(s => s).ToArray(); } set { subs.Clear(); subs.Add(Copy(value)); } }
 
         public void SetVertices(List<Vector3> inVertices) { v = inVertices.ToArray(); Fit(); }
@@ -38,7 +38,8 @@ namespace UnityEngine
         public Bounds bounds { get; set; }
         void Fit() { Bounds b = new Bounds(v.Length > 0 ? v[0] : Vector3.zero, Vector3.zero); foreach (Vector3 p in v) b.Encapsulate(p); bounds = b; }
         public int[] GetTriangles(int submesh) { return Copy(subs[submesh]); }
-        public void SetTriangles(int[] triangles, int submesh) { while (subs.Count <= submesh) subs.Add(new int[0]); subs[submesh] = Copy(triangles); }
+        // as in Unity, a submesh index outside subMeshCount is an error and nothing is set
+        public void SetTriangles(int[] triangles, int submesh) { if (submesh < 0 || submesh >= subs.Count) { Debug.LogError("Failed setting triangles. Submesh index is out of bounds."); return; } subs[submesh] = Copy(triangles); }
         public void SetTriangles(List<int> triangles, int submesh) { SetTriangles(triangles.ToArray(), submesh); }
         public void UploadMeshData(bool markNoLongerReadable) { }
 
