@@ -195,8 +195,9 @@ namespace TORDAZA{
 		}
 
 		public bool inject(string filepath){
-			sb.Append( Editors.LoadText(filepath, false) );
-			return true;
+			string text=Editors.LoadText(filepath, false);
+			sb.Append( text );
+			return text!=string.Empty;
 		}
 
 		public bool Save(string path, bool createpath=true){

@@ -46,8 +46,8 @@ namespace TORDAZA
 
             /// <summary>
             /// Moves past the first match of h and drops everything up to and including it. The
-            /// match counter s restarts at zero on each new line, so a marker split across two
-            /// lines is never found.
+            /// match counter s carries over to the next line, so a marker split across a line
+            /// break is found too.
             /// </summary>
             public bool SkipTo(string h)
             {
@@ -64,8 +64,8 @@ namespace TORDAZA
                     {
                         cc++;
                         // On a mismatch the search starts again one past where the partial match
-                        // began on this line, so with h = "aab" and text "aaab" the match from the
-                        // second 'a' is seen.
+                        // began (at the start of this line if it began on an earlier one), so with
+                        // h = "aab" and text "aaab" the match from the second 'a' is seen.
                         if (h[s] == lineRemaining[j]) s++;
                         else { j -= Math.Min(s, j + 1); s = 0; }
                         if (s == i)

@@ -142,6 +142,7 @@ namespace Game.Tests
             Assert.True(Editors.SaveText(txt, "a=b; \n  c\nxaaab\n[ 0, 1, 2, 3, -1, 4, 5, 6, -1, ]"));
             var tk = new Tokenizer();
             Assert.False(tk.LoadFile(Path.Combine(persistent, "none.wrl")));
+            Assert.False(new Texts(16).inject(Path.Combine(persistent, "none.wrl")));
             Assert.True(tk.LoadFile(txt));
             tk.Begin();
             // '=' and ';' are tokens of their own, and the indented line after a trailing space is read
