@@ -89,7 +89,7 @@ namespace TORDAZA{
 							string repeated=infos[i].Name;
 							string notrepeated=repeated;
 
-							var internal_type = System.Type.GetType(  outside.Namespace  +"."+  opponent  +"+"+  notrepeated  );
+							var internal_type = System.Type.GetType(  opponent  +"+"+  notrepeated  );
 							if (internal_type != null)
 								return internal_type;
 						}
@@ -195,8 +195,9 @@ namespace TORDAZA{
 		}
 
 		public bool inject(string filepath){
-			sb.Append( Editors.LoadText(filepath, false) );
-			return true;
+			string text=Editors.LoadText(filepath, false);
+			sb.Append( text );
+			return text!=string.Empty;
 		}
 
 		public bool Save(string path, bool createpath=true){
