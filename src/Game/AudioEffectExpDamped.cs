@@ -38,7 +38,7 @@ namespace Game {
             float[] original = new float[N];
             for (int i = 0; i != N; i++) {
                 original[i] = 0;
-                for (int j = 1; j < channels; j++) {
+                for (int j = 0; j < channels; j++) {
                     original[i] += data[i * channels + j];
                 }
                 original[i] *= this.attenuation;
@@ -59,13 +59,13 @@ namespace Game {
         }
 
         /// <summary>
-        /// With the defaults 44100 and 0.005, lambda is about 1386 and deltaT about 0.00454, giving
-        /// m ≈ 0.0019. Positive inputs keep m between 0 and 1.
+        /// With the defaults 44100 and 0.005, lambda is about 1386 and deltaT about 0.0000227, giving
+        /// m ≈ 0.969. Positive inputs keep m between 0 and 1.
         /// </summary>
         void ComputeData(float sample_rate, float decay_time) {
             float base_lambda = (float)System.Math.Log(1024);
             float lambda = base_lambda / decay_time;
-            float deltaT = 1.0f / (sample_rate * decay_time);
+            float deltaT = 1.0f / sample_rate;
             this.m = Mathf.Exp(-lambda * deltaT);
         }
 

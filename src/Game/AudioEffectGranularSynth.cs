@@ -41,8 +41,7 @@ namespace Game
       float[] mono_in_data = new float[ sample_count ];
       for( int sample_index = 0; sample_index != sample_count; sample_index += 1 ) {
         mono_in_data[ sample_index ] = 0;
-        // Starts at channel 1, so channel 0 is left out of the mix.
-        for( int channel_index = 1; channel_index < channels; channel_index += 1 ) {
+        for( int channel_index = 0; channel_index < channels; channel_index += 1 ) {
           mono_in_data[ sample_index ] += data[ sample_index * channels + channel_index ];
         }
       }

@@ -69,8 +69,7 @@ namespace Game
       float[] mono_data = new float[ sample_count ];
       for( int sample_index = 0; sample_index != sample_count; sample_index += 1 ) {
         mono_data[ sample_index ] = 0;
-        // Starts at channel 1, so channel 0 is left out of the mix.
-        for ( int channel_index = 1; channel_index < channels; channel_index += 1 ) {
+        for ( int channel_index = 0; channel_index < channels; channel_index += 1 ) {
           mono_data[ sample_index ] += data[ sample_index * channels + channel_index ];
         }
       }
@@ -93,8 +92,8 @@ namespace Game
       float rescale_factor = 32767f;
 
       for( int i = 0; i < dataSource.Length; i++ ) {
-        // Scales -1..1 to the 16-bit range; values outside it overflow on the cast.
-        intData[ i ] = (short)(dataSource[ i ] * rescale_factor);
+        // Scales -1..1 to the 16-bit range; values outside it are clipped to it.
+        intData[ i ] = (short)(Mathf.Clamp( dataSource[ i ], -1f, 1f ) * rescale_factor);
 
         Byte[] byteArr = new Byte[ 2 ];
         byteArr = BitConverter.GetBytes( intData[ i ] );

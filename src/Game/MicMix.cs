@@ -59,10 +59,11 @@ namespace Game
     private void ResetRecording() {
       if ( audio_source == null ) { audio_source = GetComponent<AudioSource>(); }
 
-      // Busy-waits below until the device reports data, blocking the main thread until then.
+      // Busy-waits below until the device reports data, blocking the main thread until then; with no
+      // microphone Start gives no clip and there is nothing to wait for.
       audio_source.clip = Microphone.Start( null, true, 10, 44100 );
       audio_source.loop = true;
-      while ( Microphone.GetPosition(null) <= 0){}
+      while ( audio_source.clip != null && Microphone.GetPosition(null) <= 0){}
       audio_source.Play();
     }
 	}

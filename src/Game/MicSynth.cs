@@ -40,8 +40,7 @@ namespace Game
       float[] mono_in_data = new float[ sample_count ];
       for( int sample_index = 0; sample_index != sample_count; sample_index += 1 ) {
         mono_in_data[ sample_index ] = 0;
-        for( int channel_index = 1; channel_index < channels; channel_index += 1 ) {
-          // Starts at channel 1, so channel 0 is left out of the mix.
+        for( int channel_index = 0; channel_index < channels; channel_index += 1 ) {
           mono_in_data[ sample_index ] += data[ sample_index * channels + channel_index ];
         }
       }
@@ -84,8 +83,8 @@ namespace Game
       audio_source.clip = Microphone.Start( null, true, 10, (int)sample_rate );
       audio_source.loop = true;
       // Busy-waits on the main thread until the device reports data, so playback does not start on
-      // an empty clip.
-      while ( Microphone.GetPosition(null) <= 0){}
+      // an empty clip; with no microphone Start gives no clip and there is nothing to wait for.
+      while ( audio_source.clip != null && Microphone.GetPosition(null) <= 0){}
       audio_source.Play();
     }
 	}

@@ -56,10 +56,10 @@ namespace Game.Tests
         public void FiltersRecorderAndClipPool()
         {
             var dc = new float[] { 0.2f };
-            float[] y = Record("damped.wav", 0.5f, dc, go => { go.AddComponent<Mic>(); go.AddComponent<AudioEffectExpDamped>().decay_time = 0.015058f; });
-            Near(new[] { 0.025, 0.0375, 0.05 }, y[0], y[1], y.Last()); // (0.25 x + m y[n-1]) / 2 channels, m = 0.5
-            y = Record("cos.wav", 0.5f, new[] { 0.1f }, go => { go.AddComponent<Mic>(); go.AddComponent<AudioEffectExpDampedCos>(); });
-            Near(new[] { 0.0125, 0.773, 0.773 }, y[0], y[299], y.Last()); // 0.25 x / 2 times the sum of the 300 taps
+            float[] y = Record("damped.wav", 0.5f, dc, go => { go.AddComponent<Mic>(); go.AddComponent<AudioEffectExpDamped>().decay_time = 10f / 44100; });
+            Near(new[] { 0.1, 0.15, 0.2 }, y[0], y[1], y.Last()); // y[n] = 0.25 (x + x) + m y[n-1], m = 0.5 (halved on 2 channels, recorded as their sum)
+            y = Record("cos.wav", 0.5f, new[] { 0.025f }, go => { go.AddComponent<Mic>(); go.AddComponent<AudioEffectExpDampedCos>(); });
+            Near(new[] { 0.0125, 0.773, 0.773 }, y[0], y[299], y.Last()); // 0.25 (x + x) times the sum of the 300 taps
             y = Record("granular.wav", 1f, Sine(0.4f), go => { go.AddComponent<Mic>(); var g = go.AddComponent<AudioEffectGranularSynth>(); g.grain_size_sec = 0.005f; g.cross_fade_seconds = 0.001f; });
             Assert.InRange(Crossings(y, 0, 48000), 400, 470); // 441 Hz an octave lower
             float[] synth = Record("micsynth.wav", 1f, Sine(0.4f), go => { var g = go.AddComponent<MicSynth>(); g.grain_size_sec = 0.005f; g.cross_fade_seconds = 0.001f; });
@@ -67,13 +67,17 @@ namespace Game.Tests
             y = Record("gcos.wav", 1f, Sine(0.4f), go => { go.AddComponent<Mic>(); var g = go.AddComponent<AudioEffectGranularSynthCos>(); g.grain_size_sec = 0.005f; g.cross_fade_seconds = 0.001f; g.pitch_multiplier_min = 0.5f; g.pitch_multiplier_max = 1.5f; });
             Assert.InRange(Crossings(y, 0, 4800), 120, 140);
             Assert.InRange(Crossings(y, 21600, 26400), 40, 50);
-            y = Record("norm.wav", 1.5f, Sine(0.25f), go => { go.AddComponent<Mic>(); go.AddComponent<AudioEffectNormalize>().threshold_max = 0.5f; });
-            Near(new[] { 0.25, 0.4564 }, y.Take(40000).Max(), y.Skip(50000).Max()); // peak blended toward 1 by smootherstep(0.1, 0.5, 0.25)
+            y = Record("norm.wav", 1.5f, Sine(0.125f), go => { go.AddComponent<Mic>(); go.AddComponent<AudioEffectNormalize>().threshold_max = 0.5f; });
+            Near(new[] { 0.25, 0.9128 }, y.Take(40000).Max(), y.Skip(50000).Max()); // peak 0.25 blended toward 1 by smootherstep(0.1, 0.5, 0.25) on each channel, recorded as their sum
+            y = Record("norm48.wav", 1.5f, Sine(0.125f), go => { go.AddComponent<Mic>(); var n = go.AddComponent<AudioEffectNormalize>(); n.threshold_max = 0.5f; n.sample_rate = 48000; });
+            Near(new[] { 0.25, 0.9128 }, y.Take(45000).Max(), y.Skip(50000).Max()); // a window of 48000 samples
+            y = Record("loud.wav", 0.2f, new[] { 0.6f }, go => go.AddComponent<Mic>());
+            Near(new[] { 1.0 }, y.Last()); // 0.6 on each channel is clipped, not wrapped
             var groups = new[] { new AudioMixerGroup(), new AudioMixerGroup() };
             AudioSource src = null;
             y = Record("mix.wav", 2.1f, dc, go => { src = go.GetComponent<AudioSource>(); var m = go.AddComponent<MicMix>(); m.GroupEffects = groups; m.auto_loop_effects = true; });
             Assert.Same(groups[1], src.outputAudioMixerGroup);
-            Near(new[] { 0.2 }, y.Last());
+            Near(new[] { 0.4 }, y.Last());
 
             AudioClip button = AudioClip.Create("Button", 4800, 1, 48000, false), wood = AudioClip.Create("Wood", 4800, 1, 48000, false), wood2 = AudioClip.Create("Wood2", 4800, 1, 48000, false);
             Sounds sounds = null;
@@ -98,6 +102,45 @@ namespace Game.Tests
             Assert.Equal(6, sounds.GetComponents<AudioSource>().Length);
             Run(0.3f);
             Assert.True(a.clip == null && b.clip == null);
+        }
+
+        [Fact]
+        public void FiltersMixBothChannelsAndStartWithoutAMicrophone()
+        {
+            // a stereo clip with the sine on the left only is mixed as one with half of it on each side
+            Action<GameObject, float, float> play = (go, left, right) =>
+            {
+                AudioClip c = AudioClip.Create("sine", 100, 2, 48000, false);
+                c.SetData(Sine(1f).SelectMany(v => new[] { left * v, right * v }).ToArray(), 0);
+                AudioSource s = go.GetComponent<AudioSource>();
+                s.clip = c;
+                s.loop = true;
+                s.Play();
+            };
+            var filters = new Action<GameObject>[] {
+                go => { },
+                go => go.AddComponent<AudioEffectExpDamped>(),
+                go => go.AddComponent<AudioEffectExpDampedCos>(),
+                go => { var g = go.AddComponent<AudioEffectGranularSynth>(); g.grain_size_sec = 0.005f; g.cross_fade_seconds = 0.001f; },
+                go => { var g = go.AddComponent<AudioEffectGranularSynthCos>(); g.grain_size_sec = 0.005f; g.cross_fade_seconds = 0.001f; },
+                go => go.AddComponent<AudioEffectNormalize>().threshold_max = 0.5f,
+            };
+            foreach (Action<GameObject> filter in filters)
+            {
+                float[] both = Record("both.wav", 1.2f, null, go => { play(go, 0.1f, 0.1f); filter(go); });
+                Assert.InRange(both.Max(), 0.15f, 1f);
+                Assert.Equal(both, Record("left.wav", 1.2f, null, go => { play(go, 0.2f, 0f); filter(go); }));
+            }
+
+            // with no microphone, the rigs that start it themselves go on without it
+            Host.BuildScene(() =>
+            {
+                new GameObject("mix").AddComponent<AudioSource>().gameObject.AddComponent<MicMix>();
+                new GameObject("synth").AddComponent<AudioSource>().gameObject.AddComponent<MicSynth>();
+            });
+            var start = new System.Threading.Thread(() => Host.Frame(DT)) { IsBackground = true };
+            start.Start();
+            Assert.True(start.Join(5000));
         }
     }
 }
