@@ -28,7 +28,7 @@ namespace box
                 if (in_f < 0)
                     i = (uint)(in_f * 2147483648);
                 else
-                    i = (uint)(in_f * 2147483647);
+                    i = (uint)(in_f * 2147483647.0);
 
                 // Bytes go out low byte first. For 2 bytes, 0.5 scales to 0x40000000 and is stored
                 // as 0x00, 0x40. A numBytes outside 1..4 writes nothing.
@@ -362,12 +362,12 @@ namespace box
             // 48 / 8 = 6 grains total
             int numGrains = totalSamples / grainSize;
 
-            // Here the input is copied over the start of output unprocessed, and future_output
-            // stays zero.
+            // Here the input is copied over the start of output unprocessed, as far as output
+            // holds it, and future_output stays zero.
             if (numGrains == 0)
             {
                 Log.Err("numGrains is 0! grainSizeSeconds is too large for this buffer of " + input.Length + "samples at " + sampleRate + "Hz sample rate!");
-                input.CopyTo(output, 0);
+                System.Array.Copy(input, output, Math.MinInt(input.Length, output.Length));
                 return;
             }
 
@@ -514,7 +514,7 @@ namespace box
             {
                 int grainStart = grainIndex * grainSize;
                 int grainEnd = grainStart + grainSize;
-                grainEnd = Math.MinInt(grainEnd, input.Length);
+                grainEnd = Math.MinInt(grainEnd, totalSamples);
                 int grainLength = grainEnd - grainStart;
 
                 float timeMultiplier = 1f;

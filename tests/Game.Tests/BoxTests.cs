@@ -51,6 +51,7 @@ namespace Game.Tests
             float[] shortBlock = Input(5);
             Assert.Equal(shortBlock, Adjust(shortBlock, 1f, 0.5f, out f));
             Assert.Equal(new float[5], f);
+            Assert.Equal(shortBlock.Take(2), Adjust(shortBlock, 0.5f, 1f, out f)); // what output holds of it
 
             // the callback form: multipliers per grain, asked at the output time of the grain's start, twice
             x = Input(40);
@@ -63,6 +64,13 @@ namespace Game.Tests
                 (float t, out float tm, out float pm) => { tm = pm = 1f; });
             Assert.Equal(shortBlock, y);
             Assert.Equal(new[] { 0f }, f);
+            // stereo, 15 frames: the last grain ends with the input, as in the fixed form
+            float[] stereo = Input(30), fixedForm;
+            GranularSynth.GranularTimePitchAdjust(stereo, new float[2], out fixedForm, new float[1], out f, 2, 100, 1f, 1f, 0.1f, 0.02f);
+            GranularSynth.GranularTimePitchAdjust(stereo, new float[2], out y, new float[1], out f, 2, 100, 0.1f, 0.02f,
+                (float t, out float tm, out float pm) => { tm = pm = 1f; });
+            Assert.Equal(30, y.Length);
+            Assert.Equal(fixedForm, y);
         }
 
         [Fact]
