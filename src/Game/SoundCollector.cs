@@ -105,6 +105,7 @@ namespace Game {
     /// </summary>
     public List<int> getArrayActiveId() {
       List<int> ar_ids = new List<int>();
+      if ( _ar_sounds == null ) Initialize();
       foreach ( SoundSource ss in _ar_sounds ) {
         if ( ss.Active ) ar_ids.Add(ss.id);
       }

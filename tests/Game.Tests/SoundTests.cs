@@ -45,6 +45,7 @@ namespace Game.Tests
             GUI_remote_controller rc = GUI_remote_controller.s_current;
             AudioSource source = PlayerRobot.s_current.GetComponent<RobotControllerBLE>().BLEBot.GetComponent<AudioSource>();
             Assert.Equal(new[] { "Siren", "Horn", "Laugh" }, rc._dp_sound.options.Select(o => o.text));
+            Assert.Equal(new[] { 0, 1, 2 }, new SoundCollector().getArrayActiveId()); // a catalogue not yet loaded loads first
             rc._dp_sound.value = 1;
             rc.GUI_PlaySound();
             Assert.Equal("horn", source.clip.name);
