@@ -6,6 +6,7 @@ using System.Text;
 using System.IO;
 using System.Threading;
 using System.Runtime.InteropServices;
+using System.Runtime.CompilerServices;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Runtime.Serialization;
 using System.Reflection;
@@ -90,7 +91,7 @@ namespace TORDAZA{
 				stream.Write(buffer, 0, n);
 			}
 			public void	Read(NetworkStream stream){
-				stream.Read(buffer, 0, n);
+				ReadFully(stream, buffer, n);
 				if(source!=System.IntPtr.Zero) Marshal.Copy(buffer, 0, source, n);
 			}
 
@@ -115,10 +116,10 @@ namespace TORDAZA{
 				try
 				{
 					packet_stream.Position = 0;
-					stream.Read(temp, 0, 4);
+					ReadFully(stream, temp, 4);
 					int n=Maths.PACK4(temp, 0);
 					packet_stream.SetLength( n );
-					stream.Read(packet, 0, n);
+					ReadFully(stream, packet, n);
 					target=binary_formatter.Deserialize(packet_stream);
 				}catch(UnauthorizedAccessException){
 					UnityEngine.Debug.Log("Exception streaming and Serializing on Net");
@@ -213,6 +214,7 @@ namespace TORDAZA{
 
 		// This is simple a way of getting buffers bound to a code, and sent on a stream
 		// resetting the main buffer for the current code
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		public Packet Let(int dir, int code,  byte[] data, int s=0, int n=-1, int tomask=-1)
 		{
 			Packet pack=null;
@@ -226,7 +228,7 @@ namespace TORDAZA{
 				packets.Add(code, pack);
 			}
 
-			if(n<0)n=data.Length;
+			if(n<0)n=data.Length-s;
 			if(pack.buffer==null || pack.buffer.Length<n){
 				pack.buffer=new byte[n+4];
 			}
@@ -240,6 +242,7 @@ namespace TORDAZA{
 			pack.direction=dir;
 			return pack;
 		}
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		public Packet Let<T>(int dir, int code, T[] obj, int tomask=-1)
 		where T:struct
 		{
@@ -274,6 +277,7 @@ namespace TORDAZA{
 			pack.direction=dir;
 			return pack;
 		}
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		public Packet Let(int dir, int code, object obj, int tomask=-1)
 		{
 			Packet pack=null;
@@ -311,6 +315,7 @@ namespace TORDAZA{
 		public static byte[] packet = new Byte[4096];
 		public static MemoryStream packet_stream = null;
 		public static BinaryFormatter binary_formatter = null;
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		public Packet Serialize(int dir, int code, object obj, int tomask=-1){
 			Packet pack=null;
 
@@ -497,6 +502,7 @@ namespace TORDAZA{
 						if(do_logging) Log("Client "+node.name+" reconnected");
 						node.last_disconnection=0;
 						node.mask=mask;
+						node.socket.Close();
 						node.socket=lsocket;
 						node.stream=stream;
 					}else{
@@ -535,9 +541,21 @@ namespace TORDAZA{
 			}
 		}
 
+		// reads n bytes, however many reads they arrive in
+		public static int ReadFully(NetworkStream s, byte[] buffer, int n){
+			int got=0;
+			while(got<n){
+				int read=s.Read(buffer, got, n-got);
+				if(read<=0)break;
+				got+=read;
+			}
+			return got;
+		}
+
 		//----------------------------------------
 		//----------------------------------------
 
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		public bool Communication(NetworkStream s, long now, bool update_packets){
 
 			if(s==null){
@@ -545,7 +563,7 @@ namespace TORDAZA{
 			}
 			if(s.CanRead && s.DataAvailable){
 				if(do_logging) Log("data available");
-				int n = s.Read (packet, 0, 4);
+				int n = ReadFully(s, packet, 4);
 				if(n==4){
 					int head=Maths.PACK4(packet, 0);
 
@@ -555,7 +573,7 @@ namespace TORDAZA{
 						if(do_logging) Log("connection ACCEPTED");
 						break;
 					case Op.PACKET_UPDATE:
-							s.Read (packet, 0, 4);
+							ReadFully(s, packet, 4);
 						int code=Maths.PACK4(packet, 0);
 
 						Packet pk=null;
@@ -568,6 +586,9 @@ namespace TORDAZA{
 						if(pk!=null && pk.direction==Net.LOOK){
 							if(do_logging) Log("packet Read "+ (head&0xFFFF) );
 							if(pk.n<0) pk.Deserialize(s); else pk.Read(s);
+						}else if((head&0xFFFF)==3){ // a serialized packet (n=-1): its length comes first
+							ReadFully(s, packet, 4);
+							SkipData(s, Maths.PACK4(packet, 0));
 						}else{
 							SkipData(s, (head&0xFFFF)-4);
 						}

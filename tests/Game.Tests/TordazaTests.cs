@@ -56,6 +56,7 @@ namespace Game.Tests
                 Net.node.socket.Close();
                 for (int i = 0; i < 200 && robot.last_disconnection == 0; i++) { server.ListenAsServer(); Thread.Sleep(5); }
                 Assert.NotEqual(0, robot.last_disconnection);
+                NetworkStream gone = robot.stream;
                 Net.Packet bytes = again.Let(Net.LOOK, 3, new byte[2], 0, 2), obj = again.Serialize(Net.LOOK, 4, null);
                 Assert.True(again.AsNode("robot", 0x01020304, IPAddress.Loopback.ToString(), port, false));
                 for (int i = 0; i < 200 && obj.target == null; i++)
@@ -66,6 +67,7 @@ namespace Game.Tests
                 }
                 Assert.Equal(new byte[] { 5, 6 }, bytes.buffer.Take(2));
                 Assert.Equal("Drawer", obj.target);
+                Assert.False(gone.CanRead); // the server closed its end of the node's first connection
 
                 // one more small object is on its way, then a larger one: the node reads both, the larger whole
                 server.ListenAsServer();
@@ -75,6 +77,111 @@ namespace Game.Tests
                 Assert.Equal("Drawer, Elevator, Analyzer", obj.target);
             }
             finally { server.Close(); client.Close(); again.Close(); }
+        }
+
+        static int FreePort()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+
+        // a PACKET_UPDATE message as Net writes it: the data's bytes, or the object serialized after its length
+        static byte[] Message(int code, byte[] data, string obj = null)
+        {
+            var ms = new MemoryStream();
+            if (obj != null)
+            {
+                ms.Write(new byte[4], 0, 4);
+                new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(ms, obj);
+            }
+            else ms.Write(data, 0, data.Length);
+            byte[] m = new byte[8 + ms.Length];
+            Maths.UNPACK4((int)Net.Op.PACKET_UPDATE | (obj != null ? 3 : data.Length + 4), m, 0);
+            Maths.UNPACK4(code, m, 4);
+            ms.ToArray().CopyTo(m, 8);
+            if (obj != null) Maths.UNPACK4(m.Length - 12, m, 8);
+            return m;
+        }
+
+        [Fact]
+        public void ANodeReadsAPacketThatArrivesInPieces()
+        {
+            var peer = new TcpListener(IPAddress.Loopback, 0);
+            peer.Start();
+            var node = new Net();
+            Net.Packet bytes = node.Let(Net.LOOK, 1, new byte[4], 0, 4);
+            Net.Packet obj = node.Serialize(Net.LOOK, 2, null);
+            Net.node = null;
+            try
+            {
+                Assert.True(node.AsNode("robot", -1, IPAddress.Loopback.ToString(), ((IPEndPoint)peer.LocalEndpoint).Port, false));
+                Net.node.socket.ReceiveTimeout = 3000;
+                TcpClient server = peer.AcceptTcpClient();
+                server.NoDelay = true;
+                NetworkStream st = server.GetStream();
+                st.Read(new byte[256], 0, 256);
+                // each message's first part, up to a cut in its header, code, length or data, is there when the node
+                // reads; the rest comes a little later
+                var messages = new (byte[] data, int cut, string text)[] {
+                    (Message(1, new byte[] { 1, 2, 3, 4 }), 2, null), (Message(1, new byte[] { 5, 6, 7, 8 }), 6, null), (Message(1, new byte[] { 9, 10, 11, 12 }), 10, null),
+                    (Message(2, null, "Drawer"), 10, "Drawer"), (Message(2, null, "Drawer, Elevator"), -2, "Drawer, Elevator") };
+                foreach (var m in messages)
+                {
+                    int cut = m.cut < 0 ? m.data.Length + m.cut : m.cut;
+                    st.Write(m.data, 0, cut);
+                    for (int i = 0; i < 200 && Net.node.socket.Available < cut; i++) Thread.Sleep(5);
+                    var rest = new Thread(() => { Thread.Sleep(100); st.Write(m.data, cut, m.data.Length - cut); });
+                    rest.Start();
+                    node.Communication(Net.node.stream, Net.now(), true);
+                    rest.Join();
+                    if (m.text == null) Assert.Equal(m.data.Skip(8), bytes.buffer.Take(4));
+                    else Assert.Equal(m.text, obj.target);
+                }
+                server.Close();
+            }
+            finally { node.Close(); peer.Stop(); }
+        }
+
+        [Fact]
+        public void APacketFromAnOffsetReachesANodeThatSkipsAnObjectAndPacketsComeInWhileTheServerRuns()
+        {
+            int port = FreePort();
+            var server = new Net();
+            var client = new Net();
+            server.Serialize(Net.SEND, 4, "Drawer");
+            server.Let(Net.SEND, 5, new byte[] { 9, 5, 6 }, s: 1);
+            Net.Packet at = client.Let(Net.LOOK, 5, new byte[2], 0, 2);
+            Net.node = null;
+            try
+            {
+                Assert.True(server.AsServer(port, false));
+                Assert.True(client.AsNode("robot", -1, IPAddress.Loopback.ToString(), port, false));
+                Net.node.socket.ReceiveTimeout = 3000;
+                // the node listens to the bytes only: it passes the object by and reads the bytes after it
+                for (int i = 0; i < 200 && at.buffer[1] != 6; i++)
+                {
+                    server.ListenAsServer();
+                    client.Communication(Net.node.stream, Net.now(), true);
+                    Thread.Sleep(5);
+                }
+                Assert.Equal(new byte[] { 5, 6 }, at.buffer.Take(2));
+
+                // the server's loop runs on its own thread while the main thread lets more packets
+                bool stop = false;
+                System.Exception error = null;
+                int passes = 0;
+                var loop = new Thread(() => { try { while (!stop) { server.ListenAsServer(); passes++; } } catch (System.Exception e) { error = e; } });
+                loop.Start();
+                for (int i = 0; i < 200 && passes == 0; i++) Thread.Sleep(5);
+                for (int code = 100; code < 20100 && error == null; code++) server.Let(Net.LOOK, code, new byte[1], 0, 1);
+                stop = true;
+                Assert.True(loop.Join(5000));
+                Assert.Null(error);
+            }
+            finally { server.Close(); client.Close(); }
         }
 
         [Fact]
