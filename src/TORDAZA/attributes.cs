@@ -166,10 +166,12 @@ public static string Sys(string cmd,
  prc.StartInfo.FileName  = cmd;
  prc.StartInfo.Arguments = ps;
  prc.Start();
+ System.Threading.Tasks.Task<string> read_errors = prc.StandardError.ReadToEndAsync();  // both pipes are read while it runs
+ System.Threading.Tasks.Task<string> read_output = prc.StandardOutput.ReadToEndAsync();
  prc.WaitForExit();
- string errors = prc.StandardError.ReadToEnd();
+ string errors = read_errors.Result;
  if (!string.IsNullOrEmpty(errors)) errors = Texts.GetStringFromUnicode(errors.Trim());
- string output = prc.StandardOutput.ReadToEnd();
+ string output = read_output.Result;
  if (!string.IsNullOrEmpty(output) && string.IsNullOrEmpty(errors)) output = Texts.GetStringFromUnicode(output.Trim());
  prc.Close();
  return "stderr:[ "+errors+"\n]\nstdout:[ "+output+"\n]\n";

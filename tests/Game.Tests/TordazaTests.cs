@@ -185,6 +185,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void SysReturnsALongOutputWhole()
+        {
+            string result = null;
+            var run = new Thread(() => result = Editors.Sys("seq", "1 30000")) { IsBackground = true };
+            run.Start();
+            Assert.True(run.Join(10000));
+            Assert.StartsWith("stderr:[ \n]\nstdout:[ 1\n2\n", result);
+            Assert.EndsWith("\n29999\n30000\n]\n", result);
+        }
+
+        [Fact]
         public void EditorsTokenizerChronosContainersAndExtensions()
         {
             string dir = Path.Combine(persistent, "sub"), txt = Path.Combine(dir, "mesh.wrl"), bin = Path.Combine(dir, "v.bin");
