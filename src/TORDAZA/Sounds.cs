@@ -163,13 +163,14 @@ public class Sounds : Singleton<Sounds>{
 						}
 						sources_2d = GetComponents<AudioSource>();
 				}
-				sources_3d = GetComponentsInChildren<AudioSource>();
+				sources_3d = Array.FindAll(GetComponentsInChildren<AudioSource>(), a => a.gameObject != gameObject);
 				if ( sources_3d.Length < sources_3d_num ) {
 						for ( int i = sources_3d.Length; i < sources_3d_num; i++){
 							var new_child = new GameObject("source3d_" + i);
+							new_child.transform.parent = transform;
 							var s = new_child.AddComponent<AudioSource>();
 						}
-						sources_3d = GetComponentsInChildren<AudioSource>();
+						sources_3d = Array.FindAll(GetComponentsInChildren<AudioSource>(), a => a.gameObject != gameObject);
 				}
 
 				// The pools are built before the sources are reset and before the lookup tables

@@ -96,6 +96,9 @@ namespace Game.Tests
             Assert.True(b.isPlaying && b != a && b.volume == 0.5f);
             Assert.InRange(b.pitch, 1.1f, 1.2f);
             Assert.Equal(6, sounds.GetComponents<AudioSource>().Length);
+            // the 3D pool is four sources of its own, on children of the pool's object
+            Assert.Equal(4, sounds.sources_3d.Length);
+            Assert.All(sounds.sources_3d, s => Assert.Same(sounds.transform, s.transform.parent));
             Run(0.3f);
             Assert.True(a.clip == null && b.clip == null);
         }
