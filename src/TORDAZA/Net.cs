@@ -421,6 +421,7 @@ namespace TORDAZA{
 			socket = new TcpClient(addr, port);
 
 			if(socket.Connected){
+				if(node.socket!=null) node.socket.Close();
 				node.socket=socket;
 				node.stream=socket.GetStream ();
 				node.first_connection=now();
@@ -434,7 +435,7 @@ namespace TORDAZA{
 				data[7]=(byte)((mask    )&0xFF);
 				node.stream.Write (data, 0, data.Length);
 
-				nodes.Add(node_name.GetHashCode(), node);
+				nodes[node_name.GetHashCode()]=node;
 				return true;
 			}
 			return false;

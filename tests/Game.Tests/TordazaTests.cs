@@ -146,7 +146,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void APacketFromAnOffsetReachesANodeThatSkipsAnObjectAndPacketsComeInWhileTheServerRuns()
+        public void BytesFromAnOffsetPassAnObjectTheNodeSkipsAgainAfterItReconnectsAndPacketsAreLetWhileTheServerRuns()
         {
             int port = FreePort();
             var server = new Net();
@@ -161,6 +161,20 @@ namespace Game.Tests
                 Assert.True(client.AsNode("robot", -1, IPAddress.Loopback.ToString(), port, false));
                 Net.node.socket.ReceiveTimeout = 3000;
                 // the node listens to the bytes only: it passes the object by and reads the bytes after it
+                for (int i = 0; i < 200 && at.buffer[1] != 6; i++)
+                {
+                    server.ListenAsServer();
+                    client.Communication(Net.node.stream, Net.now(), true);
+                    Thread.Sleep(5);
+                }
+                Assert.Equal(new byte[] { 5, 6 }, at.buffer.Take(2));
+
+                // the node connects again through the same Net: its first connection is closed, the bytes come on the new one
+                NetworkStream first = Net.node.stream;
+                Assert.True(client.AsNode("robot", -1, IPAddress.Loopback.ToString(), port, false));
+                Assert.False(first.CanRead);
+                Net.node.socket.ReceiveTimeout = 3000;
+                at.buffer[1] = 0;
                 for (int i = 0; i < 200 && at.buffer[1] != 6; i++)
                 {
                     server.ListenAsServer();
