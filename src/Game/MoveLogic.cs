@@ -136,9 +136,15 @@ namespace Game
             if (ml.intensity == 0)
                 return;
 
-            Motors(ml.intensity, false);
+            float i = ml.intensity;
 
-            if (ml.intensity > 0)
+            //if analyzer, inverted as in Evaluate
+            if (PlayerRobot.selected_robot == RobotType.ANALYZER)
+                i *= -1;
+
+            Motors(i, false);
+
+            if (i > 0)
                 RobotControllerBLE.BlockMotorCommand(tl.isRight ? 1 : 0, tl.isRight ? RobotControllerBLE.TURN_VALUE : -RobotControllerBLE.TURN_VALUE);
             else
                 RobotControllerBLE.BlockMotorCommand(tl.isRight ? 1 : 0, tl.isRight ? -RobotControllerBLE.TURN_VALUE : RobotControllerBLE.TURN_VALUE);

@@ -98,7 +98,7 @@ namespace Game.Tests
                 (RobotType.DRAWER, RESPONSE_POPUP.SELECT_B, "$795$", "start gb_turn gb_move", "1,255,250,1,165,250"),
                 (RobotType.ELEVATOR, RESPONSE_POPUP.OK, "$798$", "start gb_move gb_arm", "1,255,250,1,255,250"),
                 (RobotType.ELEVATOR, RESPONSE_POPUP.SELECT_B, "$800$", "start gb_arm gb_move gb_turn", "2,255,250,1,255,250"),
-                (RobotType.ANALYZER, RESPONSE_POPUP.OK, "$804$", "start gb_turn gb_move", "2,165,250,1,255,250"),
+                (RobotType.ANALYZER, RESPONSE_POPUP.OK, "$804$", "start gb_turn gb_move", "1,165,250,2,255,250"),
                 (RobotType.ANALYZER, RESPONSE_POPUP.SELECT_B, "$805$", "start gb_procedure1 gb_move", "1,255,250,2,255,250") })
             {
                 Scenes.Learn(r, answer);
