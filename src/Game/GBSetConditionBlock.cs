@@ -26,6 +26,10 @@ namespace Game
                    Destroy(child.gameObject);
                 }
             }
+            foreach (GBConditionBlock gb in _gb_condition_blocks) {
+                Destroy(gb.gameObject);
+            }
+            _gb_condition_blocks.Clear();
         }
 
         //---------------------------------- GRAPHIC STATE
@@ -125,6 +129,9 @@ namespace Game
         /// </summary>
         public override void LoadGraphicBlock(object[] vars)
         {
+            _first_config_step = _parameters.Count;
+            _actual_state = StateGraphicBlock.PLACED;
+
             object[] var_1 = (object[])vars[0];
             InstantiateConditionBlock(0, var_1);
 

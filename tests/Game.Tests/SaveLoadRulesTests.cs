@@ -60,5 +60,29 @@ namespace Game.Tests
             Assert.Equal(program, SaveLoadTests.Program());
             Assert.True(BlockGrid.instance.GetBlock(4, 5).transform.Find("cmd_rotation_stop").gameObject.activeSelf);
         }
+
+        // A restored set-condition keeps its own two conditions when it is moved: nothing to configure again.
+        [Fact]
+        public void ARestoredSetConditionIsMovedWithItsTwoConditions()
+        {
+            Scenes.Editor(RobotType.ELEVATOR);
+            Scenes.Drop(Scenes.Palette("green", "ActionoMove"), Scenes.Cell(1, 3));
+            Scenes.Choose("move_up");
+            Scenes.Drop(Scenes.Palette("yellow", "setcondition"), Scenes.Cell(2, 3));
+            Scenes.Choose("controller_timer");
+            Scenes.Choose("controller_pression");
+            string[] program = SaveLoadTests.Program();
+
+            GUI_Crea.ExitMainMenu();
+            Run(1f);
+            GUI_main_menu.s_current.GoToMake();
+            Run(0.2f);
+            Assert.Equal(program, SaveLoadTests.Program());
+            Block red = BlockGrid.instance.GetBlock(2, 3);
+            Scenes.Move(red, Scenes.Cell(2, 3));
+            Assert.False(UITooltip.IsOpen());
+            Assert.Equal(2, red.GetComponentsInChildren<GBConditionBlock>().Length);
+            Assert.Equal(program, SaveLoadTests.Program());
+        }
     }
 }

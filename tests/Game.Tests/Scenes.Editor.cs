@@ -1,7 +1,7 @@
 // The block editor's drivers, on the scenes the example builds (Setup.EditorScene).
 //   Editor(robot): the start, then the main menu's GoToMake for the robot's first build (MAKE_FREE).
 //   Palette(tab, name) opens a tab and gives its entry; Drop(entry, Cell(x, y)) drags it as the EventSystem does and
-//     resolves the drop (a frame); Choose(answer) picks a tooltip button and lets it close (a frame).
+//     resolves the drop (a frame); Move(block, to) does the same with a placed block after its long press; Choose(answer) picks a tooltip button and lets it close (a frame).
 using System;
 using System.Linq;
 using UnityEngine;
@@ -49,6 +49,22 @@ namespace Game.Tests
             ExecuteEvents.Execute(block, d, ExecuteEvents.endDragHandler);
             Host.Frame(Setup.DT);
             return block ? block.GetComponent<Block>() : null;
+        }
+
+        // Moves a placed block as a finger does: held until it may be dragged (its bounce), then dragged to a screen point;
+        // one frame lets the drop resolve.
+        public static void Move(Block block, Vector2 to)
+        {
+            var d = new PointerEventData(null) { position = block.transform.position, pointerDrag = block.gameObject };
+            Input.mousePosition = d.position;
+            block.OnPointerDown(d);
+            for (int i = 0; i < 60; i++) Host.Frame(Setup.DT);
+            ExecuteEvents.Execute(block.gameObject, d, ExecuteEvents.beginDragHandler);
+            d.position = to;
+            Input.mousePosition = to;
+            ExecuteEvents.Execute(block.gameObject, d, ExecuteEvents.dragHandler);
+            ExecuteEvents.Execute(block.gameObject, d, ExecuteEvents.endDragHandler);
+            Host.Frame(Setup.DT);
         }
 
         // A button of the open tooltip (UIButtomTooltip.StartAction), then a frame for the close animation's end (EndClose).
