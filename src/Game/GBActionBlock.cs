@@ -378,7 +378,8 @@ public class GBActionBlock:GraphicBlock
 
 		if(_graphic_block_type==GraphicBlockType.ARM)
 		{
-			float intensity =(float)vars[0];
+			// Saved with the robot's arm direction, as GetIntensityArms gives it.
+			float intensity =(float)vars[0] * (PlayerRobot.selected_robot_decription._arm_motors?1:-1);
 			if(intensity>0)
 			{
 				SelectedTooltip("arm_up");

@@ -310,8 +310,8 @@ public class GBConditionBlock:GraphicBlock
 	{
 		// The value must name a GB_ConditionType in upper case, or Enum.Parse throws.
 		GB_ConditionType type = 	(GB_ConditionType)System.Enum.Parse(typeof(GB_ConditionType),str_value.ToUpper()); 
-		// Choosing the same condition keeps the existing child logic.
-		if(type == _selcted_condition)	return;
+		// Choosing the same condition keeps the existing child logic, while it is still the active one.
+		if(type == _selcted_condition && _logic_block_active != null)	return;
 
 		if(_selcted_condition!=GB_ConditionType.NONE)
 		{

@@ -353,7 +353,7 @@ namespace Game
             }
 
             //removing last comma (if not, json syntax error)
-            tutorialSteps = tutorialSteps.Substring(0, tutorialSteps.Length - 2);
+            tutorialSteps = tutorialSteps.TrimEnd(',', '\n');
 
             tutorialSteps += "\n\t]\n}";
         
