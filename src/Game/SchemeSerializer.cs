@@ -81,8 +81,16 @@ namespace Game
             }
 
             //sort objects by orderIdentifier (useful to retrieve the previous scheme state)
+            List<SerializedBlock> listOrder = new List<SerializedBlock>(prj.blocks);
             prj.blocks.Sort(new BComparer());
             prj.links.Sort(new LComparer());            
+
+            //links point at blocks in the sorted order, the one they are placed in on load
+            foreach (SerializedLink link in prj.links)
+            {
+                link.slotParent1 = prj.blocks.IndexOf(listOrder[link.slotParent1]);
+                link.slotParent2 = prj.blocks.IndexOf(listOrder[link.slotParent2]);
+            }
 
             nb = nl = 0;
 

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace Game.Tests
@@ -59,6 +60,27 @@ namespace Game.Tests
             Run(0.2f);
             Assert.Equal(program, SaveLoadTests.Program());
             Assert.True(BlockGrid.instance.GetBlock(4, 5).transform.Find("cmd_rotation_stop").gameObject.activeSelf);
+        }
+
+        // A block put back after a refused drop comes last in the grid's list but keeps its place in the saved order: the links
+        // are restored between the same blocks.
+        [Fact]
+        public void LinksAreRestoredBetweenTheSameBlocksAfterARefusedDrop()
+        {
+            Scenes.Editor(RobotType.ELEVATOR);
+            Block move = RunProgramTests.Place("green", "ActionoMove", 1, 3, "move_up");
+            Block cond = RunProgramTests.Place("yellow", "condition", 2, 3, "controller_timer");
+            Block turn = RunProgramTests.Place("green", "ActionoTurn", 5, 3, "turn_left");
+            RunProgramTests.Link(cond.GetComponentsInChildren<LinkSlot>().Single(s => s.linkType == LinkType.OUT).gameObject, turn);
+            Scenes.Move(move, Scenes.Cell(2, 3));
+            string[] program = SaveLoadTests.Program();
+            Assert.Contains("(2.0, 3.0)>(5.0, 3.0)", program);
+
+            GUI_Crea.ExitMainMenu();
+            Run(1f);
+            GUI_main_menu.s_current.GoToMake();
+            Run(0.2f);
+            Assert.Equal(program, SaveLoadTests.Program());
         }
 
         // A restored set-condition keeps its own two conditions when it is moved: nothing to configure again.
