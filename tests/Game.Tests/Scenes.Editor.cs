@@ -1,7 +1,8 @@
 // The block editor's drivers, on the scenes the example builds (Setup.EditorScene).
 //   Editor(robot): the start, then the main menu's GoToMake for the robot's first build (MAKE_FREE).
 //   Palette(tab, name) opens a tab and gives its entry; Drop(entry, Cell(x, y)) drags it as the EventSystem does and
-//     resolves the drop (a frame); Move(block, to) does the same with a placed block after its long press; Choose(answer) picks a tooltip button and lets it close (a frame).
+//     resolves the drop (a frame); Move(block, to) does the same with a placed block after its long press; Choose(answer)
+//     picks a tooltip button and lets it close (a frame).
 using System;
 using System.Linq;
 using UnityEngine;
