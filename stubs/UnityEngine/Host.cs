@@ -110,6 +110,7 @@ namespace UnityEngine
             Coroutines.Clear();
             Resources.Clear();
             Time.Reset();
+            AudioSource.Reset();
             Input.Reset();
             PlayerPrefs.Unload();
             frameCount = 0;

@@ -31,6 +31,9 @@ namespace UnityEngine
         static double clock;
         static readonly Dictionary<Type, MethodInfo> filters = new Dictionary<Type, MethodInfo>();
 
+        // the audio clock starts again with the host, so a run's blocks repeat
+        internal static void Reset() { clock = 0; active.Clear(); }
+
         // called by Host.Frame once per frame, after LateUpdate: mixes dt seconds of every playing source
         internal static void MixFrame(float dt)
         {
