@@ -10,13 +10,19 @@ namespace Game.Tests
     {
         static bool Near(Vector3 a, Vector3 b) { return Vector3.Distance(a, b) < 1e-4f; }
 
-        [Fact]
-        public void BuildChoiceLoadsTheModelAndPlaysItsSteps()
+        // the menu's BUILD panel, the drawer and its base build
+        static void OpenDrawerBase()
         {
             Scenes.MainMenu();
             GUI_main_menu.s_current.MoveTo("BUILD");
             GUI_main_menu.s_current.GoTo((int)RobotType.DRAWER);
             SystemPopup.current.selp.SelectionInPopup((int)RESPONSE_POPUP.OK);
+        }
+
+        [Fact]
+        public void BuildChoiceLoadsTheModelAndPlaysItsSteps()
+        {
+            OpenDrawerBase();
             Run(0.6f);
             Assert.Equal("DrawerBase", LoaderModelTimeline.MODEL_SELECTED);
             Assert.Equal("Viewer", SceneManager.GetActiveScene().name);
@@ -133,10 +139,7 @@ namespace Game.Tests
         [Fact]
         public void DragAndPinchMoveTheCameraOnlyWhileTheFingersMove()
         {
-            Scenes.MainMenu();
-            GUI_main_menu.s_current.MoveTo("BUILD");
-            GUI_main_menu.s_current.GoTo((int)RobotType.DRAWER);
-            SystemPopup.current.selp.SelectionInPopup((int)RESPONSE_POPUP.OK);
+            OpenDrawerBase();
             Run(1.6f);
             Transform cam = PlayerModelTimeline.s_current.cameraActive.transform;
             Touch At(float x, float y, TouchPhase phase) { return new Touch { position = new Vector2(x, y), phase = phase }; }
@@ -191,10 +194,7 @@ namespace Game.Tests
             string projects = Path.Combine(assets, "StreamingAssets", "Projects", "robot_projects.json");
             File.WriteAllText(projects, File.ReadAllText(projects).Replace("[\"line_1\", \"line_2\"]", "[\"line_1\", \"line_3\", \"line_2\"]"));
             Host.assetsPath = assets;
-            Scenes.MainMenu();
-            GUI_main_menu.s_current.MoveTo("BUILD");
-            GUI_main_menu.s_current.GoTo((int)RobotType.DRAWER);
-            SystemPopup.current.selp.SelectionInPopup((int)RESPONSE_POPUP.OK);
+            OpenDrawerBase();
             Run(1.6f);
             Assert.Equal(1f, LoaderModelTimeline.loadingProgress);
             HUDPlayer hud = PlayerModelTimeline.s_current.hud;
