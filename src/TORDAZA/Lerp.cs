@@ -154,15 +154,15 @@ namespace TORDAZA {
                 fi.SetValue(D, fi.GetValue(A));
             }
         }
-        public static Field[] QueryFields(System.Type obj, bool lerpables = false, string wlds = "*", bool all = false) {
+        public static Field[] QueryFields(System.Type type, bool lerpables = false, string wildcard = "*", bool all = false) {
             var bf = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public;
             if (all) {
                 bf |= BindingFlags.NonPublic;
             }
-            var props = obj.GetFields(bf);
+            var props = type.GetFields(bf);
             // Filtering puts null in rejected slots and then compacts the array into one sized by
             // the kept count j.
-            if ( wlds != "*" || lerpables ) {
+            if ( wildcard != "*" || lerpables ) {
                 var j = 0;
                 for (int i = 0; i < props.Length; i++) {
                     var f  = props[i];
@@ -170,22 +170,22 @@ namespace TORDAZA {
                         props[i] = null;
                         continue;
                     }
-                    if ( wlds != "*" && !tordaza.StringLike( wlds, f.Name ) ) {
+                    if ( wildcard != "*" && !tordaza.StringLike( wildcard, f.Name ) ) {
                         props[i] = null;
                         continue;
                     }
                     j++;
                     
                 }
-                var fi2 = new FieldInfo[j];
+                var kept = new FieldInfo[j];
                 var k = 0;
                 for (int i = 0; i < props.Length; i++) {
                     var p = props[i];
                     if ( p != null ) {
-                        fi2[k++] = p;
+                        kept[k++] = p;
                     }
                 }
-                props = fi2;
+                props = kept;
             }
             var fields = new Field[props.Length];
             for ( int i = 0; i < props.Length; i++ ) {

@@ -485,7 +485,7 @@ namespace TORDAZA{
 
 		public bool ListenAsServer(){
 			if(server.Pending ()){
-				TcpClient lsocket= (TcpClient)server.AcceptTcpClient();
+				TcpClient lsocket= server.AcceptTcpClient();
 				if(do_logging) Log("Client incoming");
 				NetworkStream stream = lsocket.GetStream ();
 
@@ -493,10 +493,10 @@ namespace TORDAZA{
 
 				if(n>8 && packet[0]=='X' && packet[1]=='M' && packet[2]=='M' && packet[3]=='0'){
 					int mask=Maths.PACK4(packet, 4);
-					string magic=System.Text.Encoding.ASCII.GetString(packet, 8, n-8);
+					string node_name=System.Text.Encoding.ASCII.GetString(packet, 8, n-8);
 
 
-					int hash=magic.GetHashCode();
+					int hash=node_name.GetHashCode();
 
 					if(nodes.ContainsKey(hash)){
 						Node node=nodes[hash];
@@ -510,7 +510,7 @@ namespace TORDAZA{
 						Node node=new Node();
 						node.socket=lsocket;
 						node.stream=stream;
-						node.name=magic;
+						node.name=node_name;
 						node.first_connection=now();
 						node.mask=mask;
 						nodes.Add(hash, node);

@@ -77,19 +77,16 @@ namespace TORDAZA{
 
 		        // Get the name of the assembly (Assumption is that we are using 
 		        // fully-qualified type names)
-		        string opponent = TypeName.Substring(0, TypeName.LastIndexOf('.'));
-		        string accountName = TypeName.Substring(TypeName.LastIndexOf('.')+1);
+		        string outerName = TypeName.Substring(0, TypeName.LastIndexOf('.'));
+		        string nestedName = TypeName.Substring(TypeName.LastIndexOf('.')+1);
 
 
-		        System.Type outside = System.Type.GetType(opponent);
-				if(outside!=null){
-					MemberInfo[] infos = outside.GetMembers(BindingFlags.Static | BindingFlags.Public);
+		        System.Type outerType = System.Type.GetType(outerName);
+				if(outerType!=null){
+					MemberInfo[] infos = outerType.GetMembers(BindingFlags.Static | BindingFlags.Public);
 					for(int i=0;i<infos.Length;i++){
-						if(infos[i].Name==accountName){
-							string repeated=infos[i].Name;
-							string notrepeated=repeated;
-
-							var internal_type = System.Type.GetType(  opponent  +"+"+  notrepeated  );
+						if(infos[i].Name==nestedName){
+							var internal_type = System.Type.GetType(  outerName  +"+"+  infos[i].Name  );
 							if (internal_type != null)
 								return internal_type;
 						}

@@ -122,8 +122,7 @@ public class Sounds : Singleton<Sounds>{
 		AudioSource s;
 		public void ResetAudioSources( AudioSource[] ss, Stack<AudioSource> st = null ) {
 				for ( int i = 0; i < ss.Length; i++ ){
-					var s = ss[i];
-					ResetSource(s);
+					ResetSource(ss[i]);
 				}
 				if (st != null) {
 					Containers.FillStack(st, ss);
@@ -168,7 +167,7 @@ public class Sounds : Singleton<Sounds>{
 						for ( int i = sources_3d.Length; i < sources_3d_num; i++){
 							var new_child = new GameObject("source3d_" + i);
 							new_child.transform.parent = transform;
-							var s = new_child.AddComponent<AudioSource>();
+							new_child.AddComponent<AudioSource>();
 						}
 						sources_3d = Array.FindAll(GetComponentsInChildren<AudioSource>(), a => a.gameObject != gameObject);
 				}

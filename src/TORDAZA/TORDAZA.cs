@@ -55,14 +55,12 @@ namespace TORDAZA
 
                 int i = h.Length;
                 int s = 0;
-                int cc = 0;
 
                 while (i > 0 && lineRemaining != null)
                 {
                     int l = lineRemaining.Length;
                     for (int j = 0; j < l; j++)
                     {
-                        cc++;
                         // On a mismatch the search starts again one past where the partial match
                         // began (at the start of this line if it began on an earlier one), so with
                         // h = "aab" and text "aaab" the match from the second 'a' is seen.
@@ -245,8 +243,7 @@ namespace TORDAZA
 
         public bool LoadFile(string path)
         {
-            string pth = path;
-            canvas = Editors.LoadText(pth,false);
+            canvas = Editors.LoadText(path,false);
             reader = new StringReader(canvas);
             return canvas != string.Empty;
         }

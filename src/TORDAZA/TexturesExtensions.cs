@@ -46,8 +46,8 @@ namespace TORDAZA {
 			}
 
 			//Find left
-			bool founde = false;
-			bool foundb = false;
+			bool foundLeft = false;
+			bool foundRight = false;
 
 			/*
 			 * This search looks for the left and right edges at the
@@ -57,34 +57,34 @@ namespace TORDAZA {
 			 * a verticle array when we started extracting the img
 			 */
 
-			for (int i = 0; i < width && (!founde || !foundb); i++) {
-				if (!founde) {
+			for (int i = 0; i < width && (!foundLeft || !foundRight); i++) {
+				if (!foundLeft) {
 					int rix = i;
 					for (int h = 0; h < height; h++) {
 						if (pixels [rix].a != 0) {
-							founde = true;
+							foundLeft = true;
 							break;
 						}
 
 						rix = rix + width;
 					}
 
-					if (founde) {
+					if (foundLeft) {
 						l = i;
 					}
 				}
 
 
-				if (!foundb) {
+				if (!foundRight) {
 					int rix = width - i - 1;
 					for (int h = 0; h < height; h++) {
 						if (pixels [rix].a != 0) {
-							foundb = true;
+							foundRight = true;
 							break;
 						}
 						rix = rix + width;
 					}
-					if (foundb) {
+					if (foundRight) {
 						// Exclusive right edge: an opaque pixel in the last column gives r0 =
 						// width.
 						r0 = width - i;

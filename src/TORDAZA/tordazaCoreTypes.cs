@@ -32,7 +32,7 @@ namespace TORDAZA {
 		  // is never reached.
 		  int cpl = UniformField.isGrid(t) ? UniformField.perLine(t) : 1000 ;
 		  int l2c = 1000 ;
-		  TextAnchor o = Edit.style.alignment ;
+		  TextAnchor oldAlignment = Edit.style.alignment ;
 		  float fs = UniformField.isGrid(t) ? 40 : 60;
 		
 		  if (UniformField.isValue(t)) 
@@ -55,7 +55,7 @@ namespace TORDAZA {
 		
 		      if (t == UniformField.Type.FloatN) 
 		      { cpl = c > 4 ? (int) Mathf.Sqrt(c) : 10000 ;
-		        cpl = Math.Max(cpl, (int) Mathf.Ceil( ((float) c) / ((float) cpl) ) ) ;
+		        cpl = Math.Max(cpl, (int) Mathf.Ceil( ((float) c) / cpl ) ) ;
 		      } else {
 		        cpl = 4;
 		        // MatrixN inserts an extra row break after every 4 rows, i.e. after every 16
@@ -98,7 +98,7 @@ namespace TORDAZA {
 		      e.size(fs, -1) ;
 		    }
 		
-		    Edit.style.alignment = o ;
+		    Edit.style.alignment = oldAlignment ;
 		  }
 		} 
 	}
@@ -212,14 +212,14 @@ namespace TORDAZA {
 		public static int perLine (Type t) { return ((int) t & 0x0000FF00) >> 8 ; } 
 		public static int compos  (Type t) { return (int) t & 0x000000FF ; } 
 
-		public static bool isAtomic 		(Type t) { return (int) t >= 0x00010001 && (int) t <= 0x00050004; }
-		public static bool isGrid 		(Type t) { return (int) t >= 0x00060410 && (int) t <= 0x00080519; }
-		public static bool isObject 	(Type t) { return (int) t >= 0x00CC0096 ; }
-		public static bool isTexture (Type t) { return (int) t >= 0x006500C8 && (int) t <= 0x006700C8; }
-		public static bool isValue 		(Type t) { return (int) t <= 0x00160064; }
-		public static bool isValueN		(Type t) { return (int) t >= 0x00140064 && (int) t <= 0x00160064; }
+		public static bool isAtomic 		(Type t) { return t >= Type.Float && t <= Type.Quaternion; }
+		public static bool isGrid 		(Type t) { return t >= Type.Matrix && t <= Type.Kernel5; }
+		public static bool isObject 	(Type t) { return t >= Type.Transform ; }
+		public static bool isTexture (Type t) { return t >= Type.Texture2D && t <= Type.TextureCube; }
+		public static bool isValue 		(Type t) { return t <= Type.MatrixN; }
+		public static bool isValueN		(Type t) { return t >= Type.FloatN && t <= Type.MatrixN; }
 
-		public static bool isRef			(Type t) { return (int) t >= 0x006500C8; }
+		public static bool isRef			(Type t) { return t >= Type.Texture2D; }
 
 		public void EditValue ( ref Edit e ) {
 			e.size(100, -1) ;
