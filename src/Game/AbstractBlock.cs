@@ -300,14 +300,14 @@ namespace Game
             }
         }
 
-        void DisableLinkSlots(Block bl, LinkType LinkType, bool disable)
+        void DisableLinkSlots(Block bl, LinkType linkType, bool disable)
         {
             // BloccoStart slots are never disabled by this helper.
             if (bl is BloccoStart) return;
             LinkSlot[] slots = bl.GetComponentsInChildren<LinkSlot>();
             foreach (LinkSlot slot in slots)
             {
-                if (slot.linkType == LinkType)
+                if (slot.linkType == linkType)
                 {
                     slot.Linked(disable);
                 }

@@ -72,9 +72,6 @@ namespace Game
 
 		public override void UpdatePathGrid()
 		{
-			int _l_x = current_pos_x * BlockGrid.SUB_GRID_SIZE, _l_y = current_pos_y * BlockGrid.SUB_GRID_SIZE;
-
-			Vector2 _local_position = new Vector2(_l_x, _l_y);
 			base.UpdatePathGrid();
 		}
 

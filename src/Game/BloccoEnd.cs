@@ -69,7 +69,7 @@ namespace Game
 			// empty
 		}
 
-		public override void LinkCreated(LinkSlot A, LinkSlot B)
+		public override void LinkCreated(LinkSlot IN, LinkSlot OUT)
 		{
 		}
 

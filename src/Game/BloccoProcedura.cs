@@ -14,7 +14,7 @@ namespace Game
 
 		static BloccoProcedura()
 		{
-			type = 128;
+			type = BlockType.PROCEDURE;
 
 			slots = new Slot[4];
 
@@ -79,21 +79,21 @@ namespace Game
 			// setup the logic block if has not ID
 			this.GetComponent<GraphicBlock>().SetupLogicBlock();
 
-			ProcedureLogicManager _procedure_manage = this.GetComponent<ProcedureLogicManager>();
+			ProcedureLogicManager procedureManager = this.GetComponent<ProcedureLogicManager>();
 
 			// The first parameter is the script number, and the program loaded is number + 1. For
 			// example, parameter 0 loads program 1. An empty parameter array throws here.
-			int _get_script_number = (int)_procedure_manage.GetParamsForGraphicBlock()[0];
+			int scriptNumber = (int)procedureManager.GetParamsForGraphicBlock()[0];
 
 			// In MAKE_ACTIVITY the procedure is read from Programs/Attivita6 under the streaming
 			// assets path. Otherwise the serializer's default location is used.
 			if(PlayerRobot.last_active_status_game == STATUS_GAME.MAKE_ACTIVITY)
 			{
-				SchemeSerializer.DeserializeProcedureLogic(_get_script_number + 1, _procedure_manage, Application.streamingAssetsPath + "/Programs/Attivita6/");
+				SchemeSerializer.DeserializeProcedureLogic(scriptNumber + 1, procedureManager, Application.streamingAssetsPath + "/Programs/Attivita6/");
 			}
             else
 			{
-				SchemeSerializer.DeserializeProcedureLogic(_get_script_number + 1, _procedure_manage);
+				SchemeSerializer.DeserializeProcedureLogic(scriptNumber + 1, procedureManager);
 			}
 		}
 

@@ -14,12 +14,12 @@ namespace Game
             slots = new Slot[6];
 
             // verso il blocco verde
-            slots[0] = new Slot((uint)(0)); // input slot
+            slots[0] = new Slot(0); // input slot
             slots[1] = new Slot(141u); // output slot
 
             // verso il blocco rosso
             slots[2] = new Slot(9u); // input slot
-            slots[3] = new Slot((uint)(0));// output slot
+            slots[3] = new Slot(0);// output slot
 
             // sotto
             slots[4] = new Slot(9u); // input slot

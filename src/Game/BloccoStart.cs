@@ -17,10 +17,10 @@ namespace Game
             //L'animazione del robot parte dallo start
 
             //SOUND SLOT
-            slots[0] = new Slot((uint)(0));//SOTTO
+            slots[0] = new Slot(0);//SOTTO
             slots[1] = new Slot(137u);//SU
-            slots[2] = new Slot((uint)(0));//DX
-            slots[3] = new Slot((uint)(0));//SX
+            slots[2] = new Slot(0);//DX
+            slots[3] = new Slot(0);//SX
         }
 
 

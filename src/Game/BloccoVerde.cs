@@ -123,10 +123,10 @@ namespace Game
                 // be empty or be red blocks (type 16); otherwise placing below it is refused.
                 if (bu != null && bu.IsMain())
                 {
-                    if (x > 0 && !BlockGrid.instance.IsEmpty(x - 1, y + 1) && BlockGrid.instance.GetBlock(x - 1, y + 1).GetBlockType() != 16u)
+                    if (x > 0 && !BlockGrid.instance.IsEmpty(x - 1, y + 1) && BlockGrid.instance.GetBlock(x - 1, y + 1).GetBlockType() != BloccoRosso.type)
                         return false;
 
-                    if (x < BlockGrid.instance.num_cells_x - 1 && !BlockGrid.instance.IsEmpty(x + 1, y + 1) && BlockGrid.instance.GetBlock(x + 1, y + 1).GetBlockType() != 16u)
+                    if (x < BlockGrid.instance.num_cells_x - 1 && !BlockGrid.instance.IsEmpty(x + 1, y + 1) && BlockGrid.instance.GetBlock(x + 1, y + 1).GetBlockType() != BloccoRosso.type)
                         return false;
                 }
             }
@@ -332,11 +332,11 @@ namespace Game
 
             if (current_pos_y < BlockGrid.instance.num_cells_y - 1 && BlockGrid.instance.GetBlock(current_pos_x, (current_pos_y + 1)) is IStackable)
             {
-                IStackable nextNextStackable = BlockGrid.instance.GetBlock(current_pos_x, (current_pos_y + 1)) as IStackable;
-                nextNextStackable.SetMain(true);
+                IStackable stackableAbove = BlockGrid.instance.GetBlock(current_pos_x, (current_pos_y + 1)) as IStackable;
+                stackableAbove.SetMain(true);
                 BlockGrid.instance.GetBlock(current_pos_x, current_pos_y + 1).Place(current_pos_x, current_pos_y + 1);
                 BlockGrid.instance.UpdateGrid();
-                nextNextStackable.AssignMain(nextNextStackable);
+                stackableAbove.AssignMain(stackableAbove);
             }
 
             // The grid lookup happens before the y > 0 check, so it also runs with y - 1 equal to

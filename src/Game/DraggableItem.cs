@@ -109,8 +109,7 @@ public class DraggableItem : MonoBehaviour, IDragHandler, IEndDragHandler, IBegi
         if (!invalidDrag)
         {
             // Follows Input.mousePosition, not eventData.position.
-            Vector3 v = Input.mousePosition;
-            transform.position = v;
+            transform.position = Input.mousePosition;
         }
 
     }

@@ -30,10 +30,10 @@ public class GBActionBlock:GraphicBlock
 	/// <summary>
 	/// The base state change runs first here, before the placeholder reset or config step.
 	/// </summary>
-	public override void ChangeState(StateGraphicBlock sab)
+	public override void ChangeState(StateGraphicBlock state)
 	{
-		base.ChangeState(sab);
-		switch(sab)
+		base.ChangeState(state);
+		switch(state)
 		{
 			case StateGraphicBlock.PLACEHOLDER:
 
@@ -80,7 +80,6 @@ public class GBActionBlock:GraphicBlock
 
 
 		string str_type = ar[0];
-		string str_value = ar[1];
 		UpdateGraphic(str_type,str_action);
 
 		EnableActiveButtons();
@@ -140,11 +139,11 @@ public class GBActionBlock:GraphicBlock
 	{
 		foreach( GameObject go in gobjs_params1)
 		{
-			((Button)go.transform.GetComponent<Button>()).enabled = false;
+			go.transform.GetComponent<Button>().enabled = false;
 		}
 
 		if(ph_params1 != null)
-			((Button)ph_params1.transform.GetComponent<Button>()).enabled = false;
+			ph_params1.transform.GetComponent<Button>().enabled = false;
 		
 	}
 	public void EnableActiveButtons()
@@ -152,7 +151,7 @@ public class GBActionBlock:GraphicBlock
 		foreach( GameObject go in gobjs_params1)
 		{
 			if(go.activeSelf)
-				((Button)go.transform.GetComponent<Button>()).enabled = true;
+				go.transform.GetComponent<Button>().enabled = true;
 		}
 		
 		if(ph_params1 != null && ph_params1.activeSelf)

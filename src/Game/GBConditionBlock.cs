@@ -65,9 +65,9 @@ public class GBConditionBlock:GraphicBlock
 	/// <summary>
 	/// Unlike the action block, the base state change runs after the local handling here.
 	/// </summary>
-	public override void ChangeState(StateGraphicBlock sab)
+	public override void ChangeState(StateGraphicBlock state)
 	{
-		switch(sab)
+		switch(state)
 		{
 			case StateGraphicBlock.PLACEHOLDER:
 
@@ -86,7 +86,7 @@ public class GBConditionBlock:GraphicBlock
 
 			
 		}
-		base.ChangeState(sab);
+		base.ChangeState(state);
 		
 	}
 
@@ -374,16 +374,16 @@ public class GBConditionBlock:GraphicBlock
 		if(_selcted_condition==GB_ConditionType.PRESSION)
 		{
 	
-			_logic_block_active.Setup(new object[]{(bool) (GetActiveSensor())});
+			_logic_block_active.Setup(new object[]{GetActiveSensor()});
 		}
 
 		if(_selcted_condition==GB_ConditionType.IR1)
 		{
-			_logic_block_active.Setup(new object[]{(bool) (GetActiveSensor())});
+			_logic_block_active.Setup(new object[]{GetActiveSensor()});
 		}
 		if(_selcted_condition==GB_ConditionType.IR2)
 		{
-			_logic_block_active.Setup(new object[]{(bool) (GetActiveSensor())});
+			_logic_block_active.Setup(new object[]{GetActiveSensor()});
 		}
 
 		if(_selcted_condition==GB_ConditionType.TIMER)

@@ -20,9 +20,9 @@ public class GBDemuxBlock:GraphicBlock
 	{
 	}
 
-	public override void ChangeState(StateGraphicBlock sab)
+	public override void ChangeState(StateGraphicBlock state)
 	{
-		switch(sab)
+		switch(state)
 		{
 			case StateGraphicBlock.PLACEHOLDER:
 
@@ -35,7 +35,7 @@ public class GBDemuxBlock:GraphicBlock
 			
 		}
 
-		base.ChangeState(sab);
+		base.ChangeState(state);
 		
 	}
 
@@ -162,12 +162,12 @@ public class GBDemuxBlock:GraphicBlock
 	private void ActivateButton(bool active)
 	{
 		if(_cmd_input.activeSelf)
-		((Button)_cmd_input.GetComponent<Button>()).enabled = active;
+		_cmd_input.GetComponent<Button>().enabled = active;
 	}
 
 	public override void EnableParams(bool value)
 	{
-		((Button)_cmd_input.GetComponent<Button>()).enabled = value;
+		_cmd_input.GetComponent<Button>().enabled = value;
 	}
 
 	public override object[ ] GetParamsGraphicBlock()

@@ -36,9 +36,9 @@ namespace Game
         /// Resetting to PLACEHOLDER clears the controller to NONE so the next AddLogic never
         /// returns early on a repeated choice.
         /// </summary>
-        public override void ChangeState(StateGraphicBlock sab)
+        public override void ChangeState(StateGraphicBlock state)
         {
-            switch (sab) {
+            switch (state) {
                 case StateGraphicBlock.PLACEHOLDER:
                     _first_config_step = 0;
                     _selected_controller = GB_ConditionType.NONE;
@@ -52,7 +52,7 @@ namespace Game
             }
             // The base call runs after the switch, so a CONFIG step that ends in PLACED is later
             // overwritten with CONFIG.
-            base.ChangeState(sab);
+            base.ChangeState(state);
         }
 
         /// <summary>

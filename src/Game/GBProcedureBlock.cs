@@ -15,11 +15,11 @@ namespace Game
 
 
         //====================================
-        public override void ChangeState(StateGraphicBlock sab)
+        public override void ChangeState(StateGraphicBlock state)
         {
-            base.ChangeState(sab);
+            base.ChangeState(state);
 
-            switch (sab)
+            switch (state)
             {
                 case StateGraphicBlock.PLACEHOLDER:
                     _first_config_step = 0;

@@ -33,9 +33,9 @@ namespace Game
         }
 
         //---------------------------------- GRAPHIC STATE
-        public override void ChangeState(StateGraphicBlock sab)
+        public override void ChangeState(StateGraphicBlock state)
         {
-            switch (sab) {
+            switch (state) {
                 case StateGraphicBlock.PLACEHOLDER:
                     _first_config_step = 0;
                     CleanAll();
@@ -46,7 +46,7 @@ namespace Game
                 case StateGraphicBlock.PLACED:
                     break;
             }
-            base.ChangeState(sab);
+            base.ChangeState(state);
         }
             
 
@@ -119,7 +119,6 @@ namespace Game
         /// </summary>
         public void MoveInHierarchy(int delta = 0) 
         {
-            int index = this.transform.GetSiblingIndex();
             _rt_icon.transform.SetSiblingIndex(this.transform.childCount);
         }
 

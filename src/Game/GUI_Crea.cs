@@ -92,15 +92,15 @@ namespace Game
 
 			// While deleting, blocks and their child controls are disabled so a tap only deletes
 			// and never edits a field.
-			bool dStatus = BlockGrid.instance.deleting==false;
+			bool interactable = BlockGrid.instance.deleting==false;
 			foreach (Block b in BlockGrid.instance.blockList)
 			{
-				b.enabled = dStatus;
-				DisableInteractable(b.transform, dStatus);
+				b.enabled = interactable;
+				SetInteractable(b.transform, interactable);
 			}
 		}
 
-		void DisableInteractable(Transform t, bool state)
+		void SetInteractable(Transform t, bool state)
 		{
 			var button = t.GetComponent<Button>();
 			if (button != null)
@@ -115,8 +115,8 @@ namespace Game
 				image.raycastTarget = state;
 
 			// Recurses over the whole child hierarchy so nested inputs and images are covered too.
-			foreach (Transform tt in t.transform)
-				DisableInteractable(tt, state);
+			foreach (Transform child in t.transform)
+				SetInteractable(child, state);
 		}
 
 		public static void SetNew_ROBOT(string l_robot)
@@ -124,8 +124,6 @@ namespace Game
 			ROBOT = l_robot;
             PlayerRobot.SetSelectdRobotByBuild(ROBOT);
             string progName = PlayerRobot.GetBuildDescription (ROBOT, PlayerRobot.selected_robot);
-
-			var description = PlayerRobot.selected_robot_decription;
 
 			GUI_Main_Base.sSetTitle(Localization.getTranslation ("$001$CREA",'$') + " - " + Localization.getTranslation("" + progName,'$'));
 

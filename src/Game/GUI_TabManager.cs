@@ -141,9 +141,6 @@ namespace Game
         {
             float s_factor = s_current._canvas.scaleFactor;
             RectTransform rt_mtw = s_current.transform.GetComponent<RectTransform>();
-            Vector3 rt_pos = s_current.transform.position;
-            float rt_y = rt_mtw.sizeDelta.y * rt_mtw.lossyScale.y;
-            float y_mtw = rt_pos.y - (rt_y * rt_mtw.pivot.y * s_factor);
             return rt_mtw.sizeDelta.y * s_factor;
         }
 
@@ -157,7 +154,6 @@ namespace Game
             Vector3 block_pos = t_block.position;
             float b_y = rt_block.sizeDelta.y * rt_block.lossyScale.y;
             float y_block = block_pos.y - (b_y * rt_block.pivot.y * s_factor);
-            float y_mtw_block = t_block.localPosition.y * s_factor;
             return y_block > GetY();
         }
 

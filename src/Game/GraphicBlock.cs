@@ -44,14 +44,14 @@ namespace Game
         /// <summary>
         /// Repeated states are ignored; only entering CONFIG plays the build sound.
         /// </summary>
-        public void SetState(StateGraphicBlock sab)
+        public void SetState(StateGraphicBlock state)
         {          
-            if (sab != _actual_state)
+            if (state != _actual_state)
             {                
-                if (sab == StateGraphicBlock.CONFIG) {
+                if (state == StateGraphicBlock.CONFIG) {
                     PlaySoundBuild();
                 }                
-                ChangeState(sab);
+                ChangeState(state);
             }
         }
 
@@ -70,14 +70,14 @@ namespace Game
 
 
 
-        public virtual void ChangeState(StateGraphicBlock sab)
+        public virtual void ChangeState(StateGraphicBlock state)
         {            
-            if (sab == StateGraphicBlock.PLACED)
+            if (state == StateGraphicBlock.PLACED)
             {
                 Block.ReleaseCurrentBlock();
 
             }
-            _actual_state = sab;
+            _actual_state = state;
         }
 
         //nuovo stato, elimina stato prima del blocco
@@ -172,8 +172,8 @@ namespace Game
             foreach (GameObject o in gobjs_params)
             {
                 string pname = "cmd_" + str_action;
-                bool boo = (o.name == pname);
-                Debug.Log("__ " + o.name + " :: " + boo) ;
+                bool selected = (o.name == pname);
+                Debug.Log("__ " + o.name + " :: " + selected) ;
                 o.SetActive(o.name == pname);
                 o.transform.GetComponent<Button>().enabled = (o.name == pname);
             }

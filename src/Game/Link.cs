@@ -72,17 +72,17 @@ namespace Game
 
         void Awake()
         {
-            var tmp = this.transform.parent;
+            var ancestor = this.transform.parent;
             // Walks up the hierarchy until a Block is found; a slot with no Block ancestor would
             // throw once the root is passed.
             while (parentBlock == null)
             {
-                parentBlock = tmp.GetComponent<Block>();
-                tmp = tmp.parent;
+                parentBlock = ancestor.GetComponent<Block>();
+                ancestor = ancestor.parent;
             }
             ri = GetComponent<RawImage>();
 
-            sizeRI = (ri.GetComponent<RectTransform>() as RectTransform).rect.size;
+            sizeRI = ri.GetComponent<RectTransform>().rect.size;
 
             // The rest position and size are captured before any animation changes them, so
             // SetActive(true) can restore them.
@@ -172,7 +172,7 @@ namespace Game
 
             var ri = GetComponent<RawImage>();
 
-            r.sizeDelta = (ri.GetComponent<RectTransform>() as RectTransform).sizeDelta + new Vector2(40, 40);
+            r.sizeDelta = ri.GetComponent<RectTransform>().sizeDelta + new Vector2(40, 40);
             ri.raycastTarget = false;
         }
     }
@@ -221,8 +221,6 @@ namespace Game
                 var r = GetPixelAdjustedRect();
                 var v = new Vector4(r.x, r.y, r.x + r.width, r.y + r.height);
 
-                float txX = tex.width * tex.texelSize.x;
-                float txY = tex.height * tex.texelSize.y;
                 Color32 color32 = color;
 
                 if (!angolo)
