@@ -110,70 +110,46 @@ namespace BLE
 
 		public static bool SearchDevicesDidFinish()
 		{
-			bool result = false;
-
-			result = AndroidCall<bool> ("_SearchDevicesDidFinish");
-            return result;
+			return AndroidCall<bool> ("_SearchDevicesDidFinish");
         }
 
         public static bool IsDeviceConnected(string peripheralID) {
-            bool result = false;
-
-			result = AndroidCall<bool> ("_IsDeviceConnected", peripheralID);
-            return result;
+			return AndroidCall<bool> ("_IsDeviceConnected", peripheralID);
         }
 
 
         public static string GetListOfDevices()
         {
-            string listDevices = string.Empty;
-
-			listDevices = AndroidCall<string> ("_GetListOfDevices");
-            return listDevices;
+			return AndroidCall<string> ("_GetListOfDevices");
         }
 
 
         public static string GetListOfServices(string peripheralID)
         {
 
-            string listServices = string.Empty;
-
-			listServices = AndroidCall<string> ("_GetListServices", peripheralID);
-			return listServices;
+			return AndroidCall<string> ("_GetListServices", peripheralID);
         }
 
 
         
         public static bool ConnectPeripheralAtIndex(int peripheralIndex)
         {
-            bool result = false;
-
-			result = AndroidCall<bool> ("_ConnectPeripheralAtIndex", peripheralIndex);
-            return result;
+			return AndroidCall<bool> ("_ConnectPeripheralAtIndex", peripheralIndex);
         }
 
         public static bool ConnectPeripheral(string peripheralID)
         {
-            bool result = false;
-
-			result = AndroidCall<bool> ("_ConnectPeripheral", peripheralID);
-            return result;
+			return AndroidCall<bool> ("_ConnectPeripheral", peripheralID);
         }
 
         public static bool BondPeripheral(string peripheralID)
         {
-            bool result = false;
-
-			result = AndroidCall<bool> ("_CreateBondPeripheral", peripheralID);
-            return result;
+			return AndroidCall<bool> ("_CreateBondPeripheral", peripheralID);
         }
 
         public static bool RemoveBondPeripheral(string peripheralID)
         {
-            bool result = false;
-
-			result = AndroidCall<bool> ("_RemoveBondPeripheral", peripheralID);
-            return result;
+			return AndroidCall<bool> ("_RemoveBondPeripheral", peripheralID);
         }
 
 

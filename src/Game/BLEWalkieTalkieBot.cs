@@ -107,7 +107,7 @@ namespace Game {
         void OnAudioFilterRead(float[] data, int channels) {
             int k = 0;
             if (this.device != null) {
-                int N = (int)((data.Length / channels));
+                int N = data.Length / channels;
                 float[] original = new float[N];
                 int new_sample_rate = 4000;
                 int resamples = (int)((N * (float)new_sample_rate) / this.sample_rate);

@@ -42,14 +42,12 @@ namespace Game
             // Runs a 10-second timer; the close trigger fires when Update reports it done.
             timer_total.Start(10, Timer.Type.NORMAL);
 
-            GameObject g_count_down = this.gameObject;
-            g_count_down.SetActive(true);        
+            gameObject.SetActive(true);        
         }
 
         public void EndCloseAnim()
         {        
-            GameObject g_count_down = this.gameObject;
-            g_count_down.SetActive(false);
+            gameObject.SetActive(false);
         }
 
 

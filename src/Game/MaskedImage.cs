@@ -12,8 +12,7 @@ namespace Game {
       /// Keeps the base material behaviour while exposing it through the interface.
       /// </summary>
       public override Material GetModifiedMaterial(Material baseMaterial) {
-        Material material = base.GetModifiedMaterial(baseMaterial);
-        return material;
+        return base.GetModifiedMaterial(baseMaterial);
       }
 
       /// <summary>

@@ -135,7 +135,7 @@ namespace Game {
 
     void Awake() {
       // The screen is kept awake while the game runs.
-      Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+      Screen.sleepTimeout = SleepTimeout.NeverSleep;
       s_current = this;
       // Survives scene loads, so the static accessors stay valid across scenes.
       DontDestroyOnLoad(this.gameObject);
