@@ -344,7 +344,7 @@ namespace Game
         int state_audio_streaming = SOUND_STREAMING_WAIT;
 
 
-        byte[] arr;
+        byte[] packet;
 
         // ADPCM
         public void EncodeSendAudio(float[] mono_8kHz)
@@ -686,8 +686,8 @@ namespace Game
             {
                 for(int i=0;i!=16;i++)
                 {
-                    if (fifo_to_send.TryDequeue(out arr))
-                        SendDataAudio(arr);
+                    if (fifo_to_send.TryDequeue(out packet))
+                        SendDataAudio(packet);
                 }
                 yield return new WaitForSecondsRealtime(0.01f);
             }

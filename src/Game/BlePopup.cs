@@ -140,16 +140,16 @@ namespace Game
         /// </summary>
         private void AddContentLine(string address, int i, bool isConnected)
         {
-            GameObject b =
+            GameObject line =
                 Instantiate(Resources.Load("Prefabs/single_device_line", typeof(GameObject))) as GameObject;
-            b.transform.parent = _cnt.transform;
-            b.transform.localScale = Vector3.one;
+            line.transform.parent = _cnt.transform;
+            line.transform.localScale = Vector3.one;
 
             // height_line follows the prefab's real height, so later content sizing uses it.
-            height_line = b.transform.transform.GetComponent<RectTransform>().sizeDelta.y;
-            b.transform.localPosition = new Vector3(0, -height_line * i, 0);
+            height_line = line.transform.GetComponent<RectTransform>().sizeDelta.y;
+            line.transform.localPosition = new Vector3(0, -height_line * i, 0);
 
-            RectTransform rt = b.GetComponent<RectTransform>();
+            RectTransform rt = line.GetComponent<RectTransform>();
             rt.anchorMin = new Vector2(0, 1);
             rt.anchorMax = new Vector2(1, 1);
             Vector2 origMin = new Vector2(0, -height_line * i - height_line);
@@ -157,7 +157,7 @@ namespace Game
             Vector2 origMax = origMin + new Vector2(0, height_line);
             rt.offsetMax = origMax;
 
-            b.transform.GetComponent<DeviceLine>().SetupLine(address, i, new DeviceLine.ResponseSelectLine(SelectLine), isConnected);
+            line.transform.GetComponent<DeviceLine>().SetupLine(address, i, new DeviceLine.ResponseSelectLine(SelectLine), isConnected);
 
         }
 

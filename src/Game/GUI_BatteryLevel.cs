@@ -47,10 +47,10 @@ namespace Game
         {
             lastValue = lvl;
 
-            int l = Mathf.RoundToInt( lvl * 4f );
+            int notches = Mathf.RoundToInt( lvl * 4f );
             for (int i = 0; i < batteryNotches.Length; i++)
             {
-                batteryNotches[i].SetActive(l > i);
+                batteryNotches[i].SetActive(notches > i);
             }
             
         }

@@ -56,7 +56,6 @@ namespace Game
 				Transform t_pop_txt = t_panel.Find( "robot/name/Text" );
 
 				RobotType rt = (RobotType)i;
-				string name = rt.ToString().ToLower();
 
 				if( t_pop_txt != null )
 					t_pop_txt.GetComponent<Text>().text = rt.ToTranslation();
@@ -404,14 +403,14 @@ namespace Game
 			if( build == true )
 				robotDef = robotDesc._builds[i];
 
-			GameObject obj = Resources.Load( "Prefabs/sel_generic" ) as GameObject;
-			obj = Instantiate( obj );
-			SelectGeneric sg = obj.transform.GetComponent<SelectGeneric>();
+			GameObject selection = Resources.Load( "Prefabs/sel_generic" ) as GameObject;
+			selection = Instantiate( selection );
+			SelectGeneric sg = selection.transform.GetComponent<SelectGeneric>();
 
 			if( sg != null )
 				sg.SetupSelection( "sprite/" + robotDef._image, robotDef._description );
 
-			return obj;
+			return selection;
 		}
 
 		public void SetBuild( int n = 0 )

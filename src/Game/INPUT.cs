@@ -116,8 +116,7 @@ namespace Game {
             break;
 
           case TouchPhase.Moved:
-            Vector2 t0 = (touch0.position - oldTouchPos0);
-            dragValue = t0;
+            dragValue = touch0.position - oldTouchPos0;
             oldTouchPos0 = touch0.position;
             break;
 
@@ -169,23 +168,23 @@ namespace Game {
       Vector2 t0 = touch0.position;
       Vector2 t1 = touch1.position;
 
-      Vector2 tempPos = t1 - t0;
+      Vector2 curPos = t1 - t0;
       Vector2 oldPos = oldTouchPos2 - oldTouchPos1;
       
-      Vector2 diff = new Vector2(t0.x - oldTouchPos1.x, t1.x - oldTouchPos2.x);
-      Vector2 diff2 = new Vector2(t0.y - oldTouchPos1.y, t1.y - oldTouchPos2.y);
+      Vector2 diffX = new Vector2(t0.x - oldTouchPos1.x, t1.x - oldTouchPos2.x);
+      Vector2 diffY = new Vector2(t0.y - oldTouchPos1.y, t1.y - oldTouchPos2.y);
 
       // When both fingers move the same way on either axis this is a pan, not a pinch, so scale
       // stays 1.
-      if (diff.x*diff.y > 0 || diff2.x*diff2.y > 0) {
+      if (diffX.x*diffX.y > 0 || diffY.x*diffY.y > 0) {
         pinchValue = 1.0f;
       } else {
-        float touchesPrevPosDifference = tempPos.magnitude;
-        float touchesCurPosDifference = oldPos.magnitude;
+        float touchesCurPosDifference = curPos.magnitude;
+        float touchesPrevPosDifference = oldPos.magnitude;
 
         // Ratio of current to previous finger spacing, e.g. 200 now against 100 before gives 2;
         // equal previous points divide by zero.
-        pinchValue = touchesPrevPosDifference / touchesCurPosDifference;
+        pinchValue = touchesCurPosDifference / touchesPrevPosDifference;
       }
 
       oldTouchPos1 = touch0.position;
@@ -209,7 +208,7 @@ namespace Game {
       }
 
       if (count > 0) {
-        touchNotCanceledPosition /= (float)count;
+        touchNotCanceledPosition /= count;
       }
 
       return touchNotCanceledPosition + instance.offsetTouchPosition;

@@ -61,7 +61,7 @@ namespace Game
 			
 			// The prefab path uses the upper-case code, so "it" loads "XLS_TUTORIAL/IT".
 			GameObject go = Resources.Load<GameObject>("XLS_TUTORIAL/"+lang.ToUpper());				
-			go = Instantiate(go) as GameObject;
+			go = Instantiate(go);
 			go.transform.parent = Instance.transform;			
 			prefab = go.GetComponent<XLS_ParseTranslation>();
 		}						
@@ -127,8 +127,8 @@ namespace Game
 				int idx = reference.IndexOf(DELIMITER);
 				reference = reference.Substring(1); 
 				idx = reference.IndexOf(DELIMITER);			
-        		string idx_tra = reference.Substring(0, idx);			        		
-				ret = prefab.GetTranslationByKey(idx_tra);
+        		string key = reference.Substring(0, idx);			        		
+				ret = prefab.GetTranslationByKey(key);
 			} else {
 				int idx = idActivityString;
 				idActivityString++;
@@ -149,8 +149,8 @@ namespace Game
 			}
 			txt = txt.Substring(1);
 			idx = txt.IndexOf(DELIMITER);			
-			string idx_tra = txt.Substring(0, idx);			
-			return getTranslationByKey(idx_tra);
+			string key = txt.Substring(0, idx);			
+			return getTranslationByKey(key);
 		}
 		public static bool hasDelimiter(string txt) {
 			int idx = txt.IndexOf(DELIMITER); 			
@@ -163,13 +163,13 @@ namespace Game
 		/// <summary>
 		/// Keys are stored with a leading '_'. If the key is missing, it comes back unchanged.
 		/// </summary>
-		public static string getTranslationByKey(string idx) {
-			string lkey = idx;
-			if (idx[0]!='_') {
-				lkey = '_'+idx;
+		public static string getTranslationByKey(string key) {
+			string lkey = key;
+			if (key[0]!='_') {
+				lkey = '_'+key;
 			}
 			if (!language_manager.HasKey(lkey)) {				
-				return idx;
+				return key;
 			}
 			
 			return language_manager.GetTextValue(lkey);

@@ -123,14 +123,14 @@ namespace Game
 		}
 		public static void ToggleConnection() {
 			//........... Inverte il flag di connessione e disconnette la periferica gia connessa.
-			bool flag = ManagerDeviceBLE.singleton ().connectionEnabled;
-			if (flag)
+			bool wasEnabled = ManagerDeviceBLE.singleton ().connectionEnabled;
+			if (wasEnabled)
 				Debug.Log ("DISABLE BLE");
 			else
 				Debug.Log ("ENABLE BLE");
 
-			ManagerDeviceBLE.singleton ().connectionEnabled = !flag;
-			if (flag) {
+			ManagerDeviceBLE.singleton ().connectionEnabled = !wasEnabled;
+			if (wasEnabled) {
 				if (DEVICE != null)
 					ManagerDeviceBLE.singleton ().disconnect (DEVICE.deviceID);
 			} else {
@@ -398,10 +398,9 @@ namespace Game
                 return -1;
             if (ON > ON_LIMIT)
                 return -1;
-            int TRESHOLD = THRESHOLD_VISIBILITY;
             // Returns 1 when the lit reading is more than 1500 above the unlit one, 0 when it is
             // not, and -1 when saturated.
-            return ((ON - OFF) > TRESHOLD) ? 1 : 0;
+            return ((ON - OFF) > THRESHOLD_VISIBILITY) ? 1 : 0;
         }
 		public static int IntensityIR(int idIR) {
 			int OFF = instance.sensorsValues[idIR * 2 + 1];

@@ -118,10 +118,10 @@ namespace Game
         public void Show(DataPopup dp, ButtonResponse cp)
         {
             _callback_popup = cp;
-            RawImage __raw = GetComponent<RawImage>();
+            RawImage background = GetComponent<RawImage>();
             // Info popups let clicks pass through, use a clear background and hide the OK button.
-            __raw.raycastTarget = !dp._info;
-            __raw.color = dp._info ? Color.clear : originalBkgColor;
+            background.raycastTarget = !dp._info;
+            background.color = dp._info ? Color.clear : originalBkgColor;
             // Must come before SetGameObjectAndImage because it clears _go_to_add, which would
             // destroy the image just added.
             SetAndOpenPopUp(dp._title, dp._body, dp._callback_popup, dp._p_type);
