@@ -221,11 +221,11 @@ public class LoaderModelTimeline : MonoBehaviour
             // Spline parts were already built by LoadSplines and are not prefab instances.
             if (p.isSpline) continue;
 
-            GameObject gopf = GetPartGameObject(p.name);
-            if (gopf != null)
+            GameObject prefab = GetPartGameObject(p.name);
+            if (prefab != null)
             {
-                GameObject go = InstantiatePartPrefab(gopf);
-                go.name = gopf.name;
+                GameObject go = InstantiatePartPrefab(prefab);
+                go.name = prefab.name;
                 go.transform.SetParent(root.transform, false);
                 go.transform.localPosition = p.position;
                 go.transform.localEulerAngles = p.rotation;
@@ -268,22 +268,21 @@ public class LoaderModelTimeline : MonoBehaviour
         {
             return null;
         }
-        GameObject ret = parts_prefab[pname_hash];
-        return ret;
+        return parts_prefab[pname_hash];
     }
 
     public GameObject InstantiatePartPrefab(GameObject partGo)
     {
         // An optional sticker prefab with the same name is added as a child of the part.
-        string partName = "Adesivi/" + partGo.name;
-        GameObject partResource = Resources.Load(partName) as GameObject;
+        string stickerName = "Adesivi/" + partGo.name;
+        GameObject stickerPrefab = Resources.Load(stickerName) as GameObject;
 
         GameObject go = Instantiate(partGo);
 
-        if (partResource != null)
+        if (stickerPrefab != null)
         {
-            GameObject go2 = Instantiate(partResource);
-            go2.transform.parent = go.transform;
+            GameObject sticker = Instantiate(stickerPrefab);
+            sticker.transform.parent = go.transform;
         }
 
         return go;
@@ -333,8 +332,8 @@ public class LoaderModelTimeline : MonoBehaviour
             if (ml.splinesInfo.ContainsKey(spline.Key))
             {
                 SerializableVector3 dataSpline = ml.splinesInfo[spline.Key];
-                splineManipulator.radius = (float)dataSpline.x;
-                splineManipulator.step = (float)dataSpline.y;
+                splineManipulator.radius = dataSpline.x;
+                splineManipulator.step = dataSpline.y;
             }
 
             // Points are stored as pairs: position, then Euler rotation; an odd-length array reads

@@ -193,8 +193,7 @@ public class MountingLine
 
     public static MountingLine Load(string fname)
     {
-        MountingLine line = (MountingLine)Editors.Load(fname);
-        return line;
+        return (MountingLine)Editors.Load(fname);
     }
 
     protected Dictionary<string, PART_PARAMS> parts_params = new Dictionary<string, PART_PARAMS>(128);

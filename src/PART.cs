@@ -46,7 +46,7 @@ public void SetMaterials()
    InitializeMaterials();
 
    MountingLine.Part mp = currentMountingLine.parts[currentMountingLine.GetPartIndexByID(id)];
-   Material mt = mp.material < 1 ? materials[(int)parameters.material] : materials[(int)(mp.material - 1)];
+   Material mt = mp.material < 1 ? materials[(int)parameters.material] : materials[mp.material - 1];
 
 // Set Mounting line material if it is defined
    if (mt != null && !createdFromWRL)
@@ -92,7 +92,7 @@ if (material == null) return;
 public bool InitializeParams(MountingLine.Part p)
 {
   id = p.id;
-  orientation = (Vector3)p.orientation;
+  orientation = p.orientation;
   direction = p.direction;
   InitializeParams();
   return true;
@@ -102,9 +102,9 @@ public bool InitializeParams()
  if (currentMountingLine == null) return true;
  if (currentMountingLine.ContainsPartParams(name))
     parameters = currentMountingLine.Params(name);
- else if (TORDAZA.Editors.FileExists(FN()))
+ else if (TORDAZA.Editors.FileExists(ParamsFilePath()))
     {   
-	   parameters = (PART_PARAMS)TORDAZA.Editors.Load(FN());
+	   parameters = (PART_PARAMS)TORDAZA.Editors.Load(ParamsFilePath());
        currentMountingLine.SetParams(name, parameters);
     }
 // i did nt find params, i will initialize
@@ -119,7 +119,7 @@ public bool InitializeParams()
    }
  return true;
 }
-public string FN()
+public string ParamsFilePath()
 {
  return (Application.streamingAssetsPath + "/PartsParameters/" + gameObject.name + ".params");
 }

@@ -130,15 +130,15 @@ public class PlayerModelTimeline : MonoBehaviour
     }
     void UpdateCameraMovement()
     {
-        Transform camParent = cameraActive.transform;
-        lightScene.transform.eulerAngles = camParent.eulerAngles;
+        Transform camTransform = cameraActive.transform;
+        lightScene.transform.eulerAngles = camTransform.eulerAngles;
         if (!cameraMove.running) return;
 
         cameraMove.Update();
-        camParent.position = Vector3.Lerp(camParent.position, cameraToPos, cameraMove.progress);
+        camTransform.position = Vector3.Lerp(camTransform.position, cameraToPos, cameraMove.progress);
         
-        Vector3 temp = OrbitCamera.FixVector3RotationCamera(cameraToRot, cameraActive.transform.localEulerAngles);
-        camParent.localEulerAngles = Vector3.Lerp(temp, cameraToRot, cameraMove.progress);
+        Vector3 fromRot = OrbitCamera.FixVector3RotationCamera(cameraToRot, cameraActive.transform.localEulerAngles);
+        camTransform.localEulerAngles = Vector3.Lerp(fromRot, cameraToRot, cameraMove.progress);
 
         if (cameraMove.ended && !orbit.enabled) orbit.Init();
     }
@@ -243,8 +243,8 @@ public class PlayerModelTimeline : MonoBehaviour
         Sounds.PlayClip("Button");
         TooltipPiece.Close();
         hud.Play();
-        Vector3 parentCameraPositions = timeline.currentStartCameraPosition;
-        float distance = (parentCameraPositions - cameraActive.transform.position).magnitude;
+        Vector3 lineStartPosition = timeline.currentStartCameraPosition;
+        float distance = (lineStartPosition - cameraActive.transform.position).magnitude;
         if (state == STATE_PLAYBACK.STOP)
         {
             _currentStepIndex++;
@@ -252,7 +252,7 @@ public class PlayerModelTimeline : MonoBehaviour
             SetStep(_currentStepIndex);
             StartAnimationStep(cameraActive.transform.position, cameraActive.transform.eulerAngles, MountingLine.CameraType.LINEAR);
         }
-        StartAnimationCamera(parentCameraPositions, timeline.currentStartCameraRotation, MountingLine.CameraType.LINEAR, distance < 0.01f ? 0.01f : 1);
+        StartAnimationCamera(lineStartPosition, timeline.currentStartCameraRotation, MountingLine.CameraType.LINEAR, distance < 0.01f ? 0.01f : 1);
         state = STATE_PLAYBACK.PLAY;
     }
     public void PressStop()
@@ -286,10 +286,10 @@ public class PlayerModelTimeline : MonoBehaviour
         if (state == STATE_PLAYBACK.PLAY)
         {
             SystemPopup.CloseSimplePopUp();
-            int parent_old = timeline.currentPart;
+            int oldLine = timeline.currentPart;
             SetStep(_currentStepIndex);
             StartAnimationStep(cameraActive.transform.position, cameraActive.transform.eulerAngles, MountingLine.CameraType.LINEAR);
-            if (parent_old != timeline.currentPart)
+            if (oldLine != timeline.currentPart)
             {
                 orbit.enabled = false;
                 StartAnimationCamera(timeline.currentStartCameraPosition, timeline.currentStartCameraRotation);

@@ -94,15 +94,15 @@ namespace Game
 				Vector3 point = rot * transform.forward;
 				point.Normalize ();
 
-				Vector3 test = Vector3.up * radius;
-				Vector3 test_2 = -point * radius;
+				Vector3 pole = Vector3.up * radius;
+				Vector3 offset = -point * radius;
 				// Mirroring the y value means the same test rejects moves near the bottom pole as
 				// well as the top.
-				test_2.y = Mathf.Abs (test_2.y);
+				offset.y = Mathf.Abs (offset.y);
 
 				// Moves that would bring the camera within sqrt(2) units of either pole are
 				// rejected, which keeps LookAt stable.
-				if ((test_2 - test).sqrMagnitude > 2f)
+				if ((offset - pole).sqrMagnitude > 2f)
 				{
 					transform.position = Focus.position - point * radius;
 					transform.LookAt (Focus, transform.localEulerAngles.z > 179f ? Vector3.down : Vector3.up);

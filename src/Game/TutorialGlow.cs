@@ -53,10 +53,7 @@ namespace Game
                 (rt.pivot.y - 0.5f) * sy
             );
 
-            rt.anchoredPosition = positionGlow + new Vector2(
-                offset.x,
-                offset.y
-            );
+            rt.anchoredPosition = positionGlow + offset;
 
             rt.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, sizeGlow.x + sx);
             rt.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, sizeGlow.y + sy);

@@ -68,8 +68,8 @@ namespace Game
             glow.SetColor("_Color", glowColor);
             if (StartTutorial())
             {
-                GameObject[] go1 = GameObject.FindGameObjectsWithTag("NoTutorial");
-                foreach (var go in go1)
+                GameObject[] noTutorialObjects = GameObject.FindGameObjectsWithTag("NoTutorial");
+                foreach (var go in noTutorialObjects)
                     go.SetActive(false);
                 enabled = tutorialValid = true;
                 SystemPopup.ShowButtonForTutorial(true);
@@ -837,7 +837,7 @@ namespace Game
             // Shifts the glow so its growth stays centred on the target whatever the pivot; pivot
             // (0,0) with factor 20 moves it by (-10,-10).
             var pivotPos = new Vector2(old.pivot.x - 0.5f, old.pivot.y - 0.5f) * addFactor; // trovo l'offset in base al pivot
-            n.anchoredPosition = old.anchoredPosition + new Vector2(pivotPos.x, pivotPos.y);
+            n.anchoredPosition = old.anchoredPosition + pivotPos;
             // The glow takes the target's sibling index, pushing the target one place later so it
             // draws over the glow.
             n.SetSiblingIndex(old.GetSiblingIndex());

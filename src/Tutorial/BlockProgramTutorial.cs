@@ -363,8 +363,7 @@ namespace Tutorial
                 return;
             }
 
-            int i = 1;
-            Step next = currentTutorial.steps[stepIndex + i];
+            Step next = currentTutorial.steps[stepIndex + 1];
             if (next.stepType == StepType.NONE || next.stepType == StepType.NEW_PHASE) return;
 
             GameObject go = GetObject(next.tag, next.nameInScene);
@@ -437,8 +436,8 @@ namespace Tutorial
                 if (ifld != null) ifld.enabled = value;
             }
 
-            Transform prnt = go.transform.parent;
-            b = prnt.GetComponent<Block>();
+            Transform parent = go.transform.parent;
+            b = parent.GetComponent<Block>();
             if (b != null) b.enabled = value;
         }
 
@@ -527,12 +526,12 @@ namespace Tutorial
                 GameObject obj = objs[i];
                 // Every object with this tag must have a parent, because the parent is read before
                 // the name is compared.
-                GameObject prnt = obj.transform.parent.gameObject;
+                GameObject parent = obj.transform.parent.gameObject;
                 if (obj.name == name)
                 {
                     // Objects tagged "Param" only count when they belong to the most recently
                     // placed block, since several blocks can have parameters with the same name.
-                    if (tag == "Param" && prnt != lastBlockPlaced.gameObject)
+                    if (tag == "Param" && parent != lastBlockPlaced.gameObject)
                     {
                         Debug.Log("No matching parent");
                         continue;
@@ -741,7 +740,7 @@ namespace Tutorial
             lastGhost.transform.localPosition = v;
 
             Button[] btns = lastGhost.GetComponentsInChildren<Button>();
-            foreach (Button go in btns) go.gameObject.SetActive(false);
+            foreach (Button btn in btns) btn.gameObject.SetActive(false);
 
             RemoveAllNoGraphicComponent(lastGhost);
 

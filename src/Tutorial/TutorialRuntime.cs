@@ -400,10 +400,7 @@ namespace Tutorial
                 (targetRect.pivot.y - 0.5f) * highlightValue
             );
 
-            highlightRect.anchoredPosition = targetRect.anchoredPosition + new Vector2(
-                offset.x,
-                offset.y
-            );
+            highlightRect.anchoredPosition = targetRect.anchoredPosition + offset;
 
             // Placing it at the target's sibling index puts it just behind the target, so the glow
             // sits under it.
