@@ -716,11 +716,6 @@ namespace Tutorial
             return true;
         }
 
-        static System.Action<RESPONSE_POPUP> en;
-        static System.Action<RESPONSE_POPUP> eo;
-        static System.Action<RESPONSE_POPUP> ep;
-        static System.Action<RESPONSE_POPUP> eq;
-        static System.Action<RESPONSE_POPUP> er;
         #endregion
 
         #region SELECT AND GHOST FUNCTIONS
