@@ -6,7 +6,7 @@ using UnityEngine;
 namespace Game {
   public class SoundCollector {
 
-    private static SoundCollector  s_path = new SoundCollector();
+    private static SoundCollector  s_singleton = new SoundCollector();
     private List<SoundSource> _ar_sounds;
 
     public SoundCollector() {
@@ -14,7 +14,7 @@ namespace Game {
     }
 
     public static SoundCollector singleton() {
-      return s_path;
+      return s_singleton;
     }
 
     private void StartLanguage() {
