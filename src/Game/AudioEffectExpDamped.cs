@@ -34,7 +34,7 @@ namespace Game {
         }
 
         void OnAudioFilterRead(float[] data, int channels) {
-            int N = (int)(data.Length / channels);
+            int N = data.Length / channels;
             float[] original = new float[N];
             for (int i = 0; i != N; i++) {
                 original[i] = 0;
@@ -44,7 +44,7 @@ namespace Game {
                 original[i] *= this.attenuation;
             }
 
-            float[] output = new float[original.Length];
+            float[] output;
 
             // Processes the summed signal as one channel.
             this.ApplyEffect(original, this.old_output_last, out output, 1, this.m);
@@ -73,9 +73,8 @@ namespace Game {
         /// y[n] = x[n] + m·y[n-1]. For n = 0, y[-1] comes from the previous call.
         /// </summary>
         void ApplyEffect(float[] input, float[] old_output_last_sample,out float[] output, int numChannels, float m) {
-            int N = (int)(input.Length / numChannels);
-            int num_samples = N;
-            output = new float[num_samples * numChannels];
+            int N = input.Length / numChannels;
+            output = new float[N * numChannels];
             for (int n = 0; n != output.Length; n++) {
                 output[n] = 0;
             }

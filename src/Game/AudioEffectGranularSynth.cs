@@ -46,7 +46,7 @@ namespace Game
         }
       }
 
-      float[] mono_out_data = new float[ mono_in_data.Length ];
+      float[] mono_out_data;
 
       // The last output sample is passed in and stored after the call so the next block can
       // continue from it.

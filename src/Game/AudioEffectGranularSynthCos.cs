@@ -51,7 +51,7 @@ namespace Game
         }
       }
 
-      float[] mono_out_data = new float[ mono_in_data.Length ];
+      float[] mono_out_data;
 
       // A new delegate is allocated on every audio callback.
       box.GranularSynth.Callback callback = new box.GranularSynth.Callback( cos_callback );

@@ -95,8 +95,7 @@ namespace Game
         // Scales -1..1 to the 16-bit range; values outside it are clipped to it.
         intData[ i ] = (short)(Mathf.Clamp( dataSource[ i ], -1f, 1f ) * rescale_factor);
 
-        Byte[] byteArr = new Byte[ 2 ];
-        byteArr = BitConverter.GetBytes( intData[ i ] );
+        Byte[] byteArr = BitConverter.GetBytes( intData[ i ] );
         byteArr.CopyTo( bytesData, i * 2 );
       }
 
@@ -138,7 +137,7 @@ namespace Game
 
       fileStream.Write( byteRate, 0, 4 );
 
-      UInt16 blockAlign = (ushort)(2);
+      UInt16 blockAlign = 2;
       fileStream.Write( BitConverter.GetBytes( blockAlign ), 0, 2 );
 
       UInt16 bps = 16;

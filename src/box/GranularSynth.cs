@@ -217,7 +217,7 @@ namespace box
         {
             int numSamplesWritten = 0;
 
-            int outputSampleByteIndex = outputSampleIndex * numChannels;
+            int outputIndex = outputSampleIndex * numChannels;
 
             // The fade below divides by crossFadeSize, so 0 is raised to 1.
             if (crossFadeSize == 0)
@@ -234,7 +234,7 @@ namespace box
             {
                 // future_output continues output: its index 0 stands for absolute index
                 // output.Length.
-                if (outputSampleByteIndex + numChannels > current_output_offset + current_output.Length)
+                if (outputIndex + numChannels > current_output_offset + current_output.Length)
                 {
                     if (current_output == output)
                     {
@@ -266,12 +266,11 @@ namespace box
 
                 for (ushort channel = 0; channel < numChannels; ++channel)
                 {
-                    int outChannelByteOffset = channel;
                     // Samples are added, not assigned, so overlapping grains and carried-over
                     // tails mix.
-                    current_output[outputSampleByteIndex + outChannelByteOffset - current_output_offset] += SampleChannelFractional(input, inputSampleIndex, channel, numChannels) * outMultiplier;
+                    current_output[outputIndex + channel - current_output_offset] += SampleChannelFractional(input, inputSampleIndex, channel, numChannels) * outMultiplier;
                 }
-                outputSampleByteIndex += numChannels;
+                outputIndex += numChannels;
             }
 
             // The final grain may be short, so it is exempt from this warning.

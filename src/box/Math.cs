@@ -25,8 +25,6 @@ namespace box {
         /// 0). Input alpha is clamped but unused, and the result's alpha is always 1.
         /// </summary>
         public static Color rgb_from_ryb(Color ryb) {
-            Color result;
-
             Color white = new Color(1.0f, 1.0f, 1.0f);
             Color red = new Color(1.0f, 0.0f, 0.0f);
             Color yellow = new Color(1.0f, 1.0f, 0.0f);
@@ -51,8 +49,7 @@ namespace box {
 
             Color l3 = lerp(l1, l2, ryb.g);
 
-            result = l3;
-            return result;
+            return l3;
         }
 
         public static int MaxInt(int a, int b) {
