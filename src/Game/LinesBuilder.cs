@@ -74,12 +74,12 @@ namespace Game {
     }
 
     private GameObject GenerateQuad(Vector3 p, Transform parent) {
-      GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.templateQuad, parent);
+      GameObject quad = UnityEngine.Object.Instantiate<GameObject>(this.templateQuad, parent);
       // Starts each quad with zero length so the caller sets its range before it is shown.
-      gameObject.GetComponent<CustomRawImage>().SetLength(0, 0);
-      gameObject.transform.localPosition = p;
-      gameObject.transform.localScale = Vector3.one;
-      return gameObject;
+      quad.GetComponent<CustomRawImage>().SetLength(0, 0);
+      quad.transform.localPosition = p;
+      quad.transform.localScale = Vector3.one;
+      return quad;
     }
 
     private void MarkCell(Vector2 p) {
@@ -95,165 +95,164 @@ namespace Game {
     /// passes so later routes avoid them.
     /// </summary>
     public void DrawPath(List<Vector2> path, LinkSlot IN, LinkSlot OUT) {
-      int something = 1;
-      GameObject gameObject1 = new GameObject("lineaParent");
-      gameObject1.transform.SetParent(this.linesContainer.transform);
-      gameObject1.transform.localPosition = Vector3.zero;
-      gameObject1.transform.localScale = Vector3.one;
-      Link link = gameObject1.AddComponent<Link>();
+      int lengthIndex = 1;
+      GameObject lineParent = new GameObject("lineaParent");
+      lineParent.transform.SetParent(this.linesContainer.transform);
+      lineParent.transform.localPosition = Vector3.zero;
+      lineParent.transform.localScale = Vector3.one;
+      Link link = lineParent.AddComponent<Link>();
       link.IN = IN;
       link.OUT = OUT;
       this.lines.Add(link);
-      int num2 = 0;
+      int axis = 0;
       this.count = 0;
       Vector2 p;
       // Sub-cell to local position: with cell_size 100 and sizeX 1000, x = 3 maps to 100/5*3 - 500
       // = -440. Y is flipped because grid rows grow downward.
-      p.x = BlockGrid.instance.cell_size / 5 * path[0].x - BlockGrid.instance.sizeX * 0.5f;
-      p.y = BlockGrid.instance.cell_size / 5 * path[0].y * -1f + BlockGrid.instance.sizeY * 0.5f;
-      GameObject gameObject2 = this.GenerateQuad((Vector3) p, gameObject1.transform);
-      Debug.Log((object) ("POSIZIONE QUAD ---> " + (object) gameObject2.transform.localPosition));
-      CustomRawImage component1 = gameObject2.GetComponent<CustomRawImage>();
-      component1.SetLength(0, 1);
-      component1.angolo = false;
-      // num2 is the axis of the current run: 0 horizontal, 1 vertical. Same x means the first step
+      p.x = BlockGrid.instance.cell_size / BlockGrid.SUB_GRID_SIZE * path[0].x - BlockGrid.instance.sizeX * 0.5f;
+      p.y = BlockGrid.instance.cell_size / BlockGrid.SUB_GRID_SIZE * path[0].y * -1f + BlockGrid.instance.sizeY * 0.5f;
+      GameObject quad = this.GenerateQuad(p, lineParent.transform);
+      Debug.Log("POSIZIONE QUAD ---> " + quad.transform.localPosition);
+      CustomRawImage image = quad.GetComponent<CustomRawImage>();
+      image.SetLength(0, 1);
+      image.angolo = false;
+      // axis is that of the current run: 0 horizontal, 1 vertical. Same x means the first step
       // is vertical.
       if (path[0].x == path[1].x) {
-        num2 = 1;
-        ((Graphic) component1).material = this.verticalLineMat;
+        axis = 1;
+        image.material = this.verticalLineMat;
         // Direction codes: 0 right, 1 left, 2 and 3 are the two vertical senses, chosen by whether
         // y grows along the path.
-        component1.direction = (double) path[0].y >= (double) path[1].y ? 3 : 2;
+        image.direction = path[0].y >= path[1].y ? 3 : 2;
       }
       else {
-        ((Graphic) component1).material = this.horizontalLineMat;
-        component1.direction = (double) path[0].x >= (double) path[1].x ? 1 : 0;
+        image.material = this.horizontalLineMat;
+        image.direction = path[0].x >= path[1].x ? 1 : 0;
       }
       this.MarkCell(path[0]);
-      for (int index1 = 0; index1 < path.Count - 1; ++index1) {
-        bool flag1 = false;
-        // A change on the other axis means the path turns at index1. A turn is never the first
-        // step, so index1 - 1 is valid here.
-        if ((double) path[index1 + 1][(num2 + 1) % 2] != (double) path[index1][(num2 + 1) % 2])
-          flag1 = true;
-        if (flag1) {
-          Vector2 sizeDelta = gameObject2.GetComponent<RectTransform>().sizeDelta;
+      for (int i = 0; i < path.Count - 1; ++i) {
+        bool turns = false;
+        // A change on the other axis means the path turns at i. A turn is never the first
+        // step, so i - 1 is valid here.
+        if (path[i + 1][(axis + 1) % 2] != path[i][(axis + 1) % 2])
+          turns = true;
+        if (turns) {
+          Vector2 sizeDelta = quad.GetComponent<RectTransform>().sizeDelta;
           // Shortens the current run by one sub-cell to make room for the corner quad.
-          sizeDelta[num2] -= BlockGrid.instance.cell_size / BlockGrid.SUB_GRID_SIZE;
+          sizeDelta[axis] -= BlockGrid.instance.cell_size / BlockGrid.SUB_GRID_SIZE;
           // Only a run still longer than one unit after shrinking keeps its own quad; otherwise
           // the existing quad is reused as the corner.
-          if ((double) sizeDelta[num2] > 1.0) {
-            gameObject2.GetComponent<RectTransform>().sizeDelta = sizeDelta;
+          if (sizeDelta[axis] > 1f) {
+            quad.GetComponent<RectTransform>().sizeDelta = sizeDelta;
             // A run heading in the negative direction was grown from the far end, so its position
             // shifts back by the removed sub-cell.
-            if ((double) Mathf.Sign(path[index1][num2] - path[index1 - 1][num2]) == -1.0) {
-              Vector2 localPosition = (Vector2) gameObject2.transform.localPosition;
-              localPosition[num2] += BlockGrid.instance.cell_size / BlockGrid.SUB_GRID_SIZE * (num2 == 0 ? 1f : -1f);
-              gameObject2.transform.localPosition = (Vector3) localPosition;
+            if (Mathf.Sign(path[i][axis] - path[i - 1][axis]) == -1f) {
+              Vector2 localPosition = quad.transform.localPosition;
+              localPosition[axis] += BlockGrid.instance.cell_size / BlockGrid.SUB_GRID_SIZE * (axis == 0 ? 1f : -1f);
+              quad.transform.localPosition = localPosition;
             }
-            component1.Decrement();
-            p.x = BlockGrid.instance.cell_size / 5 * path[index1].x - BlockGrid.instance.sizeX * 0.5f;
-            p.y = BlockGrid.instance.cell_size / 5 * path[index1].y * -1f + BlockGrid.instance.sizeY * 0.5f;
-            gameObject2 = this.GenerateQuad((Vector3) p, gameObject1.transform);
-            component1 = gameObject2.GetComponent<CustomRawImage>();
+            image.Decrement();
+            p.x = BlockGrid.instance.cell_size / BlockGrid.SUB_GRID_SIZE * path[i].x - BlockGrid.instance.sizeX * 0.5f;
+            p.y = BlockGrid.instance.cell_size / BlockGrid.SUB_GRID_SIZE * path[i].y * -1f + BlockGrid.instance.sizeY * 0.5f;
+            quad = this.GenerateQuad(p, lineParent.transform);
+            image = quad.GetComponent<CustomRawImage>();
             // Each new quad takes the next length index so the segments chain in path order.
-            component1.SetLength(something - 1, something);
-            component1.angolo = true;
-            component1.direction = (num2 + 1) % 2;
-            this.MarkCell(path[index1]);
-            if (num2 == 1) {
+            image.SetLength(lengthIndex - 1, lengthIndex);
+            image.angolo = true;
+            image.direction = (axis + 1) % 2;
+            this.MarkCell(path[i]);
+            if (axis == 1) {
               // The corner material depends on where the path came from and where it goes next;
               // the same four cases are repeated below for the reused quad.
-              if ((double) path[index1 - 1].y > (double) path[index1].y) {
-                if ((double) path[index1 + 1].x > (double) path[index1].x)
-                  ((Graphic) component1).material = this.curvedLineMat2;
+              if (path[i - 1].y > path[i].y) {
+                if (path[i + 1].x > path[i].x)
+                  image.material = this.curvedLineMat2;
                 else
-                  ((Graphic) component1).material = this.curvedLineMat1;
+                  image.material = this.curvedLineMat1;
               }
-              else if ((double) path[index1 + 1].x > (double) path[index1].x)
-                ((Graphic) component1).material = this.curvedLineMat4;
+              else if (path[i + 1].x > path[i].x)
+                image.material = this.curvedLineMat4;
               else
-                ((Graphic) component1).material = this.curvedLineMat3;
+                image.material = this.curvedLineMat3;
             }
-            else if ((double) path[index1 - 1].x > (double) path[index1].x) {
-              if ((double) path[index1 + 1].y > (double) path[index1].y)
-                ((Graphic) component1).material = this.curvedLineMat2;
+            else if (path[i - 1].x > path[i].x) {
+              if (path[i + 1].y > path[i].y)
+                image.material = this.curvedLineMat2;
               else
-                ((Graphic) component1).material = this.curvedLineMat4;
+                image.material = this.curvedLineMat4;
             }
-            else if ((double) path[index1 + 1].y > (double) path[index1].y)
-              ((Graphic) component1).material = this.curvedLineMat1;
+            else if (path[i + 1].y > path[i].y)
+              image.material = this.curvedLineMat1;
             else
-              ((Graphic) component1).material = this.curvedLineMat3;
+              image.material = this.curvedLineMat3;
           }
           else {
-            this.MarkCell(path[index1]);
-            component1.angolo = true;
-            component1.direction = (num2 + 1) % 2;
-            if (num2 == 1) {
-              if ((double) path[index1 - 1].y > (double) path[index1].y) {
-                if ((double) path[index1 + 1].x > (double) path[index1].x)
-                  ((Graphic) gameObject2.GetComponent<RawImage>()).material = this.curvedLineMat2;
+            this.MarkCell(path[i]);
+            image.angolo = true;
+            image.direction = (axis + 1) % 2;
+            if (axis == 1) {
+              if (path[i - 1].y > path[i].y) {
+                if (path[i + 1].x > path[i].x)
+                  quad.GetComponent<RawImage>().material = this.curvedLineMat2;
                 else
-                  ((Graphic) gameObject2.GetComponent<RawImage>()).material = this.curvedLineMat1;
+                  quad.GetComponent<RawImage>().material = this.curvedLineMat1;
               }
-              else if ((double) path[index1 + 1].x > (double) path[index1].x)
-                ((Graphic) gameObject2.GetComponent<RawImage>()).material = this.curvedLineMat4;
+              else if (path[i + 1].x > path[i].x)
+                quad.GetComponent<RawImage>().material = this.curvedLineMat4;
               else
-                ((Graphic) gameObject2.GetComponent<RawImage>()).material = this.curvedLineMat3;
+                quad.GetComponent<RawImage>().material = this.curvedLineMat3;
             }
-            else if ((double) path[index1 - 1].x > (double) path[index1].x) {
-              if ((double) path[index1 + 1].y > (double) path[index1].y)
-                ((Graphic) gameObject2.GetComponent<RawImage>()).material = this.curvedLineMat2;
+            else if (path[i - 1].x > path[i].x) {
+              if (path[i + 1].y > path[i].y)
+                quad.GetComponent<RawImage>().material = this.curvedLineMat2;
               else
-                ((Graphic) gameObject2.GetComponent<RawImage>()).material = this.curvedLineMat4;
+                quad.GetComponent<RawImage>().material = this.curvedLineMat4;
             }
-            else if ((double) path[index1 + 1].y > (double) path[index1].y)
-              ((Graphic) gameObject2.GetComponent<RawImage>()).material = this.curvedLineMat1;
+            else if (path[i + 1].y > path[i].y)
+              quad.GetComponent<RawImage>().material = this.curvedLineMat1;
             else
-              ((Graphic) gameObject2.GetComponent<RawImage>()).material = this.curvedLineMat3;
+              quad.GetComponent<RawImage>().material = this.curvedLineMat3;
           }
           // After a turn the run continues on the other axis.
-          num2 = (num2 + 1) % 2;
-          if (index1 < path.Count - 1) {
-            p.x = BlockGrid.instance.cell_size / 5 * path[index1 + 1].x - BlockGrid.instance.sizeX * 0.5f;
-            p.y = BlockGrid.instance.cell_size / 5 * path[index1 + 1].y * -1f + BlockGrid.instance.sizeY * 0.5f;
-            gameObject2 = this.GenerateQuad((Vector3) p, gameObject1.transform);
-            component1 = gameObject2.GetComponent<CustomRawImage>();
-            if (num2 == 0)
-              ((Graphic) component1).material = this.horizontalLineMat;
+          axis = (axis + 1) % 2;
+          if (i < path.Count - 1) {
+            p.x = BlockGrid.instance.cell_size / BlockGrid.SUB_GRID_SIZE * path[i + 1].x - BlockGrid.instance.sizeX * 0.5f;
+            p.y = BlockGrid.instance.cell_size / BlockGrid.SUB_GRID_SIZE * path[i + 1].y * -1f + BlockGrid.instance.sizeY * 0.5f;
+            quad = this.GenerateQuad(p, lineParent.transform);
+            image = quad.GetComponent<CustomRawImage>();
+            if (axis == 0)
+              image.material = this.horizontalLineMat;
             else
-              ((Graphic) component1).material = this.verticalLineMat;
-            component1.angolo = false;
-            if (num2 == 0)
-              component1.direction = (double) path[index1].x >= (double) path[index1 + 1].x ? 1 : 0;
+              image.material = this.verticalLineMat;
+            image.angolo = false;
+            if (axis == 0)
+              image.direction = path[i].x >= path[i + 1].x ? 1 : 0;
             else
-              component1.direction = (double) path[index1].y >= (double) path[index1 + 1].y ? 3 : 2;
-            ++something;
-            component1.SetLength(something - 1, something);
+              image.direction = path[i].y >= path[i + 1].y ? 3 : 2;
+            ++lengthIndex;
+            image.SetLength(lengthIndex - 1, lengthIndex);
           }
         }
         else {
-          RectTransform component2 = gameObject2.GetComponent<RectTransform>();
-          Vector2 sizeDelta = component2.sizeDelta;
+          RectTransform quadRect = quad.GetComponent<RectTransform>();
+          Vector2 sizeDelta = quadRect.sizeDelta;
           // Straight step: lengthen the current quad by one sub-cell.
-          sizeDelta[num2] += BlockGrid.instance.cell_size / BlockGrid.SUB_GRID_SIZE;
-          component2.sizeDelta = sizeDelta;
-          int num3;
-          this.count = num3 = this.count + 1;
+          sizeDelta[axis] += BlockGrid.instance.cell_size / BlockGrid.SUB_GRID_SIZE;
+          quadRect.sizeDelta = sizeDelta;
+          ++this.count;
           // Only every third straight sub-cell is blocked, so the counter restarts after each
           // MarkCell.
-          if (num3 >= 3)
-            this.MarkCell(path[index1]);
+          if (this.count >= 3)
+            this.MarkCell(path[i]);
           // Growing toward the negative side also moves the quad, so it still covers the cells
           // already drawn.
-          if ((double) Mathf.Sign(path[index1 + 1][num2] - path[index1][num2]) == -1.0) {
-            Vector2 localPosition = (Vector2) gameObject2.transform.localPosition;
-            localPosition[num2] -= BlockGrid.instance.cell_size / BlockGrid.SUB_GRID_SIZE * (num2 == 0 ? 1f : -1f);
-            gameObject2.transform.localPosition = (Vector3) localPosition;
+          if (Mathf.Sign(path[i + 1][axis] - path[i][axis]) == -1f) {
+            Vector2 localPosition = quad.transform.localPosition;
+            localPosition[axis] -= BlockGrid.instance.cell_size / BlockGrid.SUB_GRID_SIZE * (axis == 0 ? 1f : -1f);
+            quad.transform.localPosition = localPosition;
           }
-          ++something;
-          component1.Increment();
+          ++lengthIndex;
+          image.Increment();
         }
       }
     }
@@ -266,16 +265,16 @@ namespace Game {
     public void Delete(Link link) {
       List<LinkSlot> linkSlotList = new List<LinkSlot>();
       foreach (LinkSlot key in LinkManager.activeLinks.Keys) {
-        if ((UnityEngine.Object) key == (UnityEngine.Object) link.IN)
+        if (key == link.IN)
           linkSlotList.Add(key);
-        if ((UnityEngine.Object) LinkManager.activeLinks[key] == (UnityEngine.Object) link.IN)
+        if (LinkManager.activeLinks[key] == link.IN)
           linkSlotList.Add(key);
       }
       foreach (LinkSlot key in linkSlotList)
         LinkManager.activeLinks.Remove(key);
       link.IN.Linked(false);
       link.OUT.Linked(false);
-      UnityEngine.Object.Destroy((UnityEngine.Object) link.gameObject);
+      UnityEngine.Object.Destroy(link.gameObject);
       this.lines.Remove(link);
       // The grid is refreshed before RecreateLinks so pathfinding starts from the current walkable
       // state and not the cells the deleted line blocked.
@@ -289,7 +288,7 @@ namespace Game {
 
     public void Reset() {
       foreach (Link line in this.lines)
-        UnityEngine.Object.Destroy((UnityEngine.Object) line.gameObject);
+        UnityEngine.Object.Destroy(line.gameObject);
       this.lines.Clear();
     }
   }

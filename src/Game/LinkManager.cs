@@ -32,7 +32,7 @@ namespace Game {
     public static void Discard() {
       if (LinkManager.isLinking) {
         LinkManager.startSlot.SetActive(false);
-        LinkManager.startSlot = (LinkSlot) null;
+        LinkManager.startSlot = null;
       }
       LinkManager.isLinking = false;
     }
@@ -78,11 +78,11 @@ namespace Game {
       LinkManager.isLinking = false;
       // Joining IN to IN or OUT to OUT is never allowed. While the tutorial is active, a new link
       // also needs the tutorial's approval.
-      if (slot.linkType == LinkType.OUT && LinkManager.startSlot.linkType == LinkType.OUT || slot.linkType == LinkType.IN && LinkManager.startSlot.linkType == LinkType.IN || !LinkManager.recreating && BlockProgramTutorial.isActive && !TutorialRuntime.Execute("LinkCreating", (object) LinkManager.startSlot, (object) slot))
+      if (slot.linkType == LinkType.OUT && LinkManager.startSlot.linkType == LinkType.OUT || slot.linkType == LinkType.IN && LinkManager.startSlot.linkType == LinkType.IN || !LinkManager.recreating && BlockProgramTutorial.isActive && !TutorialRuntime.Execute("LinkCreating", LinkManager.startSlot, slot))
         return;
       // The target block type must have every bit set in the start slot's mask.
       if ((LinkManager.currentLinkMask & blockType) != blockType) {
-        Debug.Log((object) "NON COMPATIBILI");
+        Debug.Log("NON COMPATIBILI");
       }
       else {
         // A slot that already has a link, clicked first or second, is refused.

@@ -17,8 +17,7 @@ namespace Game {
 			// The motor command is sent only on the first frame; later frames leave the motor
 			// running.
 			if (!activated) {
-				float intens = intensity;
-				RobotControllerBLE.BlockMotorCommand (idMotor, intens, true, 8888888f);
+				RobotControllerBLE.BlockMotorCommand (idMotor, intensity, true, 8888888f);
 				activated = true;
 			}
 

@@ -731,11 +731,11 @@ namespace Game
             FileInfo[] logicFiles = instance.GetSerializedLogic(src + "/logic");
             if (logicFiles == null) return;
 
-            string srcLogic = dest + "/logic/";
-            if (logicFiles.Length > 0 && !Directory.Exists(srcLogic))
-                Directory.CreateDirectory(srcLogic);
+            string destLogic = dest + "/logic/";
+            if (logicFiles.Length > 0 && !Directory.Exists(destLogic))
+                Directory.CreateDirectory(destLogic);
 
-            CopyFiles(logicFiles, src + "/logic/", srcLogic, true);
+            CopyFiles(logicFiles, src + "/logic/", destLogic, true);
         }
 
         public static void CopyFiles(FileInfo[] files, string src, string dest, bool overwrite = true)
